@@ -1,0 +1,77 @@
+using System;
+using System.Timers;
+using ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Entities;
+using ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util.Interfaces;
+using ZalmeVel.Dss.Desktop.Sbr.Presentation.TaskSigningService;
+using ZalmeVel.Dss.Desktop.Sbr.Presentation.UIServices;
+using ZalmeVel.Dss.Desktop.Sbr.Shared.YouSignSbrArgument;
+
+namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
+{
+   internal class HearthBeatTimer : IHearthBeatTimer
+   {
+      private readonly IApplicationSettings _settings;
+      private readonly IAutomaticSigningState _state;
+      private readonly IEventLogger _logger;
+      private readonly IServiceClientFactory _clientFactory;
+      private Timer _timmy;
+
+      private YouSignSbrArguments Arguments => _state.StartupArguments;
+
+      public HearthBeatTimer(IApplicationSettings settings, IServiceClientFactory clientFactory, IAutomaticSigningState state, IEventLogger logger)
+      {
+         _settings = settings;
+         _clientFactory = clientFactory;
+         _state = state;
+         _logger = logger;
+      }
+
+      public void StartHeartBeat()
+      {
+         _timmy = new Timer();
+         // System.Timers.Timer reads Interval in milliseconds, so this value is used as
+         // milliseconds even though the setting name says seconds.
+         _timmy.Interval = _settings.HeartbeatTimeSeconds;
+         _timmy.Elapsed += (s, e) => { UpdateHeartBeat(); };
+         _timmy.Start();
+      }
+
+      /// <summary>
+      /// Pauses the timer during a refresh so that a slow call does not overlap the next tick.
+      /// After any failure the timer stays off, and no heartbeat runs again until StartHeartBeat is
+      /// called.
+      /// </summary>
+      private void UpdateHeartBeat()
+      {
+         _timmy.Enabled = false;
+         try
+         {
+            UpdateHeartBeatInternal();
+            _timmy.Enabled = true;
+         }
+         catch (Exception e)
+         {
+            _logger.Error(e);
+            _timmy.Enabled = false;
+         }
+      }
+
+      private void UpdateHeartBeatInternal()
+      {
+         ITaskSigningService client = _clientFactory.BuildTaskSigningService();
+         // Only the first three characters of the token are logged. A token shorter than three
+         // characters throws here and stops the heartbeat.
+         _logger.Info($"Updating token, old: {Arguments.UserToken.Substring(0, 3)}");
+         string newToken = client.UpdateToken(userId: Arguments.UserId, userToken: Arguments.UserToken);
+         // Later service clients read this field, so they send the refreshed token as their
+         // password.
+         Arguments.UserToken = newToken;
+         _logger.Info($"Updated token, new: {newToken.Substring(0, 3)}");
+      }
+
+      public void StopHeartBeat()
+      {
+         _timmy?.Stop();
+      }
+   }
+}
