@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Schema;
 
 using Com.Dallanix.ADSS.Client.API.Util;
-using Com.Dallanix.ADSS.Client.API.Exception;
+using Com.Dallanix.ADSS.Client.API.Exceptions;
 
 namespace Com.Dallanix.ADSS.Client.API
 {

@@ -7,7 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 
 using Com.Dallanix.ADSS.Client.API.Util;
 using Com.Dallanix.ADSS.Client.API.SOAP;
-using Com.Dallanix.ADSS.Client.API.Exception;
+using Com.Dallanix.ADSS.Client.API.Exceptions;
 
 namespace Com.Dallanix.ADSS.Client.API
 {
@@ -284,7 +284,7 @@ namespace Com.Dallanix.ADSS.Client.API
 
 			objSoapEnvelope.SetBody(objSoapBody);
 
-			SOAPEnvelope responseObject = Transporter.SendRequest(objSoapEnvelope, a_strUrl, m_strProxyHost,
+			SOAPEnvelope responseObject = SOAP.Transporter.SendRequest(objSoapEnvelope, a_strUrl, m_strProxyHost,
 				m_iPorxyPort, m_strProxyUser, m_strProxyPass, m_bDigestAuth, m_iTimeout, m_iRequestRetries, m_objSslKey);
 
 			// GetBody is called here without a null check; the check below only guards building

@@ -11,7 +11,7 @@ using Com.Dallanix.ADSS.Client.API.Certification;
 using Com.Dallanix.ADSS.Client.API.Multipart;
 using Com.Dallanix.ADSS.Client.API.Util;
 using Org.BouncyCastle.Math;
-using Com.Dallanix.ADSS.Client.API.Exception;
+using Com.Dallanix.ADSS.Client.API.Exceptions;
 
 
 namespace Com.Dallanix.ADSS.Client.API.Certification
@@ -474,8 +474,8 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
                     httpWebRequest.ClientCertificates.Add(clientcertificatesX509);
                 }
 
-                // The response slot is null here. It is filled when GetInputStream sends the
-                // request.
+                // The response slot is null here. It is filled when Send below reads the reply
+                // header.
                 CertificationHttpConnection httpConnection = new CertificationHttpConnection(httpWebRequest, httpWebResponse);
                 var httpMultipartComposer = new HttpMultipartComposer(httpConnection);
           
@@ -506,14 +506,13 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
                     }
                 }
 
-                // Writes the multipart body. The reply is read only by the GetInputStream call
-                // below.
+                // Writes the multipart body and waits for the reply. An HTTP error status throws a
+                // WebException here instead of producing an error response.
                 httpMultipartComposer.Send();
 
                 byte[] bytesUpper = null;
 
-                // This call sends the request and waits for the reply. An HTTP error status throws
-                // a WebException here instead of producing an error response.
+                // Reads the body of the reply that Send received.
                 StreamReader reader = new StreamReader(httpConnection.GetInputStream());
 
                 // The reply is expected to be Base64 text. ASCII bytes followed by UTF-8 decoding
@@ -1241,49 +1240,11 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
         /// Adapts HttpWebRequest to the HttpConnection interface used by HttpMultipartComposer for
         /// the CMC POST.
         /// </summary>
-        class CertificationHttpConnection : HttpConnection
+        class CertificationHttpConnection : WebRequestHttpConnection
         {
             public CertificationHttpConnection(HttpWebRequest obj_httpWebRequest, HttpWebResponse obj_httpWebResponse)
+                : base(obj_httpWebRequest, obj_httpWebResponse)
             {
-                this.obj_httpWebRequest = obj_httpWebRequest;
-                this.obj_httpWebResponse = obj_httpWebResponse;
-            }
-            private HttpWebRequest obj_httpWebRequest = null;
-            private HttpWebResponse obj_httpWebResponse = null;
-
-
-            public void SetHeader(string a_strKey, string a_strValue)
-            {
-                // Content-Type must be set through the property, because adding it to
-                // HttpWebRequest.Headers throws ArgumentException.
-                if(a_strKey.Equals("Content-Type"))
-                {
-                    obj_httpWebRequest.ContentType=a_strValue;
-                    return;
-                }
-                obj_httpWebRequest.Headers.Add(a_strKey, a_strValue);
-            }
-
-            public string GetHeader(string a_strKey)
-            {
-                // Reads request headers, not response headers.
-                return obj_httpWebRequest.Headers.Get(a_strKey);
-            }
-
-            public Stream GetInputStream()
-            {
-                             // Each call sends the request and gets a new response, so it should
-                             // be called once, after the body is written.
-                             obj_httpWebResponse = (HttpWebResponse)obj_httpWebRequest.GetResponse();
-                         return obj_httpWebResponse.GetResponseStream();
-            }
-
-            public Stream GetOutputStream()
-            {
-                // The buffer sends data to the request stream only on flush or close, so the
-                // caller must close this stream before reading the response.
-                Stream outputStream = new BufferedStream(obj_httpWebRequest.GetRequestStream());
-                return outputStream;
             }
         }
 

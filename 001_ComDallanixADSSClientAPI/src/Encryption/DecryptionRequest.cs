@@ -1,4 +1,4 @@
-using Com.Dallanix.ADSS.Client.API.Exception;
+using Com.Dallanix.ADSS.Client.API.Exceptions;
 using Com.Dallanix.ADSS.Client.API.Util;
 using System;
 using System.IO;

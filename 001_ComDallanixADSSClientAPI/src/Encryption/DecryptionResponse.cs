@@ -211,21 +211,6 @@ namespace Com.Dallanix.ADSS.Client.API.Encryption
 					}
 					break;
 
-				// set response status
-				case "ResultMinor":
-					// ResultMinor overwrites whatever ResultMajor set, so whichever of the two
-					// comes later in the Result element decides the final status.
-					m_strResponseStatus = xmlResultsChildNode.InnerText;
-					if (m_strResponseStatus.ToUpper().Contains("SUCCESS") || m_strResponseStatus.ToLower().Contains("granted"))
-					{
-						m_strResponseStatus = "SUCCESS";
-					}
-					else
-					{
-						m_strResponseStatus = "FAILURE";
-					}
-					break;
-
 				// set error message
 				case "ResultMessage":
 					m_strErrorMessage = xmlResultsChildNode.InnerText;

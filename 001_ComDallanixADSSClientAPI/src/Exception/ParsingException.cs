@@ -1,6 +1,6 @@
 using System;
 
-namespace Com.Dallanix.ADSS.Client.API.Exception
+namespace Com.Dallanix.ADSS.Client.API.Exceptions
 {
     /// <summary>
     /// Thrown when parsing fails.

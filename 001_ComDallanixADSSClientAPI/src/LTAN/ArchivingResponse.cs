@@ -1,5 +1,4 @@
 using Com.Dallanix.ADSS.Client.API.Multipart;
-using Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart;
 using Com.Dallanix.ADSS.Client.API.Util;
 using Com.Dallanix.ADSS.Client.API.Verification;
 using Org.BouncyCastle.Asn1;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using Com.Dallanix.ADSS.Client.API.Util;
-using Com.Dallanix.ADSS.Client.API.Core;
 
 namespace Com.Dallanix.ADSS.Client.API.RA
 {
@@ -519,7 +518,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
         /// Builds the XML, posts it to the given URL and wraps the reply. A FormatException from
         /// XmlSend becomes an error response; any other exception reaches the caller.
         /// </summary>
-        public Response Send(String a_strUrl)
+        public override Response Send(String a_strUrl)
         {
             // The three-argument constructor used for GET_PROFILE_INFO validates nothing, so the
             // originator and profile id are checked here before sending. Other request types get

@@ -122,7 +122,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
         /// null means a CA query chosen by operation type. With POST, null means the request cannot
         /// be sent and an exception is thrown.
         /// </summary>
-        public Response Send(String a_strUrl)
+        public override Response Send(String a_strUrl)
         {
             byte[] byteSCEP = ToSCEP();
 

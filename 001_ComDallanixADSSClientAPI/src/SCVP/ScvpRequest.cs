@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
+using X509Certificate = System.Security.Cryptography.X509Certificates.X509Certificate;
 using Com.Dallanix.ADSS.Client.API.SCVP.ASN1;
 using Com.Dallanix.ADSS.Client.API.Transporter;
 using System.IO;

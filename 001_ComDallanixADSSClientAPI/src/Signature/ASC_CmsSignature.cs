@@ -11,6 +11,7 @@ using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.X509;
+using IssuerAndSerialNumber = Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber;
 
 namespace Com.Dallanix.ADSS.Client.API.Signature
 { 
@@ -235,7 +236,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
 						// so the structure and the SignerInfo algorithms agree.
 						Asn1EncodableVector hashToBeSignedVector = new Asn1EncodableVector();
 						hashToBeSignedVector.Add(new DerObjectIdentifier(GetDigestAlgorithmOID(m_strDigestAlgorithm)));
-						hashToBeSignedVector.Add(null);
+						hashToBeSignedVector.Add(DerNull.Instance);
 
 						DerSequence hashAlogoritmAndParametersSequence = new DerSequence(hashToBeSignedVector);
 
@@ -685,7 +686,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
 
             Asn1EncodableVector digesetAlgoAndParamsVector = new Asn1EncodableVector();
             digesetAlgoAndParamsVector.Add(new DerObjectIdentifier(this.GetDigestAlgorithmOID(m_strDigestAlgorithm)));
-		    digesetAlgoAndParamsVector.Add(null);
+		    digesetAlgoAndParamsVector.Add(DerNull.Instance);
 			signerInfoVector.Add(new DerSequence(digesetAlgoAndParamsVector));
 
             // This must be the field filled by GetToBeSignedData. If that method has not run,
@@ -708,7 +709,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
 			else
 			{
 				digestAndEncryptionVector.Add(new DerObjectIdentifier(this.GetSignatureAlgorithmOID(m_strDigestAlgorithm)));
-				digestAndEncryptionVector.Add(null);
+				digestAndEncryptionVector.Add(DerNull.Instance);
 			}
 			signerInfoVector.Add(new DerSequence(digestAndEncryptionVector));
 
@@ -727,7 +728,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
 
 			Asn1EncodableVector digestAlgosVector = new Asn1EncodableVector();
 			digestAlgosVector.Add(new DerObjectIdentifier(this.GetDigestAlgorithmOID(m_strDigestAlgorithm)));
-			digestAlgosVector.Add(null);
+			digestAlgosVector.Add(DerNull.Instance);
 			DerSet digestAlgoSet = new DerSet(new DerSequence(digestAlgosVector));
 			signedDataVector.Add(digestAlgoSet);
 

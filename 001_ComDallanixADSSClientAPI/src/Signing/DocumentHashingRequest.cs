@@ -63,14 +63,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             m_strProfileId = a_strProfileId;
         }
 
-        protected override Response ParseResponse(object a_objDocument)
+        protected override API.Response ParseResponse(object a_objDocument)
         {
             DocumentHashingResponse response = new DocumentHashingResponse(m_objResponseSigningCertificates);
             response.Parse(a_objDocument);
             return response;
         }
 
-        protected override Response ParseResponse(String a_strErrorMessage, Exception ex)
+        protected override API.Response ParseResponse(String a_strErrorMessage, Exception ex)
         {
             return new DocumentHashingResponse(a_strErrorMessage, ex);
         }

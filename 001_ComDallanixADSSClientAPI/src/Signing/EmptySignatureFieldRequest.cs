@@ -251,7 +251,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 		/// </summary>
 		/// <param name="a_objDocument">description of the response to this XML request</param>
 		/// <returns>an instance of <tt>EmptySignatureFieldResponse</tt>.</returns>
-		protected override Response ParseResponse(Object a_objDocument)
+		protected override API.Response ParseResponse(Object a_objDocument)
 		{
 			// The response is given the signing certificates held by the base request, so it can
 			// use them while parsing.
@@ -261,7 +261,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 			return emptySigFieldResponse;
 		}
 
-		protected override Response ParseResponse(String a_strErrorMessage, Exception ex)
+		protected override API.Response ParseResponse(String a_strErrorMessage, Exception ex)
 		{
 			// This builds a response that carries the error message and exception instead of a
 			// parsed server reply.

@@ -704,14 +704,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 			return a_objHttpMultipartComposer;
 		}
 
-		protected override Response ParseResponse(object a_objDocument)
+		protected override API.Response ParseResponse(object a_objDocument)
 		{
 			OfficeSigningResponse response = new OfficeSigningResponse(m_objResponseSigningCertificates);
 			response.Parse(a_objDocument);
 			return response;
 		}
 
-		protected override Response ParseResponse(string a_strErrorMessage, Exception ex)
+		protected override API.Response ParseResponse(string a_strErrorMessage, Exception ex)
 		{
             return new OfficeSigningResponse(a_strErrorMessage, ex);
 		}
@@ -739,7 +739,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 		/// </summary>
 		/// <param name="a_strURL">URL of ADSS server</param>
 		/// <returns>SigningResponse(ADSS) ADSS Signing Response object</returns>
-		public override Response Send(String a_strURL)
+		public override API.Response Send(String a_strURL)
 		{
             SigningHttpConnection httpConnection = null;
 			

@@ -8,7 +8,7 @@ using Com.Dallanix.ADSS.Client.API.Verification;
 using System.Xml;
 using System.Security.Cryptography.X509Certificates;
 using Com.Dallanix.ADSS.Client.API.Signing;
-using FormData = Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData;
+using FormData = Com.Dallanix.ADSS.Client.API.Multipart.FormData;
 
 namespace Com.Dallanix.ADSS.Client.API.Signing
 {

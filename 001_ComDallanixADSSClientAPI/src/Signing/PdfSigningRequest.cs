@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections; 
 using System.Xml;
 using Com.Dallanix.ADSS.Client.API.Util;
-using Com.Dallanix.ADSS.Client.API.ThirdParty;
 using Com.Dallanix.ADSS.Client.API.Transporter;
 using Com.Dallanix.ADSS.Client.API.Multipart;
 using Com.Dallanix.ADSS.Client.API.Signing.PDF;
@@ -110,9 +109,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 
 		//Hash Algorithms
 		public static String SHA1 = @"SHA1";
-		public static String SHA256 = @"";
-		public static String SHA384 = @"";
-		public static String SHA512 = @"";
+		public static String SHA256 = @"SHA256";
+		public static String SHA384 = @"SHA384";
+		public static String SHA512 = @"SHA512";
 		
 
 		#endregion
@@ -1891,7 +1890,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 			}
 		}
 
-		protected override Response ParseResponse(Object a_objDocument) 
+		protected override API.Response ParseResponse(Object a_objDocument) 
 		{
 			PdfSigningResponse response = new PdfSigningResponse(this.m_objResponseSigningCertificates);
 			response.SetSslKey(this.m_objSslKey);
@@ -1899,12 +1898,12 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 			return response;
 		}
 
-		protected override Response ParseResponse(string a_strErrorMessage,Exception ex)
+		protected override API.Response ParseResponse(string a_strErrorMessage,Exception ex)
 		{
 			return new PdfSigningResponse(a_strErrorMessage , ex);
 		}
 
-		public override Response Send(String a_strURL)
+		public override API.Response Send(String a_strURL)
 		{
 			SigningHttpConnection a_objConn = null;
 		

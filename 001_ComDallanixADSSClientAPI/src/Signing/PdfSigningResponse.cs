@@ -191,7 +191,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 }
                 if (!m_strResponseStatus.Equals("FAILED", StringComparison.InvariantCultureIgnoreCase) && !m_strResponseStatus.Equals("PENDING", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    List<Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData> httpDataList = httpRes.GetAllFormDataList();
+                    List<Com.Dallanix.ADSS.Client.API.Multipart.FormData> httpDataList = httpRes.GetAllFormDataList();
                     if (httpDataList != null && httpDataList.Count > 0)
                     {
                         // Parts pair with signers by position, and i advances only when signers
@@ -199,7 +199,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                         // embedAndEnhanceSignatures and is recorded as an error, while later parts
                         // are still processed.
                         int i = 0;
-                        foreach (Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData formData in httpDataList)
+                        foreach (Com.Dallanix.ADSS.Client.API.Multipart.FormData formData in httpDataList)
                         {
                             if (a_listPdfSigners != null)
                             {

@@ -42,7 +42,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
          *            a_strUrl : Signing Server URL
          * @return The response against sign request
          */
-        override public Response Send(String a_strUrl)
+        override public API.Response Send(String a_strUrl)
         {
             ArrayList responseDataArray = new ArrayList();
 

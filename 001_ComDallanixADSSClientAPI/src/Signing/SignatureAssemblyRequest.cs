@@ -37,7 +37,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             this.m_strProfileId = a_strProfileId;
             #endregion
         }
-        protected override Response ParseResponse(
+        protected override API.Response ParseResponse(
             #region Parameters
             Object a_objDocument
             #endregion
@@ -51,7 +51,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             return objSAResponse;
             #endregion
         }
-        protected override Response ParseResponse(
+        protected override API.Response ParseResponse(
             #region Parameters
             String a_strErrorMessage,
             Exception ex

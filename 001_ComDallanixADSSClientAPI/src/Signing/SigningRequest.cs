@@ -718,7 +718,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             m_strPKCS12Password = a_strPKCS12Password;
         }
 
-        protected override Response ParseResponse( object a_objDocument)
+        protected override API.Response ParseResponse( object a_objDocument)
         {  
             ArrayList arrResponse = (ArrayList)a_objDocument;
 
@@ -768,7 +768,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             m_strSignatureForm = a_strSignatureForm;
         }
 
-        protected override Response ParseResponse( string a_strErrorMessage, Exception ex )
+        protected override API.Response ParseResponse( string a_strErrorMessage, Exception ex )
         {
            return new SigningResponse( a_strErrorMessage, ex );
         }
@@ -778,7 +778,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         /// </summary>
         /// <param name="a_strURL">URL on which request to be sent</param>
         /// <returns></returns>
-        public override Response Send( String a_strURL )
+        public override API.Response Send( String a_strURL )
         {
             SigningHttpConnection objSigningHttpConnection = null;
             try

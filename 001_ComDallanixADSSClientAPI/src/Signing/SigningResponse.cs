@@ -405,11 +405,11 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 {
 
 
-                    List<Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData> objFormDataList = objHttpResponse.GetAllFormDataList();
+                    List<Com.Dallanix.ADSS.Client.API.Multipart.FormData> objFormDataList = objHttpResponse.GetAllFormDataList();
                     if (objFormDataList != null && objFormDataList.Count > 0)
                     {
                         int index = 0;
-                        foreach (Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData itrFormData in objFormDataList)
+                        foreach (Com.Dallanix.ADSS.Client.API.Multipart.FormData itrFormData in objFormDataList)
                         {
 
 

@@ -55,7 +55,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         /// Never throws to the caller. Any failure, a missing URL included, comes back as an error
         /// StatusResponse through ParseResponse(message, ex).
         /// </summary>
-        public override Response Send(
+        public override API.Response Send(
             #region Parameters
             String a_strURL                                                    // Server URL (e.g. http://localhost/adss/signing/http
             #endregion
@@ -221,7 +221,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         }
         #endregion
         #region Protected/Friend Internal internal/protected internal Methods
-        protected override Response ParseResponse(
+        protected override API.Response ParseResponse(
             #region Parameters
             Object a_objDocument
             #endregion
@@ -238,7 +238,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             return objStatusResponse;
             #endregion
         }
-        protected override Response ParseResponse(
+        protected override API.Response ParseResponse(
             #region Parameters
             String a_strErrorMessage,
             Exception ex

@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 
 using Com.Dallanix.ADSS.Client.API.Multipart;
 using Com.Dallanix.ADSS.Client.API.Transporter;
-using Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart;
 
 namespace Com.Dallanix.ADSS.Client.API.Signing
 {
@@ -102,14 +101,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 }
             }
 
-            List<Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData> listFormData = a_objHttpResponse.GetAllFormDataList();
+            List<Com.Dallanix.ADSS.Client.API.Multipart.FormData> listFormData = a_objHttpResponse.GetAllFormDataList();
             if (listFormData != null && listFormData.Count > 0)
             {
-                Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData oFd;
+                Com.Dallanix.ADSS.Client.API.Multipart.FormData oFd;
                 // Each form-data part becomes one document, in the order the parser lists them.
                 foreach (var item in  listFormData)
 		        {
-		            oFd = (Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart.FormData) item;
+		            oFd = (Com.Dallanix.ADSS.Client.API.Multipart.FormData) item;
                     m_listSignedDocument.Add(oFd.GetData());
 		        }
             }

@@ -197,12 +197,12 @@ namespace Com.Dallanix.ADSS.Client.API.Util
                         string signatureXml = null;
                         string signerName = null;
                         OfficeSigningWORDVerification.AscOSDKVerifyError verifyError = wordVerifier.Verify(signatureLnContent.SetupID, ref signatureXml, ref signerName);
-                        if (verifyError == (OfficeSigningWORDVerification.AscOSDKVerifyError.ErrorSignatureNotFound))
+                        if (verifyError == (OfficeSigningWORDVerification.AscOSDKVerifyError.SUCCESSFULL_VERIFICATION))
                         {
                             signatureLnContent.SignatureXml = signatureXml;
                             verfiedSignatures.Add(signatureLnContent);
                         }
-                        else if (verifyError != OfficeSigningWORDVerification.AscOSDKVerifyError.ErrorManifestNotFoundInDoc)
+                        else if (verifyError != OfficeSigningWORDVerification.AscOSDKVerifyError.NO_SIGNATURE_FOUND)
                         {
                             throw new Exception("Failed to verify manifest for '" + signerName + "'");
                         }
@@ -232,12 +232,12 @@ namespace Com.Dallanix.ADSS.Client.API.Util
                         string signatureXml = null;
                         string signerName = null;
                         OfficeSigningExcelVerification.AscOSDKVerifyError verifyError = excelVerifier.Verify(signatureLnContent.SetupID, ref signatureXml, ref signerName);
-                        if (verifyError == OfficeSigningExcelVerification.AscOSDKVerifyError.ErrorSignatureNotFound)
+                        if (verifyError == OfficeSigningExcelVerification.AscOSDKVerifyError.SUCCESSFULL_VERIFICATION)
                         {
                             signatureLnContent.SignatureXml = signatureXml;
                             verfiedSignatures.Add(signatureLnContent);
                         }
-                        else if (verifyError != OfficeSigningExcelVerification.AscOSDKVerifyError.ErrorManifestNotFoundInDoc)
+                        else if (verifyError != OfficeSigningExcelVerification.AscOSDKVerifyError.NO_SIGNATURE_FOUND)
                         {
                             throw new Exception("Failed to verify manifest for '" + signerName + "'");
                         }

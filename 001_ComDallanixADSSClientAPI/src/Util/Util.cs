@@ -11,7 +11,7 @@ using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Crypto;
 using Com.Dallanix.ADSS.Client.API.Signature;
 
-using Com.Dallanix.ADSS.Client.API.Exception;
+using Com.Dallanix.ADSS.Client.API.Exceptions;
 using Com.Dallanix.ADSS.Client.API.Transporter;
 
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;

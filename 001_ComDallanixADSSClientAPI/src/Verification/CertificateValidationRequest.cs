@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Com.Dallanix.ADSS.Client.API.Multipart;
-using Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Verification;
+using Com.Dallanix.ADSS.Client.API.Verification;
 using Com.Dallanix.ADSS.Client.API.Util;
 
 /**
@@ -298,21 +298,21 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                 VerifyCertificateRequest.WriteStartElement("ns2", "ReturnVerificationReport", null);
                 //Request to Include Verifier Info
                 VerifyCertificateRequest.WriteStartElement("ns2", "IncludeVerifier", null);
-                // bool.ToString produces "True" or "False" with a capital letter, not the
-                // lowercase form used by xs:boolean.
-                VerifyCertificateRequest.WriteString(m_bIncludeVerifier.ToString());
+                // bool.ToString gives "True"/"False"; lowercasing produces the xs:boolean forms
+                // "true"/"false".
+                VerifyCertificateRequest.WriteString(m_bIncludeVerifier.ToString().ToLower());
                 VerifyCertificateRequest.WriteEndElement();
                 //Request to Include Certificate Info
                 VerifyCertificateRequest.WriteStartElement("ns2", "IncludeCertificateValues", null);
-                VerifyCertificateRequest.WriteString(m_bIncludeCertificateValues.ToString());
+                VerifyCertificateRequest.WriteString(m_bIncludeCertificateValues.ToString().ToLower());
                 VerifyCertificateRequest.WriteEndElement();
                 //Request to Include Revocation Info
                 VerifyCertificateRequest.WriteStartElement("ns2", "IncludeRevocationValues", null);
-                VerifyCertificateRequest.WriteString(m_bIncludeRevocationValues.ToString());
+                VerifyCertificateRequest.WriteString(m_bIncludeRevocationValues.ToString().ToLower());
                 VerifyCertificateRequest.WriteEndElement();
                 //Request to Expand Binary Values
                 VerifyCertificateRequest.WriteStartElement("ns2", "ExpandBinaryValues", null);
-                VerifyCertificateRequest.WriteString(m_bExpandBinaryValues.ToString());
+                VerifyCertificateRequest.WriteString(m_bExpandBinaryValues.ToString().ToLower());
                 VerifyCertificateRequest.WriteEndElement();
                 //Report Detail Level
                 if (m_strReportDetailLevel != null)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
-using Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Verification;
+using Com.Dallanix.ADSS.Client.API.Verification;
 using Com.Dallanix.ADSS.Client.API.Multipart;
 using System.Security.Cryptography;
 using Com.Dallanix.ADSS.Client.API.Util;

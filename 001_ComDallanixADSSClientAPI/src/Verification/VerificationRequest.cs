@@ -289,7 +289,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                     // from XmlSend reach the caller.
                     responseXML = XmlSend(requestXML, a_strUrl);
                 }
-                catch (Exception.ParsingException e)
+                catch (Exceptions.ParsingException e)
                 {
                     //if error occured while parsing, in that case ToXML returns its error xml
                     return ParseResponse(e.Message, e);

@@ -6,8 +6,7 @@ using Org.BouncyCastle.Asn1;
 using System.Security.Cryptography.X509Certificates;
 using Com.Dallanix.ADSS.Client.API.Multipart;
 using Com.Dallanix.ADSS.Client.API.Verification.Report;
-using Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Multipart;
-using Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Verification;
+using Com.Dallanix.ADSS.Client.API.Verification;
 
 using Com.Dallanix.ADSS.Client.API.Util;
 
@@ -534,11 +533,17 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                         break;
                     case "ResultMessage":
                         m_strReason = xmlElement.InnerText;
-                        // This reads a five-character code starting at index 7. A message shorter
-                        // than 12 characters, or non-numeric text there, throws out of GetResult.
-                        // ParseDSS's catch then records the error, and the later child elements of
-                        // the response are not parsed.
-                        m_iErrorCode = Convert.ToInt32(m_strReason.Substring(7, 5));
+                        // The error code is the five characters from index 7. A message shorter
+                        // than 12 characters, or non-numeric text there, leaves the code at -1
+                        // while the reason text is still kept, as in HTTP mode.
+                        try
+                        {
+                            m_iErrorCode = Convert.ToInt32(m_strReason.Substring(7, 5));
+                        }
+                        catch (Exception)
+                        {
+                            m_iErrorCode = -1;
+                        }
                         break;
                 }
             }

@@ -97,6 +97,7 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
                     // Missing attributes show up as empty text here, because string concatenation
                     // turns null into "".
                     m_strErrorMessage = "Major Result: " + m_strResultMajor + " Minor Result: " + m_strResultMinor;
+                    m_strResponseStatus = "FAILED";
                 }
             }
             catch (Exception ex)

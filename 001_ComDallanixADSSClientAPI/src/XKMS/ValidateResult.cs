@@ -402,6 +402,7 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
 				{
 					// Error Details.
 					m_strErrorMessage = "Major Result: " + m_strResultMajor + " Minor Result: " + m_strResultMinor;
+					m_strResponseStatus = "FAILED";
 				}
 			}
 			catch (Exception ex)

@@ -203,7 +203,7 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
             DerObjectIdentifier controlType = (DerObjectIdentifier)controlSeq[1];
             DerSet controlValueSet = (DerSet)controlSeq[2];
             DerSequence controlValueSeq = (DerSequence)controlValueSet[0];
-            X509Name issuerName = new X509Name((Asn1Sequence)controlValueSeq[0]);
+            X509Name issuerName = X509Name.GetInstance((Asn1Sequence)controlValueSeq[0]);
             // The DN comes back in X509Name's own string form, which may differ in spacing or
             // attribute names from the text given.
             this.m_strIssuerDN = issuerName.ToString();
@@ -212,7 +212,7 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
             // positive.
             this.m_biCertificateSerialNumber = serialNumber.PositiveValue;
             DerEnumerated crlReason = (DerEnumerated)controlValueSeq[2];
-            int reasonCode = System.Convert.ToInt32(crlReason.Value);
+            int reasonCode = crlReason.Value.IntValue;
             this.m_strRevocationReason = CmcUtil.GetCrlReasonValue(reasonCode);
 
         }

@@ -120,7 +120,7 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
 			// The cast to DerObjectIdentifier throws for any non-OID first element, so the else
 			// branch is reached only when the runtime type of that OID is not an instance of the
 			// type of a freshly built identifier.
-			if (((DerObjectIdentifier)issr.GetObjectAt(0)).GetType().IsInstanceOfType(new DerObjectIdentifier("Testing")))
+			if (((DerObjectIdentifier)issr.GetObjectAt(0)).GetType().IsInstanceOfType(new DerObjectIdentifier(CmcUtil.SIGNED_DATA_OID)))
 			{
 				DerObjectIdentifier doi = (DerObjectIdentifier)issr.GetObjectAt(0);
 				if (doi.Id.Equals(CmcUtil.SIGNED_DATA_OID))

@@ -91,9 +91,8 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
 		/// <exception cref="Exception">If the object passed in is not a BlankField</exception>
 		public int CompareTo(object a_objEmptyField)
 		{
-			// The check accepts BlankField and any subclass; a null argument throws
-			// NullReferenceException here, before the type check.
-			if( !a_objEmptyField.GetType().IsInstanceOfType(new BlankField()) )
+			// The check accepts BlankField and any subclass; a null argument is rejected too.
+			if( !typeof(BlankField).IsInstanceOfType(a_objEmptyField) )
 				throw new Exception( "Empty Signature Field object expected" );
 
 			// Only the order is compared, so two different fields with the same order count as

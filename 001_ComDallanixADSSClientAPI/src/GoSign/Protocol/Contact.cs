@@ -115,8 +115,8 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
 		/// <exception cref="Exception">If the object passed in is not a user contact</exception>
 		public int CompareTo(object a_objUserContact)
 		{
-			// A null argument throws NullReferenceException here, before the type check.
-			if( !a_objUserContact.GetType().IsInstanceOfType(new Contact()) )
+			// Contact and any subclass are accepted; a null argument is rejected too.
+			if( !typeof(Contact).IsInstanceOfType(a_objUserContact) )
 				throw new Exception( "Contact expected" );
 			string strName = ( (Contact)a_objUserContact ).GetName();
 			// Only names are compared, using String.CompareTo, which is culture-sensitive and can

@@ -644,11 +644,8 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                         }
                         else if (d_strItemId.Equals(ResponseItem.HASH))
                         {
-                            // Here the hash is read from a SIGNATURE child element, but ToXML
-                            // writes the hash as bare text in the item. Nothing in this code makes
-                            // the two agree.
-                            d_respItem.SetHash(Util.Util.Decode(Util.Util.GetTextValue(d_elmntResponseItem,
-                                    Constants.Constants.SIGNATURE)));
+                            // ToXML writes the hash as bare text in the item.
+                            d_respItem.SetHash(Util.Util.Decode(d_elmntResponseItem.InnerText));
                         }
                         else if (d_strItemId.Equals(ResponseItem.SIGNATURE_VERIFY_INFO))
                         {
@@ -730,26 +727,21 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                         }
                         else if (d_strItemId.Equals(ResponseItem.SIGNATURE_APPEARANCE))
                         {
-                            // As with the hash, the appearance, contacts, key bag and wrapping XML
-                            // are read from a child element named after the item id. ToXML writes
-                            // each of them as bare text in the item.
-                            d_respItem.SetSignatureAppearance(Util.Util.Decode(Util.Util.GetTextValue(d_elmntResponseItem,
-                                ResponseItem.SIGNATURE_APPEARANCE)));
+                            // As with the hash, ToXML writes the appearance, contacts, key bag and
+                            // wrapping XML as bare text in the item.
+                            d_respItem.SetSignatureAppearance(Util.Util.Decode(d_elmntResponseItem.InnerText));
                         }
                         else if (d_strItemId.Equals(ResponseItem.CONTACTS))
                         {
-                           d_respItem.SetContactsXML(Util.Util.Decode(Util.Util.GetTextValue(d_elmntResponseItem,
-                                ResponseItem.CONTACTS)));
+                           d_respItem.SetContactsXML(Util.Util.Decode(d_elmntResponseItem.InnerText));
                         }
                         else if (d_strItemId.Equals(ResponseItem.KEY_BAG))
                         {
-                            d_respItem.SetKeyBag(Util.Util.Decode(Util.Util.GetTextValue(d_elmntResponseItem,
-                                 ResponseItem.KEY_BAG)));
+                            d_respItem.SetKeyBag(Util.Util.Decode(d_elmntResponseItem.InnerText));
                         }
                         else if (d_strItemId.Equals(ResponseItem.WRAPPING_XML))
                         {
-                            d_respItem.SetWrappingXML(Util.Util.Decode(Util.Util.GetTextValue(d_elmntResponseItem,
-                                 ResponseItem.WRAPPING_XML)));
+                            d_respItem.SetWrappingXML(Util.Util.Decode(d_elmntResponseItem.InnerText));
                         }
 
                         /* Add response item to list of response items in the response */

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using Com.Dallanix.ADSS.Client.API.GoSign.Protocol.Constants;
 using Com.Dallanix.ADSS.Client.API.GoSign.Protocol.Util;
-using Com.Dallanix.ADSS.Client.API.GoSign.Protocol.Enums;
-using Com.Dallanix.ADSS.Client.API.GoSign.Protocol.Fields;
 
 namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
 {

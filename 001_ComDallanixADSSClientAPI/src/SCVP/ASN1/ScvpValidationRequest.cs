@@ -1942,9 +1942,9 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
         /// <returns>returns printable name.</returns>
         private string GetPrintableName(X509Name a_objX509Name)
         {
-            // GetOids and GetValues are parallel lists, one entry per attribute, in encoded order.
-            ArrayList oids = a_objX509Name.GetOids();
-            ArrayList values = a_objX509Name.GetValues();
+            // GetOidList and GetValueList are parallel lists, one entry per attribute, in encoded order.
+            IList oids = a_objX509Name.GetOidList();
+            IList values = a_objX509Name.GetValueList();
             string pName = "";
             for (int i = 0; i < oids.Count; i++)
             {

@@ -610,7 +610,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                                 {
                                     DerSequence seqHashAlgAndValue = (DerSequence) Asn1Sequence.GetInstance(dotTag, false);
                                     DerOctetString dosRequestHash = (DerOctetString) ((Asn1Sequence) seqHashAlgAndValue).GetObjectAt(1);
-                                    m_byteRequestHash = dosRequestHash.GetEncoded();
+                                    m_byteRequestHash = dosRequestHash.GetOctets();
                                 }
                             }
 						
@@ -685,7 +685,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                         if(resNonceTag.TagNo == 5)
                         {
                             DerOctetString resNonce = (DerOctetString) Asn1OctetString.GetInstance(resNonceTag, false);
-                            m_byteResNonce = resNonce.GetEncoded();
+                            m_byteResNonce = resNonce.GetOctets();
                             iCount++;
                         }
                     }
@@ -1502,8 +1502,8 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
 
         private string GetPrintableName(X509Name a_objX509Name)
         {
-            ArrayList oids = a_objX509Name.GetOids();
-            ArrayList values = a_objX509Name.GetValues();
+            IList oids = a_objX509Name.GetOidList();
+            IList values = a_objX509Name.GetValueList();
             
             string strDN = "";
             for (int i = 0; i < oids.Count; i++)

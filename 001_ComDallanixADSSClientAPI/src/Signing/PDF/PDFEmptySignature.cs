@@ -166,7 +166,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 signature.Flags = PdfAnnotation.FLAGS_PRINT;
                 // The default appearance is 0-size Helvetica in black, with the size left to
                 // auto-fit.
-                signature.Put(PdfName.DA, new PdfString("/Helv 0 Tf 0 g"));
+                signature.Put(PdfName.Da, new PdfString("/Helv 0 Tf 0 g"));
                 signature.FieldName = objEmptySigFieldVO.GetName();
                 signature.Page = (int)objEmptySigFieldVO.GetPageNo();
                 stamper.AddAnnotation(signature, (int)objEmptySigFieldVO.GetPageNo());

@@ -12,6 +12,7 @@ using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Tsp;
 using Org.BouncyCastle.X509;
 using Com.Dallanix.ADSS.Client.API.Util;
+using IntHashtable = System.Collections.Generic.Dictionary<int, int>;
 namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 {
     /// <summary>
@@ -102,7 +103,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
         public Rectangle GetPageSize(PdfDictionary a_objPDFDic)
         {
-            return m_objPdfReader.GetPageSize(a_objPDFDic);
+            return PdfReader.GetPageSize(a_objPDFDic);
         }
 
         /// <summary>
@@ -183,7 +184,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 AcroFields objAcroFields = m_objPdfReader.AcroFields;
                 // Blank signature fields are those with no signature value yet. The array length
                 // matches this count, so an empty list gives an empty array, not null.
-                ArrayList arrayEmptySignatureFieldsNames = objAcroFields.GetBlankSignatureNames();
+                IList<string> arrayEmptySignatureFieldsNames = objAcroFields.GetBlankSignatureNames();
                 m_objEmptySignatureFields = new EmptySignatureFieldVO[arrayEmptySignatureFieldsNames.Count];
                 // Loop on its signature fields.
                 for (int i = 0; i < arrayEmptySignatureFieldsNames.Count; i++)
@@ -259,7 +260,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 // Get sorted signature names in the original document according to thier revisions.
                 // The first signed signature field's revision starts with 1 and then increased by one with
                 // every new signature field in the same signature filed order.
-                ArrayList arrayFilledSignatureFieldsNames = objAcroFields.GetSignatureNames();
+                IList<string> arrayFilledSignatureFieldsNames = objAcroFields.GetSignatureNames();
                 // Initialize the array of the filled signature filed VOs according to the number of signed signature fields.
                 m_objFilledSignatureFields = new FilledSignatureFieldVO[arrayFilledSignatureFieldsNames.Count];
                 // Loop on the signature filed names;
@@ -269,8 +270,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
                     // Get the current signature field's postion in points calculated from the bottom left side of the page.
                     float[] arrPDFFieldPositioninPoints = objAcroFields.GetFieldPositions(strCurentSignatureName);
-                    // Get the current signature field's PdfPKCS7 object.
-                    PdfPKCS7 objPdfPKCS7 = objAcroFields.VerifySignature(strCurentSignatureName);
+                    // Get the current signature field's PdfPkcs7 object.
+                    PdfPkcs7 objPdfPKCS7 = objAcroFields.VerifySignature(strCurentSignatureName);
                     // Get the current signature field's PdfDictionary.
                     PdfDictionary objPdfDictionary = objAcroFields.GetSignatureDictionary(strCurentSignatureName);
                     // Get the X509 certificate of the signer.
@@ -279,7 +280,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     // without signer, certificate or chain.
                     try
                     {
-                        objX509Certificate = objPdfPKCS7.Certificates[0];
+                        objX509Certificate = new X509CertificateParser().ReadCertificate(objPdfPKCS7.Certificates[0].GetEncoded());
                     }
                     catch (Exception)
                     {
@@ -290,14 +291,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     // the VO of the documnet.
                     PdfDictionary signatureFiledDictionary = objAcroFields.GetFieldItem(strCurentSignatureName).GetWidget(0);
 
-                    PdfObject objPdfObject = signatureFiledDictionary.Get(PdfName.LOCK);
+                    PdfObject objPdfObject = signatureFiledDictionary.Get(PdfName.Lock);
                     PdfDictionary objPdfDictLock = null;
 
                     if (objPdfObject != null)
                     {
-                        if (objPdfObject is PRIndirectReference)
+                        if (objPdfObject is PrIndirectReference)
                         {
-                            objPdfDictLock = (PdfDictionary)m_objPdfReader.GetPdfObject(((PRIndirectReference)objPdfObject).Number);
+                            objPdfDictLock = (PdfDictionary)m_objPdfReader.GetPdfObject(((PrIndirectReference)objPdfObject).Number);
                         }
                         else if (objPdfObject is PdfDictionary)
                         {
@@ -312,7 +313,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             // false.
                             if (type.ToString().Equals("/SigFieldLock"))
                             {
-                                PdfObject action = objPdfDictLock.Get(PdfName.ACTION);
+                                PdfObject action = objPdfDictLock.Get(PdfName.Action);
                                 if (action.ToString().Equals("/All"))
                                 {
                                     m_objFilledSignatureFields[i].SetLocked(true);
@@ -329,7 +330,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     if (typeDic != null && typeDic.ToString().Equals("/DocTimeStamp"))
                     {
                         m_objFilledSignatureFields[i].SetDocumentTimeStamp(true);
-                        CmsSignedData cmsSignedData = new CmsSignedData(objPdfDictionary.Get(PdfName.CONTENTS).GetBytes());
+                        CmsSignedData cmsSignedData = new CmsSignedData(objPdfDictionary.Get(PdfName.Contents).GetBytes());
                         TimeStampToken timeStamp = new TimeStampToken(cmsSignedData);
                         m_objFilledSignatureFields[i].SetLtvSignatureValidity(timeStamp.TimeStampInfo.GenTime);
                     }
@@ -383,30 +384,30 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     {
                         m_objFilledSignatureFields[i].SetSigner(objX509Certificate.SubjectDN.ToString());
                         m_objFilledSignatureFields[i].SetSigningCertificate(objX509Certificate);
-                        m_objFilledSignatureFields[i].SetCertificateChain(objPdfPKCS7.Certificates);
+                        m_objFilledSignatureFields[i].SetCertificateChain(Array.ConvertAll(objPdfPKCS7.Certificates, c => new X509CertificateParser().ReadCertificate(c.GetEncoded())));
                     }
 
                     // Get the current filld signature dictionary and set the signature properties in the filled signature filed VO from it.
                     m_objFilledSignatureFields[i].SetDictionary(objPdfDictionary);
                     // Filter and SubFilter are read without a null check, so the signature
                     // dictionary is expected to contain both.
-                    m_objFilledSignatureFields[i].SetFilter(objPdfDictionary.Get(PdfName.FILTER).ToString());
+                    m_objFilledSignatureFields[i].SetFilter(objPdfDictionary.Get(PdfName.Filter).ToString());
                     // The SubFilter comes back as a PDF name, for example "/adbe.pkcs7.detached".
-                    String strSubFilter = objPdfDictionary.Get(PdfName.SUBFILTER).ToString();
+                    String strSubFilter = objPdfDictionary.Get(PdfName.Subfilter).ToString();
                     //5.3.1 Remove the / from the subfilter
                     m_objFilledSignatureFields[i].SetSubFilter(strSubFilter.Substring(1, strSubFilter.Length - 1));
                     m_objFilledSignatureFields[i].SetSigningReason(objPdfPKCS7.Reason);
                     m_objFilledSignatureFields[i].SetSigningLocation(objPdfPKCS7.Location);
                     m_objFilledSignatureFields[i].SetContactInfo(this.GetContactInformation(objPdfDictionary));
                     m_objFilledSignatureFields[i].SetSigningTime(objPdfPKCS7.SignDate);
-                    m_objFilledSignatureFields[i].SetSigningTimeAsString(objPdfPKCS7.SigningTime);
+                    m_objFilledSignatureFields[i].SetSigningTimeAsString(objPdfPKCS7.SignDate.ToString());
                     // GetRevision gives the 1-based revision number. ExtractRevision returns the
                     // bytes of the document as they were when this signature was applied.
                     m_objFilledSignatureFields[i].SetRevisionNo(objAcroFields.GetRevision(strCurentSignatureName));
                     m_objFilledSignatureFields[i].SetRevision(objAcroFields.ExtractRevision(strCurentSignatureName));
                     // Raw PKCS#7 or CMS bytes from /Contents, including any zero padding reserved
                     // in the file.
-                    m_objFilledSignatureFields[i].SetSignature(objPdfDictionary.Get(PdfName.CONTENTS).GetBytes());
+                    m_objFilledSignatureFields[i].SetSignature(objPdfDictionary.Get(PdfName.Contents).GetBytes());
                     m_objFilledSignatureFields[i].SetSignatureAlogrithm(objPdfPKCS7.GetDigestAlgorithm());
                     m_objFilledSignatureFields[i].SetHashAlgorithm(objPdfPKCS7.GetHashAlgorithm());
                     m_objFilledSignatureFields[i].SetSignerName(objPdfPKCS7.SignName);
@@ -426,7 +427,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
         private int GetCertificationLevel(PdfDictionary a_objPdfDictionary)
         {
             // Check if the page object has a reference to a page object.
-            PdfArray reference = (PdfArray)PdfReader.GetPdfObject(a_objPdfDictionary.Get(PdfName.REFERENCE));
+            PdfArray reference = (PdfArray)PdfReader.GetPdfObject(a_objPdfDictionary.Get(PdfName.Reference));
             // Only the first signature reference dictionary is examined. Other transforms, such as
             // FieldMDP in later entries, are not looked at.
             if (reference != null && reference.Size > 0)
@@ -436,14 +437,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 if (dict != null)
                 {
                     // Check if the transform method is set to DocMDP.
-                    PdfName name = (PdfName)PdfReader.GetPdfObject(dict.Get(PdfName.TRANSFORMMETHOD));
+                    PdfName name = (PdfName)PdfReader.GetPdfObject(dict.Get(PdfName.Transformmethod));
                     if (name != null)
                     {
                         // Check if the DocMDP is set as the transform method.
-                        if (name.Equals(PdfName.DOCMDP))
+                        if (name.Equals(PdfName.Docmdp))
                         {
                             // Get the transform params.
-                            PdfDictionary transformParams = (PdfDictionary)PdfReader.GetPdfObject(dict.Get(PdfName.TRANSFORMPARAMS));
+                            PdfDictionary transformParams = (PdfDictionary)PdfReader.GetPdfObject(dict.Get(PdfName.Transformparams));
                             if (transformParams != null)
                             {
                                 // Get the certification permission.
@@ -474,7 +475,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
         /// </summary>
         private String GetContactInformation(PdfDictionary a_objPdfDictionary)
         {
-            PdfObject objPdfObject = a_objPdfDictionary.Get(PdfName.CONTACTINFO);
+            PdfObject objPdfObject = a_objPdfDictionary.Get(PdfName.Contactinfo);
             if (objPdfObject == null)
             {
                 return "";
@@ -565,7 +566,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         for (int i = 0; i < CertsArr.Size; i++)
                         {
                             PdfIndirectReference certObjRef = (PdfIndirectReference)CertsArr.GetAsIndirectObject(i);
-                            PRStream certStream = (PRStream)m_objPdfReader.GetPdfObject(certObjRef.Number);
+                            PrStream certStream = (PrStream)m_objPdfReader.GetPdfObject(certObjRef.Number);
                             certificates.Add(PdfReader.GetStreamBytes(certStream));
                         }
                         m_objDocSecurityStore.SetCerts(certificates);
@@ -582,7 +583,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             for (int i = 0; i < crlArr.Size; i++)
                             {
                                 PdfIndirectReference crlObjRef = crlArr.GetAsIndirectObject(i);
-                                PRStream crlStream = (PRStream)m_objPdfReader.GetPdfObject(crlObjRef.Number);
+                                PrStream crlStream = (PrStream)m_objPdfReader.GetPdfObject(crlObjRef.Number);
                                 crls.Add(PdfReader.GetStreamBytes(crlStream));
                             }
                             m_objDocSecurityStore.SetCrls(crls);
@@ -599,7 +600,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             for (int i = 0; i < crlArr.Size; i++)
                             {
                                 PdfIndirectReference crlObjRef = crlArr.GetAsIndirectObject(i);
-                                PRStream crlStream = (PRStream)(m_objPdfReader.GetPdfObject(crlObjRef.Number));
+                                PrStream crlStream = (PrStream)(m_objPdfReader.GetPdfObject(crlObjRef.Number));
                                 crls.Add(PdfReader.GetStreamBytes(crlStream));
                             }
                             m_objDocSecurityStore.SetCrls(crls);
@@ -615,7 +616,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             for (int i = 0; i < ocspArr.Size; i++)
                             {
                                 PdfIndirectReference ocspObjRef = ocspArr.GetAsIndirectObject(i);
-                                PRStream ocspStream = (PRStream)m_objPdfReader.GetPdfObject(ocspObjRef.Number);
+                                PrStream ocspStream = (PrStream)m_objPdfReader.GetPdfObject(ocspObjRef.Number);
                                 ocspResponses.Add(PdfReader.GetStreamBytes(ocspStream));
                             }
                             m_objDocSecurityStore.SetOcspResponses(ocspResponses);
@@ -631,7 +632,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             for (int i = 0; i < ocspArr.Size; i++)
                             {
                                 PdfIndirectReference ocspObjRef = ocspArr.GetAsIndirectObject(i);
-                                PRStream ocspStream = (PRStream)m_objPdfReader.GetPdfObject(ocspObjRef.Number);
+                                PrStream ocspStream = (PrStream)m_objPdfReader.GetPdfObject(ocspObjRef.Number);
                                 ocspResponses.Add(PdfReader.GetStreamBytes(ocspStream));
                             }
                             m_objDocSecurityStore.SetOcspResponses(ocspResponses);
@@ -649,7 +650,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             if (vriDict.Size > 0)
                             {
                                 List<SignatureValidationInformation> sigValInfos = new List<SignatureValidationInformation>();
-                                ICollection keys = vriDict.Keys;
+                                ICollection<PdfName> keys = vriDict.Keys;
                                 // Every key is turned into one SignatureValidationInformation. A
                                 // VRI dictionary with no keys adds nothing.
                                 foreach (PdfName key in keys)
@@ -676,7 +677,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                         for (int i = 0; i < certArr.Size; i++)
                                         {
                                             refs[i] = certArr.GetAsIndirectObject(i).Number;
-                                            PRStream certsStream = (PRStream)m_objPdfReader.GetPdfObject(refs[i]);
+                                            PrStream certsStream = (PrStream)m_objPdfReader.GetPdfObject(refs[i]);
                                             certs.Add(PdfReader.GetStreamBytes(certsStream));
                                         }
                                         sigValInfo.SetCerts(certs);
@@ -692,7 +693,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                         for (int i = 0; i < crlArr.Size; i++)
                                         {
                                             refs[i] = crlArr.GetAsIndirectObject(i).Number;
-                                            PRStream crlsStream = (PRStream)m_objPdfReader.GetPdfObject(refs[i]);
+                                            PrStream crlsStream = (PrStream)m_objPdfReader.GetPdfObject(refs[i]);
                                             crls.Add(PdfReader.GetStreamBytes(crlsStream));
                                         }
                                         sigValInfo.SetCrls(crls);
@@ -711,7 +712,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                             for (int i = 0; i < ocspArr.Size; i++)
                                             {
                                                 refs[i] = ocspArr.GetAsIndirectObject(i).Number;
-                                                PRStream ocspStream = (PRStream)m_objPdfReader.GetPdfObject(refs[i]);
+                                                PrStream ocspStream = (PrStream)m_objPdfReader.GetPdfObject(refs[i]);
                                                 ocspResponses.Add(PdfReader.GetStreamBytes(ocspStream));
                                             }
                                             sigValInfo.SetOcspResponses(ocspResponses);
@@ -744,7 +745,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                 if (vriDict.Size > 0)
                                 {
                                     List<SignatureValidationInformation> sigValInfos = new List<SignatureValidationInformation>();
-                                    ICollection keys = vriDict.Keys;
+                                    ICollection<PdfName> keys = vriDict.Keys;
                                     foreach (PdfName key in keys)
                                     {
                                         // In the inline form each VRI value is expected to be a
@@ -767,7 +768,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                             for (int i = 0; i < certArr.Size; i++)
                                             {
                                                 refs[i] = certArr.GetAsIndirectObject(i).Number;
-                                                PRStream certsStream = (PRStream)(m_objPdfReader.GetPdfObject(refs[i]));
+                                                PrStream certsStream = (PrStream)(m_objPdfReader.GetPdfObject(refs[i]));
                                                 certs.Add(PdfReader.GetStreamBytes(certsStream));
                                             }
                                             sigValInfo.SetCerts(certs);
@@ -783,7 +784,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                             for (int i = 0; i < crlArr.Size; i++)
                                             {
                                                 refs[i] = crlArr.GetAsIndirectObject(i).Number;
-                                                PRStream crlsStream = (PRStream)(m_objPdfReader.GetPdfObject(refs[i]));
+                                                PrStream crlsStream = (PrStream)(m_objPdfReader.GetPdfObject(refs[i]));
                                                 crls.Add(PdfReader.GetStreamBytes(crlsStream));
                                             }
                                             sigValInfo.SetCrls(crls);
@@ -802,7 +803,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                                 for (int i = 0; i < ocspArr.Size; i++)
                                                 {
                                                     refs[i] = ocspArr.GetAsIndirectObject(i).Number;
-                                                    PRStream ocspStream = (PRStream)(m_objPdfReader.GetPdfObject(refs[i]));
+                                                    PrStream ocspStream = (PrStream)(m_objPdfReader.GetPdfObject(refs[i]));
                                                     ocspResponses.Add(PdfReader.GetStreamBytes(ocspStream));
                                                 }
                                                 sigValInfo.SetOcspResponses(ocspResponses);
@@ -842,7 +843,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 // Get sorted signature names in the original document according to thier revisions.
                 // The first signed signature field's revision starts with 1 and then increased by one with
                 // every new signature field in the same signature filed order.
-                ArrayList arrayFilledSignatureFieldsNames = objAcroFields.GetSignatureNames();
+                IList<string> arrayFilledSignatureFieldsNames = objAcroFields.GetSignatureNames();
 
                 SignatureInfo sigInfo = null;
                 // Loop on the signature filed names;
@@ -860,7 +861,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     if (typeDic != null && typeDic.ToString().Equals("/DocTimeStamp"))
                     {
                         sigInfo.SetFieldName(strCurentSignatureName);
-                        sigInfo.SetPKCS7(objPdfDictionary.Get(PdfName.CONTENTS).GetBytes());
+                        sigInfo.SetPKCS7(objPdfDictionary.Get(PdfName.Contents).GetBytes());
                         // get signing time
                         CmsSignedData cmsSignedData = new CmsSignedData(sigInfo.GetPKCS7());
                         TimeStampToken timeStamp = new TimeStampToken(cmsSignedData);
@@ -933,7 +934,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 return;
             AcroFields objAcroFields = this.m_objAcroFields;
             // go through all fields
-            foreach (DictionaryEntry entry in objAcroFields.Fields)
+            foreach (var entry in objAcroFields.Fields)
             {
                 try
                 {
@@ -948,7 +949,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         PdfDictionary dict = field.GetMerged(k);
                         if (dict == null)
                             continue;
-                        PdfDictionary appearance = dict.GetAsDict(PdfName.AP);
+                        PdfDictionary appearance = dict.GetAsDict(PdfName.Ap);
 
                         if (appearance == null)
                             continue;
@@ -962,16 +963,16 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         PdfDictionary dic = (PdfDictionary)PdfReader.GetPdfObject(objNormal);
                         if (dic == null)
                             continue;
-                        PdfDictionary resources = dic.GetAsDict(PdfName.RESOURCES);
+                        PdfDictionary resources = dic.GetAsDict(PdfName.Resources);
 
                         if (resources == null)
                             continue;
-                        PdfDictionary fonts = resources.GetAsDict(PdfName.FONT);
+                        PdfDictionary fonts = resources.GetAsDict(PdfName.Font);
                         // Signature appearances often keep no fonts at the top level and nest them
                         // in form XObjects, so those are searched instead.
                         if (fonts == null)
                         {
-                            PdfDictionary xobject = resources.GetAsDict(PdfName.XOBJECT);
+                            PdfDictionary xobject = resources.GetAsDict(PdfName.Xobject);
                             if (xobject != null)
                             {
                                 this.GetSigFieldFonts(xobject, ref embededFonts);
@@ -979,10 +980,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             continue;
                         }
 
-                        foreach (DictionaryEntry font in fonts)
+                        foreach (var font in fonts)
                         {
                             // get next font
-                            PRIndirectReference iref = (PRIndirectReference)font.Value;
+                            PrIndirectReference iref = (PrIndirectReference)font.Value;
                             if (iref == null)
                                 continue;
 
@@ -991,14 +992,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                             {
                                 continue;
                             }
-                            PdfDictionary fd = (PdfDictionary)PdfReader.GetPdfObjectRelease(fdic.Get(PdfName.FONTDESCRIPTOR));
+                            PdfDictionary fd = (PdfDictionary)PdfReader.GetPdfObjectRelease(fdic.Get(PdfName.Fontdescriptor));
                             if (fd == null)
                                 continue;
 
                             // check if fontfile is non-null - if embedded
                             // sometimes fontdescriptor is missing "/FontFile" - the pdf might still display font as it is loaded on a different machine
                             // for this kind of problems we should report a problem to user
-                            if (fd.Get(PdfName.FONTFILE) == null && fd.Get(PdfName.FONTFILE2) == null && fd.Get(PdfName.FONTFILE3) == null)
+                            if (fd.Get(PdfName.Fontfile) == null && fd.Get(PdfName.Fontfile2) == null && fd.Get(PdfName.Fontfile3) == null)
                                 continue;
                             // add font 
                             BaseFont newFont = BaseFont.CreateFont(iref);
@@ -1044,26 +1045,26 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
         {
             try
             {
-                PdfIndirectReference sigObjectRef = xObject.GetAsIndirectObject(PdfName.FRM);
+                PdfIndirectReference sigObjectRef = xObject.GetAsIndirectObject(PdfName.Frm);
                 PdfDictionary dicn40 = (PdfDictionary)PdfReader.GetPdfObject(sigObjectRef);
-                PdfDictionary dicn4Resources = dicn40.GetAsDict(PdfName.RESOURCES);
-                PdfDictionary xDict = dicn4Resources.GetAsDict(PdfName.XOBJECT);
+                PdfDictionary dicn4Resources = dicn40.GetAsDict(PdfName.Resources);
+                PdfDictionary xDict = dicn4Resources.GetAsDict(PdfName.Xobject);
 
                 PdfIndirectReference n2ref = xDict.GetAsIndirectObject(PdfName.N2);
                 PdfDictionary dic = (PdfDictionary)PdfReader.GetPdfObject(n2ref);
-                PdfDictionary resources = dic.GetAsDict(PdfName.RESOURCES);
+                PdfDictionary resources = dic.GetAsDict(PdfName.Resources);
 
-                PdfDictionary fonts = resources.GetAsDict(PdfName.FONT);
+                PdfDictionary fonts = resources.GetAsDict(PdfName.Font);
                 if (fonts != null)
                 {
                     this.ReadFontDictionary(fonts, ref embededFonts);
                     return;
                 }
-                PdfDictionary xobject = resources.GetAsDict(PdfName.XOBJECT);
+                PdfDictionary xobject = resources.GetAsDict(PdfName.Xobject);
                 PdfIndirectReference n4ref = xobject.GetAsIndirectObject(new PdfName("Xf1"));
                 PdfDictionary dicXf1 = (PdfDictionary)PdfReader.GetPdfObject(n4ref);
-                resources = dicXf1.GetAsDict(PdfName.RESOURCES);
-                fonts = resources.GetAsDict(PdfName.FONT);
+                resources = dicXf1.GetAsDict(PdfName.Resources);
+                fonts = resources.GetAsDict(PdfName.Font);
                 if (fonts != null)
                 {
                     this.ReadFontDictionary(fonts, ref embededFonts);
@@ -1090,36 +1091,36 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
                 // Only fonts referenced indirectly are examined, because the map is keyed by
                 // object number.
-                if (fontObject is PRIndirectReference)
+                if (fontObject is PrIndirectReference)
                 {
                     PdfDictionary fontDic = (PdfDictionary)PdfReader.GetPdfObject(fontObject);
                     PdfObject typeDic = fontDic.Get(PdfName.TYPE);
-                    if (typeDic.Equals(PdfName.FONT))
+                    if (typeDic.Equals(PdfName.Font))
                     {
-                        PdfDictionary fontDescDic = (PdfDictionary)PdfReader.GetPdfObjectRelease(fontDic.Get(PdfName.FONTDESCRIPTOR));
+                        PdfDictionary fontDescDic = (PdfDictionary)PdfReader.GetPdfObjectRelease(fontDic.Get(PdfName.Fontdescriptor));
                         if (fontDescDic == null)
                         {
-                            PdfArray descendantFonts = (PdfArray)PdfReader.GetPdfObjectRelease(fontDic.Get(PdfName.DESCENDANTFONTS));
+                            PdfArray descendantFonts = (PdfArray)PdfReader.GetPdfObjectRelease(fontDic.Get(PdfName.Descendantfonts));
                             if (descendantFonts != null)
                             {
                                 for (int i = 0; i < descendantFonts.ArrayList.Count; i++)
                                 {
                                     PdfObject descendant = descendantFonts[i];
-                                    if (descendant is PRIndirectReference)
+                                    if (descendant is PrIndirectReference)
                                     {
                                         PdfDictionary descObj = (PdfDictionary)PdfReader.GetPdfObject(descendant);
                                         if (descObj != null)
                                         {
-                                            PdfDictionary descFontDescDic = (PdfDictionary)PdfReader.GetPdfObjectRelease(descObj.Get(PdfName.FONTDESCRIPTOR));
+                                            PdfDictionary descFontDescDic = (PdfDictionary)PdfReader.GetPdfObjectRelease(descObj.Get(PdfName.Fontdescriptor));
                                             if (descFontDescDic != null)
                                             {
                                                 // check if fontfile is non-null - if embedded
                                                 // sometimes fontdescriptor is missing "/FontFile" - the pdf might still display font as it is loaded on a different machine
                                                 // for this kind of problems we should report a problem to user
-                                                if (descFontDescDic.Get(PdfName.FONTFILE) != null || descFontDescDic.Get(PdfName.FONTFILE2) != null || descFontDescDic.Get(PdfName.FONTFILE3) != null)
+                                                if (descFontDescDic.Get(PdfName.Fontfile) != null || descFontDescDic.Get(PdfName.Fontfile2) != null || descFontDescDic.Get(PdfName.Fontfile3) != null)
                                                 {
                                                     // add font 
-                                                    BaseFont newFont = BaseFont.CreateFont((PRIndirectReference)fontObject);
+                                                    BaseFont newFont = BaseFont.CreateFont((PrIndirectReference)fontObject);
 
                                                     if (newFont != null && !embededFonts.Contains(((PdfIndirectReference)fontObject).Number))
                                                     {
@@ -1140,10 +1141,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                 }
                             }
                         }
-                        else if (fontDescDic.Get(PdfName.FONTFILE) != null || fontDescDic.Get(PdfName.FONTFILE2) != null || fontDescDic.Get(PdfName.FONTFILE3) != null)
+                        else if (fontDescDic.Get(PdfName.Fontfile) != null || fontDescDic.Get(PdfName.Fontfile2) != null || fontDescDic.Get(PdfName.Fontfile3) != null)
                         {
                             // add font 
-                            BaseFont newFont = BaseFont.CreateFont((PRIndirectReference)fontObject);
+                            BaseFont newFont = BaseFont.CreateFont((PrIndirectReference)fontObject);
                             if (newFont != null && !embededFonts.Contains(((PdfIndirectReference)fontObject).Number))
                             {
                                 string[] font_name = (newFont.PostscriptFontName).Split('+');
@@ -1175,10 +1176,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             }
             if (page == null)
                 return;
-            PdfDictionary resources = page.GetAsDict(PdfName.RESOURCES);
+            PdfDictionary resources = page.GetAsDict(PdfName.Resources);
             if (resources == null)
                 return;
-            PdfDictionary font = resources.GetAsDict(PdfName.FONT);
+            PdfDictionary font = resources.GetAsDict(PdfName.Font);
             if (font != null)
             {
                 foreach (PdfName key in font.Keys)
@@ -1187,15 +1188,15 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     // Inline font dictionaries have no object number and are skipped.
                     if (ft != null && ft.IsIndirect())
                     {
-                        int hit = ((PdfIndirectReference)(PRIndirectReference)ft).Number;
+                        int hit = ((PdfIndirectReference)(PrIndirectReference)ft).Number;
                         if (!hits.ContainsKey(hit))
                         {
-                            AddFont((PRIndirectReference)ft, hits, fonts);
+                            AddFont((PrIndirectReference)ft, hits, fonts);
                         }
                     }
                 }
             }
-            PdfDictionary xobject = resources.GetAsDict(PdfName.XOBJECT);
+            PdfDictionary xobject = resources.GetAsDict(PdfName.Xobject);
             if (xobject != null)
             {
                 foreach (PdfName key in xobject.Keys)
@@ -1208,7 +1209,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
         }
 
         //add fonts in fonts list
-        private static void AddFont(PRIndirectReference fontRef, IntHashtable hits, Hashtable fonts)
+        private static void AddFont(PrIndirectReference fontRef, IntHashtable hits, Hashtable fonts)
         {
             // Adds a font to the map only when it is Type1 or TrueType and has an embedded font
             // file. Type0 and Type3 fonts are never collected on this path.
@@ -1216,18 +1217,18 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             if (po == null || !po.IsDictionary())
                 return;
             PdfDictionary font = (PdfDictionary)po;
-            PdfName subType = font.GetAsName(PdfName.SUBTYPE);
-            if (!PdfName.TYPE1.Equals(subType) && !PdfName.TRUETYPE.Equals(subType))
+            PdfName subType = font.GetAsName(PdfName.Subtype);
+            if (!PdfName.Type1.Equals(subType) && !PdfName.Truetype.Equals(subType))
                 return;
 
-            PdfDictionary fontDesc = font.GetAsDict(PdfName.FONTDESCRIPTOR);
+            PdfDictionary fontDesc = font.GetAsDict(PdfName.Fontdescriptor);
             if (fontDesc == null)
                 return;
 
             // check if fontfile is non-null - if embedded
             // sometimes fontdescriptor is missing "/FontFile" - the pdf might still display font as it is loaded on a different machine
             // for this kind of problems we should report a problem to user
-            if (fontDesc.Get(PdfName.FONTFILE) == null && fontDesc.Get(PdfName.FONTFILE2) == null && fontDesc.Get(PdfName.FONTFILE3) == null)
+            if (fontDesc.Get(PdfName.Fontfile) == null && fontDesc.Get(PdfName.Fontfile2) == null && fontDesc.Get(PdfName.Fontfile3) == null)
                 return;
 
             // add font 
@@ -1287,33 +1288,33 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 {
                     PdfReader reader = new PdfReader(m_byteArrInputDoc);
                     PdfDictionary catalog = reader.Catalog;
-                    PdfDictionary documentnames = catalog.GetAsDict(PdfName.NAMES);
+                    PdfDictionary documentnames = catalog.GetAsDict(PdfName.Names);
 
                     if (documentnames != null)
                     {
-                        PdfDictionary embeddedfiles = documentnames.GetAsDict(PdfName.EMBEDDEDFILES);
+                        PdfDictionary embeddedfiles = documentnames.GetAsDict(PdfName.Embeddedfiles);
 
                         if (embeddedfiles != null)
                         {
                             m_listAttachments = new List<FileAttachment>();
                             // Flattens the name tree into a map from file name key to file
                             // specification. Entries that are not indirect references are skipped.
-                            Hashtable fnames = PdfNameTree.ReadTree(embeddedfiles);
+                            var fnames = PdfNameTree.ReadTree(embeddedfiles);
                             foreach (string name in fnames.Keys)
                             {
                                 //read the embedded file
                                 FileAttachment attachment = null;
-                                if (fnames[name] is PRIndirectReference)
+                                if (fnames[name] is PrIndirectReference)
                                 {
                                     attachment = new FileAttachment(FileAttachment.ATTACHMENT_TYPE_DOCUMENT);
-                                    PRIndirectReference refi = (PRIndirectReference)fnames[name];
+                                    PrIndirectReference refi = (PrIndirectReference)fnames[name];
 
                                     PdfDictionary filedict = (PdfDictionary)PdfReader.GetPdfObject(refi);
                                     PdfDictionary efdict = (PdfDictionary)PdfReader.GetPdfObject(filedict.Get(PdfName.EF));
                                     // Uses the /F name of the file specification, not /UF.
                                     PdfString filename = (PdfString)PdfReader.GetPdfObject(filedict.Get(PdfName.F));
                                     attachment.SetName(filename.ToUnicodeString());
-                                    PRStream stream = (PRStream)PdfReader.GetPdfObject(efdict.Get(PdfName.F));
+                                    PrStream stream = (PrStream)PdfReader.GetPdfObject(efdict.Get(PdfName.F));
                                     if (stream != null)
                                     {
                                         Byte[] data = PdfReader.GetStreamBytes(stream);
@@ -1328,7 +1329,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                             attachment.SetData(data);
                                             this.m_listAttachments.Add(attachment);
                                             //marks files as embedded
-                                            PdfReader.KillDirect(refi);
+                                            PdfReader.KillIndirect(refi);
                                         }
                                         catch (System.IO.IOException e)
                                         {
@@ -1385,23 +1386,32 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             try
             {
                 PdfDictionary catalog = m_objPdfReader.Catalog;
-                PdfObject obj = PdfReader.GetPdfObject(catalog.Get(PdfName.METADATA));
+                PdfObject obj = PdfReader.GetPdfObject(catalog.Get(PdfName.Metadata));
                 byte[] data = null;
 
                 if (obj != null && obj.IsStream())
                 {
                     // Raw bytes are used because metadata streams are normally stored uncompressed
                     // XML.
-                    data = PdfReader.GetStreamBytesRaw((PRStream)obj);
-                    XmpReader reader = new XmpReader(data);
-                    conformance.Append(reader.GetValue("http://www.aiim.org/pdfa/ns/id/", "part"));
-                    conformance.Append(reader.GetValue("http://www.aiim.org/pdfa/ns/id/", "conformance"));
+                    data = PdfReader.GetStreamBytesRaw((PrStream)obj);
+                    System.Xml.XmlDocument reader = new System.Xml.XmlDocument();
+                    reader.Load(new MemoryStream(data));
+                    conformance.Append(GetXmpValue(reader, "http://www.aiim.org/pdfa/ns/id/", "part"));
+                    conformance.Append(GetXmpValue(reader, "http://www.aiim.org/pdfa/ns/id/", "conformance"));
                 }
             }
             catch (Exception)
             {
             }
             return conformance.ToString();
+        }
+
+        // The port's XmpReader has no GetValue: the value is the text of the element or attribute
+        // with that namespace and name, "" when there is none.
+        private static String GetXmpValue(System.Xml.XmlDocument a_objXmp, String a_strNamespace, String a_strName)
+        {
+            System.Xml.XmlNode node = a_objXmp.SelectSingleNode(String.Format("//*[namespace-uri()='{0}' and local-name()='{1}'] | //@*[namespace-uri()='{0}' and local-name()='{1}']", a_strNamespace, a_strName));
+            return node == null ? "" : node.InnerText;
         }
 
 

@@ -137,18 +137,18 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             PdfDictionary pdfSigLockDic = new PdfDictionary(new PdfName("SigFieldLock"));
             if (m_bDocumentLock)
             {
-                pdfSigLockDic.Put(PdfName.ACTION, new PdfName("All"));
+                pdfSigLockDic.Put(PdfName.Action, new PdfName("All"));
                 pdfSigLockDic.Put(PdfName.P, new PdfNumber(1));
             }
             else
             {
-                pdfSigLockDic.Put(PdfName.ACTION, new PdfName("Include"));
+                pdfSigLockDic.Put(PdfName.Action, new PdfName("Include"));
                 PdfArray pdfArray = new PdfArray();
                 foreach(String strFieldName in m_listOfFieldsToLock)
                 {
                     pdfArray.Add(new PdfString(strFieldName));
                 }
-                pdfSigLockDic.Put(PdfName.FIELDS, pdfArray);
+                pdfSigLockDic.Put(PdfName.Fields, pdfArray);
             }
             return pdfSigLockDic;
         }
@@ -204,12 +204,12 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         objAcroFields = m_objStamper.AcroFields;
                         foreach (String fieldName in m_listOfFieldsToLock)
                         {
-                            objAcroFields.SetFieldProperty(fieldName, "setfflags", AcroFields.FF_READ_ONLY, null);
+                            objAcroFields.SetFieldProperty(fieldName, "setfflags", PdfFormField.FF_READ_ONLY, null);
                         }
                     }
                 }
                 m_objStamper.SetFullCompression();
-                strXConformance = m_objReader.GetPdfXConformance();
+                strXConformance = m_objPdfParser.GetPdfXConformance();
                 // The PDF/X conformance of the source is carried over only for approval signatures
                 // (permission 0) with a font repository. Otherwise conformance is cleared, and the
                 // font repository is dropped for approval signatures.
@@ -221,48 +221,48 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         {
                             if (strXConformance.Contains("A"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(3);
+                                m_objStamper.Writer.PdfxConformance = 3;
                             }
                             else if (strXConformance.Contains("B"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(4);
+                                m_objStamper.Writer.PdfxConformance = 4;
                             }
                         }
                         else if (strXConformance.StartsWith("2"))
                         {
                             if (strXConformance.Contains("A"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(5);
+                                m_objStamper.Writer.PdfxConformance = 5;
                             }
                             else if (strXConformance.Contains("B"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(6);
+                                m_objStamper.Writer.PdfxConformance = 6;
                             }
                             else if (strXConformance.Contains("U"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(7);
+                                m_objStamper.Writer.PdfxConformance = 7;
                             }
                         }
                         else if (strXConformance.StartsWith("3"))
                         {
                             if (strXConformance.Contains("A"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(8);
+                                m_objStamper.Writer.PdfxConformance = 8;
                             }
                             else if (strXConformance.Contains("B"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(9);
+                                m_objStamper.Writer.PdfxConformance = 9;
                             }
                             else if (strXConformance.Contains("U"))
                             {
-                                m_objStamper.GetWriter().SetPDFXConformance(10);
+                                m_objStamper.Writer.PdfxConformance = 10;
                             }
                         }
                     }
                 }
                 else
                 {
-                    m_objStamper.GetWriter().SetPDFXConformance(0);
+                    m_objStamper.Writer.PdfxConformance = 0;
                     if (m_iCertifyPermission == 0)
                     {
                         m_strFontRepository = null;
@@ -282,7 +282,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 // document lock flag is set.
                 if ((m_listOfFieldsToLock != null && m_listOfFieldsToLock.Count > 0) || m_bDocumentLock)
                 {
-                    m_objSigApp.PdfSigLockDic = getPdfSigLockDic();
+                    // The port has no PdfSigLockDic: the lock goes on the widget of an existing field
+                    // here (PreClose writes it); a field the port creates in PreClose gets none.
+                    AcroFields.Item objLockItem = m_objStamper.AcroFields.GetFieldItem(m_strFieldName ?? "");
+                    if (objLockItem != null) objLockItem.GetWidget(0).Put(PdfName.Lock, m_objStamper.Writer.AddToBody(getPdfSigLockDic()).IndirectReference);
                 }
                 m_objSigApp.CertificationLevel = m_iCertifyPermission;
                 // Without an appearance object, no field is placed on the stamper, and the
@@ -347,7 +350,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             }
 
             objDic = new PdfDictionary();
-            objDic.Put(PdfName.CONTENTS, new PdfString(signedBytes).SetHexWriting(true));
+            objDic.Put(PdfName.Contents, new PdfString(signedBytes).SetHexWriting(true));
             // Close must get a /Contents of exactly the size excluded in PopulateDictionaries. It
             // completes the output in m_objBaos, which GetSignedDocument then returns.
             m_objSigApp.Close(objDic);
@@ -669,17 +672,17 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 {
                     // The PKCS7 SHA1 subfilter requires a SHA1 digest, so the algorithm argument
                     // is overridden for this mode only.
-                    dic = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_SHA1);
+                    dic = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Sha1);
                     a_strHashAlgorithm = Constants.Constants.SHA1;
                 }
                 else
                 {
-                    dic = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_DETACHED);
+                    dic = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Detached);
                 }
             }
             else if (m_strSignatureType.Equals(PADES_SIG))
             {
-                dic = new PdfSignature(PdfName.ADOBE_PPKLITE, new PdfName("ETSI.CAdES.detached"));
+                dic = new PdfSignature(PdfName.AdobePpklite, new PdfName("ETSI.CAdES.detached"));
             }
 
             if (a_strSignerName != null && a_strSignerName.Trim().Length > 0)
@@ -718,14 +721,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
             PdfDictionary objPdfBuildDic = new PdfDictionary();
             PdfDictionary objAppDic = new PdfDictionary();
-            objAppDic.Put(PdfName.NAME, new PdfName(SIGNATURE_CREATOR_NAME));
+            objAppDic.Put(PdfName.Name, new PdfName(SIGNATURE_CREATOR_NAME));
             objPdfBuildDic.Put(new PdfName("App"), objAppDic);
             dic.Put(new PdfName("Prop_Build"), objPdfBuildDic);
             m_objSigApp.CryptoDictionary = dic;
-            Hashtable exc = new Hashtable();
+            var exc = new System.util.NullValueDictionary<PdfName, int>();
             // Reserves m_iContentSize hex digits plus 2 for the enclosing angle brackets. The
             // signed byte ranges skip this gap, and EmbedSignature later fills it.
-            exc.Add(PdfName.CONTENTS, m_iContentSize + 2);
+            exc.Add(PdfName.Contents, m_iContentSize + 2);
             // PreClose fixes the final layout and byte ranges. Nothing that changes the document
             // may be set on the stamper or appearance after this.
             m_objSigApp.PreClose(exc);
@@ -1012,7 +1015,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         }
                         pdfDSS.RegisterSignature(objSigValInfo.GetSignature(), iArrCerts, iArrOcsp, iArrCrls);
                     }
-                    m_objStamper.AddDocumentSecurityStore(pdfDSS);
+                    pdfDSS.WriteTo(m_objStamper);
                     m_objStamper.Close();
                 }
             }
@@ -1033,7 +1036,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             m_objBaos = new MemoryStream();
             m_objStamper = PdfStamper.CreateSignature(m_objPdfParser.GetReader(), m_objBaos, '\0', null, true);
             m_objSigApp = m_objStamper.SignatureAppearance;
-            PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKLITE, new PdfName("ETSI.RFC3161"));
+            PdfSignature dic = new PdfSignature(PdfName.AdobePpklite, new PdfName("ETSI.RFC3161"));
             dic.Put(PdfName.V, new PdfNumber(0));
             dic.Put(PdfName.TYPE, new PdfName("DocTimeStamp"));
             dic.Put(PdfName.M, new PdfDate(DateTime.UtcNow));
@@ -1041,8 +1044,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             // Reserves 12000 bytes for the token. Hex doubling plus the brackets gives 24002
             // characters excluded from the ranges.
             int contentEstimated = 8000 + 4000;
-            Hashtable exc = new Hashtable();
-            exc.Add(PdfName.CONTENTS, contentEstimated * 2 + 2);
+            var exc = new System.util.NullValueDictionary<PdfName, int>();
+            exc.Add(PdfName.Contents, contentEstimated * 2 + 2);
             m_objSigApp.PreClose(exc);
             Stream s = m_objSigApp.RangeStream;
             byte[] data = Util.Util.ReadStreamBytes(s);
@@ -1061,7 +1064,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             byte[] paddedSig = new byte[contentEstimated];
             System.Array.Copy(a_byteArrTimeStampToken, 0, paddedSig, 0, a_byteArrTimeStampToken.Length);
             PdfDictionary dic2 = new PdfDictionary();
-            dic2.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
+            dic2.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
             m_objSigApp.Close(dic2);
         }
 

@@ -199,7 +199,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
                     cb.BeginText();
                     cb.SetFontAndSize(bf, m_iFontSize);
-                    cb.SetColorFill(new iTextSharp.text.Color(m_fRed, m_fGreen, m_fBlue));
+                    cb.SetColorFill(new iTextSharp.text.BaseColor(m_fRed, m_fGreen, m_fBlue));
 
                     if (m_iPageNumbers != null && m_iPageNumbers.Length > 0)
                     {

@@ -8,9 +8,11 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
     {
         public static void Main(string[] args)
         {
-            String strInput = "D:\\Office Work\\Client Support\\SigningHub\\test_input_unsigned.pdf";
-            String strOutput = "D:\\Office Work\\Client Support\\SigningHub\\test_input_signed.pdf";
-            String strADSSServerURL = "http://localhost:8777/adss/signing/dss";
+            // Arguments, each optional: input PDF, output PDF, hand-signature image, appearance XML,
+            // signer certificate, server URL.
+            String strInput = args.Length > 0 ? args[0] : "D:\\Office Work\\Client Support\\SigningHub\\test_input_unsigned.pdf";
+            String strOutput = args.Length > 1 ? args[1] : "D:\\Office Work\\Client Support\\SigningHub\\test_input_signed.pdf";
+            String strADSSServerURL = args.Length > 5 ? args[5] : "http://localhost:8777/adss/signing/dss";
             PdfSigningRequest objPdfSigReq = null;
 
             try
@@ -19,10 +21,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 Console.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss zzz", System.Globalization.DateTimeFormatInfo.InvariantInfo));
                 {
                     byte[] byteDataFile = File.ReadAllBytes(strInput);
-                    objPdfSigReq = new Signing.PDF.PdfSigningRequest("samples_test_client", byteDataFile);
+                    objPdfSigReq = new Signing.PdfSigningRequest("samples_test_client", byteDataFile);
                     objPdfSigReq.SetProfileId("adss:signing:profile:005");
                     {
-                        byte[] bytHandSignatureImage = File.ReadAllBytes("D:\\Office Work\\Client Support\\SigningHub\\sample-signature.jpg");
+                        byte[] bytHandSignatureImage = File.ReadAllBytes(args.Length > 2 ? args[2] : "D:\\Office Work\\Client Support\\SigningHub\\sample-signature.jpg");
                         objPdfSigReq.SetHandSignature(bytHandSignatureImage);
                         Console.WriteLine(DateTime.Now.ToString());
                         objPdfSigReq.SetSigningField("Signature1");
@@ -36,15 +38,15 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         objPdfSigReq.SetHashAlgorithm("SHA256");
                         objPdfSigReq.SetLocalDigestAlgorithm("SHA256");
                         {
-                            byte[] byteSignElementData = File.ReadAllBytes("D:\\Office Work\\Client Support\\SigningHub\\appearance.xml");
+                            byte[] byteSignElementData = File.ReadAllBytes(args.Length > 3 ? args[3] : "D:\\Office Work\\Client Support\\SigningHub\\appearance.xml");
                             // The appearance XML is passed as raw bytes; parsing happens inside
                             // the request.
                             objPdfSigReq.SetSignatureAppearance(byteSignElementData);
-                            objPdfSigReq.SetSignerCertificate("D:\\Office Work\\Client Support\\SigningHub\\certificate.cer");
+                            objPdfSigReq.SetSignerCertificate(args.Length > 4 ? args[4] : "D:\\Office Work\\Client Support\\SigningHub\\certificate.cer");
 
                             objPdfSigReq.SetPadesSignatureType(PdfSigningRequest.PADES_BES);
-                            objPdfSigReq.SetPdfSignatureMode(Signing.PDF.PdfSigningRequest.SIGNATURE_MODE_DETACHED);
-                            objPdfSigReq.SetRequestMode(Signing.PDF.PdfSigningRequest.DSS);
+                            objPdfSigReq.SetPdfSignatureMode(Signing.PdfSigningRequest.SIGNATURE_MODE_DETACHED);
+                            objPdfSigReq.SetRequestMode(Signing.PdfSigningRequest.DSS);
 
 
                             {

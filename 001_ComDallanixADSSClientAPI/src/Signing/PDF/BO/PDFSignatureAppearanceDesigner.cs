@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using Image = iTextSharp.text.Image;
 using Rectangle = iTextSharp.text.Rectangle;
-using Color = iTextSharp.text.Color;
+using Color = iTextSharp.text.BaseColor;
 using Font = iTextSharp.text.Font;
 using DrawingRectangle = System.Drawing.Rectangle;
 using Com.Dallanix.ADSS.Client.API.Signing.PDF.Util;
@@ -233,7 +233,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.BO
                 Dimension neededByDimension = ScaleToFit(imagesDimensions, calculatedDimensions);
            
                 // Create iTextSharp image instance and set rectangle using two points.
-                Image image = Image.GetInstance(System.Drawing.Image.FromStream(msw), (Color)null);
+                Image image = Image.GetInstance(msw.ToArray());
           
                 // set the converted rectangle as image's rectangle and then add image to document page.
                 Rectangle imageRect = ScreenRectToPdfRect(a_sigAppearanceFieldVO, a_pdfTemplate.BoundingBox);
@@ -242,7 +242,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.BO
 
                 if (a_sigAppearanceFieldVO.ShowBorder)
                 {
-                    image.SetAbsolutePosition(imageRect.Left + (imageRect.Width / 2 - neededByDimension.Width / 2), imageRect.Bottom + (imageRect.Height / 2 - neededByDimension.Height/2));
+                    image.SetAbsolutePosition((float)(imageRect.Left + (imageRect.Width / 2 - neededByDimension.Width / 2)), (float)(imageRect.Bottom + (imageRect.Height / 2 - neededByDimension.Height/2)));
                     image.ScaleToFit(borderRect.Width, borderRect.Height);
                     // set border
                     image.Border = Rectangle.BOX;
@@ -255,7 +255,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.BO
                 }
                 else
                 {
-                    image.SetAbsolutePosition(imageRect.Left + (imageRect.Width / 2 - neededByDimension.Width / 2), imageRect.Bottom + (imageRect.Height / 2 - neededByDimension.Height / 2));
+                    image.SetAbsolutePosition((float)(imageRect.Left + (imageRect.Width / 2 - neededByDimension.Width / 2)), (float)(imageRect.Bottom + (imageRect.Height / 2 - neededByDimension.Height / 2)));
                     image.ScaleToFit(borderRect.Width, borderRect.Height);
                 }
                     // When ShowBorder is set, the image has already been added once inside the
@@ -556,7 +556,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.BO
                 int xref = Util.Util.IsFontAlreadyEmbedded(m_objPdfParser, l_baseFont.FontType);
                 if (xref != -1)
                 {
-                    PRIndirectReference indRef = new PRIndirectReference(m_objPdfParser.GetReader(), xref, 0);
+                    // The port keeps this constructor internal.
+                    PrIndirectReference indRef = (PrIndirectReference)Activator.CreateInstance(typeof(PrIndirectReference), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { m_objPdfParser.GetReader(), xref, 0 }, null);
                     l_baseFont = iTextSharp.text.pdf.BaseFont.CreateFont(indRef);
 
                     if (Util.Util.FontHasAllChars(l_baseFont, a_strContent))

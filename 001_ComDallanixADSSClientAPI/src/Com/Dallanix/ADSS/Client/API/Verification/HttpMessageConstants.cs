@@ -1,6 +1,6 @@
 using System;
 
-namespace Com.Dallanix.ADSS.Client.API.src.Com.Dallanix.ADSS.Client.API.Verification
+namespace Com.Dallanix.ADSS.Client.API.Verification
 {
     /// <summary>
     /// Header names for the multipart HTTP form. The fields are static and not readonly, so

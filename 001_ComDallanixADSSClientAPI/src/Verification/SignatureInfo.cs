@@ -1,0 +1,89 @@
+using System;
+
+namespace Com.Dallanix.ADSS.Client.API.Verification
+{
+    /// <summary>
+    /// One signature to verify: its id, its bytes and the type of the signed document. An XML
+    /// signature is held as text, so it goes out as XML rather than as Base64 bytes.
+    /// </summary>
+    public class SignatureInfo
+    {
+        public static String SIGNED_DOCUMENT_TYPE_PKCS7 = "PKCS7";
+        public static String SIGNED_DOCUMENT_TYPE_PDF = "PDF";
+        public static String SIGNED_DOCUMENT_TYPE_XML = "XML";
+        public static String SIGNED_DOCUMENT_TYPE_XAdES = "XAdES";
+        public static String SIGNED_DOCUMENT_TYPE_CAdES = "CAdES";
+        public static String SIGNED_DOCUMENT_TYPE_MS_OFFICE = "MS_OFFICE";
+
+        private String m_strSignatureId;
+        private byte[] m_arrSignature;
+        private String m_strXmlSignature;
+        private String m_strDocumentType;
+        private String m_strSignatureFormat;
+        private String m_strCertificate;
+        private byte[] m_arrContentHash;
+        private String m_strContentHashAlgorithm;
+
+        public SignatureInfo(String a_strSignatureId, byte[] a_arrSignature, String a_strDocumentType)
+        {
+            m_strSignatureId = a_strSignatureId;
+            m_strDocumentType = a_strDocumentType;
+            if (SIGNED_DOCUMENT_TYPE_XML.Equals(a_strDocumentType))
+            {
+                m_strXmlSignature = System.Text.Encoding.UTF8.GetString(a_arrSignature);
+            }
+            else
+            {
+                m_arrSignature = a_arrSignature;
+            }
+        }
+
+        public String GetSignatureId()
+        {
+            return m_strSignatureId;
+        }
+
+        public byte[] GetSignature()
+        {
+            return m_arrSignature;
+        }
+
+        public String GetXmlSignature()
+        {
+            return m_strXmlSignature;
+        }
+
+        public String GetDocumentType()
+        {
+            return m_strDocumentType;
+        }
+
+        public String GetSignatureFormat()
+        {
+            return m_strSignatureFormat;
+        }
+
+        /// <summary>
+        /// The signer certificate as Base64 text, or null.
+        /// </summary>
+        public String GetCertificate()
+        {
+            return m_strCertificate;
+        }
+
+        public byte[] GetContentHash()
+        {
+            return m_arrContentHash;
+        }
+
+        public String GetContentHashAlgorithm()
+        {
+            return m_strContentHashAlgorithm;
+        }
+
+        public bool IsSetContentHash()
+        {
+            return m_arrContentHash != null;
+        }
+    }
+}
