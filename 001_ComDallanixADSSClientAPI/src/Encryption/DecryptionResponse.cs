@@ -211,7 +211,9 @@ namespace Com.Dallanix.ADSS.Client.API.Encryption
 					}
 					break;
 
-				// set error message
+				case "ResultMinor":
+					m_strResponseStatus = xmlResultsChildNode.InnerText.ToUpper().Contains("SUCCESS") ? "SUCCESS" : "FAILURE";
+					break;
 				case "ResultMessage":
 					m_strErrorMessage = xmlResultsChildNode.InnerText;
 					break;

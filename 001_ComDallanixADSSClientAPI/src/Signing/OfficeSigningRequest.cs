@@ -180,7 +180,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 						//Compute Signature Hash
 						if (m_bComputeFinalHash)
 						{
-							DigestInfo objDigestInfo = new DigestInfo(AlgorithmIdentifier.GetInstance(Util.Util.GetDigestAlgorithmOID(m_strDigestAlgorithm)), hash);
+							DigestInfo objDigestInfo = new DigestInfo(new AlgorithmIdentifier(new DerObjectIdentifier(Util.Util.GetDigestAlgorithmOID(m_strDigestAlgorithm)), DerNull.Instance), hash);
 							arrDocToBeHashed = objDigestInfo.GetEncoded();
 						}
 						else
@@ -246,7 +246,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 						//Compute Signature Hash
 						if (m_bComputeFinalHash)
 						{
-							DigestInfo objDigestInfo = new DigestInfo(AlgorithmIdentifier.GetInstance(Util.Util.GetDigestAlgorithmOID(m_strDigestAlgorithm)), hash);
+							DigestInfo objDigestInfo = new DigestInfo(new AlgorithmIdentifier(new DerObjectIdentifier(Util.Util.GetDigestAlgorithmOID(m_strDigestAlgorithm)), DerNull.Instance), hash);
 							arrDocToBeHashed = objDigestInfo.GetEncoded();
 						}
 						else

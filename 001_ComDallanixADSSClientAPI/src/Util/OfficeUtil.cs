@@ -117,6 +117,8 @@ namespace Com.Dallanix.ADSS.Client.API.Util
                 {
                     break;
                 }
+                // Mono's packaging returns null for a part that does not exist instead of throwing.
+                if (signatureDrawingPart == null) break;
                 XmlDocument objDrawingOMCXml = new XmlDocument();
                 objDrawingOMCXml.Load(signatureDrawingPart.GetStream(System.IO.FileMode.Open, FileAccess.Read));
 
