@@ -13,7 +13,7 @@ using ZalmeVel.Dss.Desktop.Sbr.Presentation.Properties;
 using ZalmeVel.Dss.Desktop.Sbr.Presentation.UIServices;
 using ZalmeVel.Dss.Desktop.Sbr.Services.LicenseValidation;
 using ZalmeVel.Dss.Desktop.Sbr.Services.Signing;
-using ZalmeVel.Dss.Desktop.Sbr.Shared.BlackBox;
+using ZalmeVel.Dss.Desktop.Sbr.Shared.SbrSignaturePolicy;
 using NetLicense.Logic.Classes;
 using Telerik.WinControls;
 using Telerik.WinControls.Themes;
@@ -390,7 +390,9 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
                         return;
                     }
 
-                    // Leaves the loop on the first pass where the certificate is available.
+                    // Leaves the loop on the first pass where the certificate is available, once the
+                    // documents are signed and the signature is saved.
+                    Invoke(new Action(() => SaveSignature(signatureData)));
                     break;
                 }
 
@@ -399,6 +401,41 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
             // The check runs on a thread-pool task. HideLoading uses BeginInvoke, so it can be
             // called from here.
             Task.Factory.StartNew(signingAction);
+        }
+
+        /// <summary>
+        /// Signs both documents, saves the signature where the user chooses and reports success.
+        /// </summary>
+        private void SaveSignature(ISignatureData signatureData)
+        {
+            if (saveSignatureDialog.ShowDialog(this) != DialogResult.OK)
+            {
+                return;
+            }
+
+            try
+            {
+                using (var auditStatement = File.OpenRead(signatureData.AuditStatementDocument.FileName))
+                using (var financialStatement = File.OpenRead(signatureData.FinancialStatementDocument.FileName))
+                using (var signature = new SbrAssuranceSignatureService().Sign(new SbrAssuranceSignatureModel
+                {
+                    Policy = new SignaturePolicy2_1(),
+                    AuditStatement = new DocumentModel { Filename = signatureData.AuditStatementDocument.Name, Content = auditStatement },
+                    FinancialStatement = new DocumentModel { Filename = signatureData.FinancialStatementDocument.Name, Content = financialStatement },
+                    Certificate = new CertificateModel { Certificate = _certificateSelector.GetCertificate(signatureData.SigningCertificateThumbprint) }
+                }))
+                using (var signatureFile = File.Create(saveSignatureDialog.FileName))
+                {
+                    signature.CopyTo(signatureFile);
+                }
+            }
+            catch (Exception exception)
+            {
+                RadMessageBox.Show(this, "Het ondertekenen is mislukt: " + exception.Message, "Ondertekenen", MessageBoxButtons.OK, RadMessageIcon.Error);
+                return;
+            }
+
+            _signingSucceededForm.ShowDialog(this);
         }
 
         private ISignatureData GetSignatureData(string thumbprint)
@@ -410,15 +447,15 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
             // what is shown in the tabs.
             var signatureData = new SignatureData
             {
-                AuditStatementDocument = new FinancialStatementDocument
-                {
-                    Name = Path.GetFileName(financialStatementDocument),
-                    FileName = financialStatementDocument
-                },
-                FinancialStatementDocument = new StatementDocument
+                AuditStatementDocument = new StatementDocument
                 {
                     Name = Path.GetFileName(statementDocument),
                     FileName = statementDocument
+                },
+                FinancialStatementDocument = new FinancialStatementDocument
+                {
+                    Name = Path.GetFileName(financialStatementDocument),
+                    FileName = financialStatementDocument
                 },
                 SigningCertificateThumbprint = thumbprint
             };

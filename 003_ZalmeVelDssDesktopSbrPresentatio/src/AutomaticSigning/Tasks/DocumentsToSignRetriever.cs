@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Entities;
 using ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util.Interfaces;
 using ZalmeVel.Dss.Desktop.Sbr.Presentation.IoC;
-using ZalmeVel.Dss.Desktop.Sbr.Presentation.Statics;
 using ZalmeVel.Dss.Desktop.Sbr.Presentation.UIServices;
 using Ionic.Zip;
 

@@ -29,9 +29,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
       public void StartHeartBeat()
       {
          _timmy = new Timer();
-         // System.Timers.Timer reads Interval in milliseconds, so this value is used as
-         // milliseconds even though the setting name says seconds.
-         _timmy.Interval = _settings.HeartbeatTimeSeconds;
+         _timmy.Interval = _settings.HeartbeatTimeSeconds * 1000;
          _timmy.Elapsed += (s, e) => { UpdateHeartBeat(); };
          _timmy.Start();
       }

@@ -17,7 +17,8 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
             var currentProcess = Process.GetCurrentProcess();
             // Reading Handle creates the native window if it does not exist yet.
             var handle = f.Handle;
-            if (handle != User32.InvalidHandleValue)
+            // user32 exists on Windows only; elsewhere the window manager brings the form up.
+            if (handle != User32.InvalidHandleValue && User32.IsWindows)
             {
                 // Windows may refuse to change the foreground window, so this is a request only.
                 User32.SetForegroundWindow(handle);
@@ -44,6 +45,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
         {
             internal const int SW_MAXIMIZE = 3;
             internal static readonly IntPtr InvalidHandleValue = IntPtr.Zero;
+            internal static readonly bool IsWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
             [DllImport("User32.dll")]
             internal static extern IntPtr SetForegroundWindow(IntPtr hWnd);
@@ -69,7 +71,12 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
             /// </summary>
             internal static void SetIcon(Form f, Icon bigIcon)
             {
-                if (bigIcon != null && f.Handle != InvalidHandleValue)
+                if (bigIcon != null && f.Handle != InvalidHandleValue && !IsWindows)
+                {
+                    // Without user32 the icon goes to Form.Icon.
+                    f.Icon = bigIcon;
+                }
+                else if (bigIcon != null && f.Handle != InvalidHandleValue)
                 {
                     SendMessage(f.Handle, WM_SETICON, ICON_BIG, bigIcon.Handle);
                 }

@@ -1,0 +1,7 @@
+namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util.Interfaces
+{
+    public interface ILicenseUIController
+    {
+        void ShowLicenseForm();
+    }
+}
