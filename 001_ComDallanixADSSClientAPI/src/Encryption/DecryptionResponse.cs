@@ -211,9 +211,7 @@ namespace Com.Dallanix.ADSS.Client.API.Encryption
 					}
 					break;
 
-				case "ResultMinor":
-					m_strResponseStatus = xmlResultsChildNode.InnerText.ToUpper().Contains("SUCCESS") ? "SUCCESS" : "FAILURE";
-					break;
+				// set error message
 				case "ResultMessage":
 					m_strErrorMessage = xmlResultsChildNode.InnerText;
 					break;

@@ -825,7 +825,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
                 // Splitting on commas also splits values that contain commas. A segment with no
                 // '=' is joined back onto the previous attribute, with its comma restored. For
                 // "CN=Sales, East,O=Org" the segments are "CN=Sales", " East" and "O=Org", which
-                // gives CN "Sales, East" and O "Org". Names and values are not trimmed.
+                // gives CN "Sales, East" and O "Org". Names are trimmed, values are kept as given.
                 String[] attributes = a_strCertSubjectDN.Split(',');
                 int i = 0;
                 List<String> sList = new List<String>();
@@ -836,7 +836,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
                     {
                         // Only the first '=' separates name from value, so "CN=a=b" gives the name
                         // "CN" and the value "a=b".
-                        name = attribute.Substring(0, attribute.IndexOf('='));
+                        name = attribute.Substring(0, attribute.IndexOf('=')).Trim();
                         value = attribute.Substring(attribute.IndexOf('=') + 1, attribute.Length - (attribute.IndexOf('=') + 1));
                         // Each pair is kept as "name!!value" and split on "!!" again when it is
                         // extended or written.

@@ -402,17 +402,15 @@ namespace Com.Dallanix.ADSS.Client.API.RA
 
                             if (responseDataNodeList[i]["PKCS7"] != null)
                             {
-                                // The PKCS7, PKCS12 and PKCS10 fields hold the ASCII bytes of the
-                                // element text exactly as received. The Publish methods write
-                                // these bytes out unchanged, so a saved file holds the same text
-                                // encoding the server used.
-                                m_bytePKCS7 = Encoding.ASCII.GetBytes(
+                                // PKCS7 and PKCS12 come as Base64 text and are kept decoded, so
+                                // the Publish methods write the binary structures.
+                                m_bytePKCS7 = Convert.FromBase64String(
                                     responseDataNodeList[i]["PKCS7"].InnerText);
                             }
 
                             if (responseDataNodeList[i]["PKCS12"] != null)
                             {
-                                m_bytePKCS12 = Encoding.ASCII.GetBytes(
+                                m_bytePKCS12 = Convert.FromBase64String(
                                     responseDataNodeList[i]["PKCS12"].InnerText);
                             }
 

@@ -9,6 +9,16 @@ using Org.BouncyCastle.Asn1.Pkcs;
 using Com.Dallanix.ADSS.Client.API.Util;
 using Com.Dallanix.ADSS.Client.API.Transporter;
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.X509.Store;
+using X509Certificate = System.Security.Cryptography.X509Certificates.X509Certificate;
 
 
 namespace Com.Dallanix.ADSS.Client.API.RA
@@ -128,9 +138,8 @@ namespace Com.Dallanix.ADSS.Client.API.RA
 
             HTTPTransporter httpTransporter = new HTTPTransporter(a_strUrl);
 
-            // The method is passed as the text of the numeric constant, for example "1" for GET or
-            // "2" for POST, not as an HTTP verb name.
-            httpTransporter.SetRequestMethod(m_iRequestMethod.ToString());
+            // The numeric constant is mapped to the transporter's own verb strings.
+            httpTransporter.SetRequestMethod(m_iRequestMethod == GET ? HTTPTransporter.GET : HTTPTransporter.POST);
 
             HTTPMessage httpRequest = new HTTPMessage();
 
@@ -227,8 +236,8 @@ namespace Com.Dallanix.ADSS.Client.API.RA
 
 
         /// <summary>
-        /// This returns null for every message type. As a result, POST requests always throw, and
-        /// GET requests work only for the GetCACert and GetCACaps operations.
+        /// Builds the pkiMessage (RFC 8894) for PKCSReq or GetCert; null for the operation-type
+        /// requests, so POST then throws and GET sends the CA query.
         /// </summary>
         private byte[] ToSCEP()
         {
@@ -237,13 +246,20 @@ namespace Com.Dallanix.ADSS.Client.API.RA
 
             if (m_iMessageType == MESSAGE_TYPE_PKCSREQ)
             {
+                Asn1Set attributes = null;
                 if (m_strChallengePassword != null)
                 {
+                    attributes = new DerSet(new AttributePkcs(PkcsObjectIdentifiers.Pkcs9AtChallengePassword,
+                        new DerSet(new DerPrintableString(m_strChallengePassword))));
                 }
+                byteJSONRequest = ToPkiMessage(new Pkcs10CertificationRequest(m_strSignatureAlgorithm,
+                    new X509Name(m_strSubjectDN), BcPublicKey(), attributes, m_objPrivateKey).GetEncoded());
             }
 
             else if (m_iMessageType == MESSAGE_TYPE_GETCERT)
             {
+                byteJSONRequest = ToPkiMessage(new Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber(new X509Name(m_strIssuerName),
+                    new BigInteger(m_strSerialNumber)).GetEncoded());
             }
             else
             {
@@ -251,6 +267,43 @@ namespace Com.Dallanix.ADSS.Client.API.RA
             }
 
             return byteJSONRequest;
+        }
+
+        /// <summary>
+        /// Envelopes the message data for the CA (m_objEncryptionCert) and signs it with the
+        /// request key under a self-signed certificate, carrying the SCEP attributes.
+        /// </summary>
+        private byte[] ToPkiMessage(byte[] a_byteMessageData)
+        {
+            CmsEnvelopedDataGenerator envelopedGenerator = new CmsEnvelopedDataGenerator();
+            envelopedGenerator.AddKeyTransRecipient(new X509CertificateParser().ReadCertificate(m_objEncryptionCert.GetRawCertData()));
+            byte[] byteEnveloped = envelopedGenerator.Generate(new CmsProcessableByteArray(a_byteMessageData), CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+
+            X509Name signerName = new X509Name(m_strSubjectDN ?? "CN=" + m_strTransactionID);
+            X509V3CertificateGenerator certificateGenerator = new X509V3CertificateGenerator();
+            certificateGenerator.SetSerialNumber(BigInteger.ValueOf(DateTime.UtcNow.Ticks));
+            certificateGenerator.SetIssuerDN(signerName);
+            certificateGenerator.SetSubjectDN(signerName);
+            certificateGenerator.SetNotBefore(DateTime.UtcNow.AddMinutes(-10));
+            certificateGenerator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            certificateGenerator.SetPublicKey(BcPublicKey());
+            Org.BouncyCastle.X509.X509Certificate signerCert = certificateGenerator.Generate(new Asn1SignatureFactory(m_strSignatureAlgorithm, m_objPrivateKey));
+
+            Asn1EncodableVector scepAttributes = new Asn1EncodableVector();
+            scepAttributes.Add(new Org.BouncyCastle.Asn1.Cms.Attribute(new DerObjectIdentifier("2.16.840.1.113733.1.9.7"), new DerSet(new DerPrintableString(m_strTransactionID))));
+            scepAttributes.Add(new Org.BouncyCastle.Asn1.Cms.Attribute(new DerObjectIdentifier("2.16.840.1.113733.1.9.2"), new DerSet(new DerPrintableString(m_iMessageType.ToString()))));
+            scepAttributes.Add(new Org.BouncyCastle.Asn1.Cms.Attribute(new DerObjectIdentifier("2.16.840.1.113733.1.9.5"), new DerSet(new DerOctetString(m_byteSenderNonce))));
+            CmsSignedDataGenerator signedGenerator = new CmsSignedDataGenerator();
+            signedGenerator.AddSigner(m_objPrivateKey, signerCert, m_strDigestAlgorithmOID, new Org.BouncyCastle.Asn1.Cms.AttributeTable(scepAttributes), null);
+            signedGenerator.AddCertificates(X509StoreFactory.Create("Certificate/Collection", new X509CollectionStoreParameters(new[] { signerCert })));
+            return signedGenerator.Generate(CmsSignedGenerator.Data, new CmsProcessableByteArray(byteEnveloped), true).GetEncoded();
+        }
+
+        private AsymmetricKeyParameter BcPublicKey()
+        {
+            return PublicKeyFactory.CreateKey(new SubjectPublicKeyInfo(
+                new AlgorithmIdentifier(new DerObjectIdentifier(m_objPublicKey.Oid.Value), Asn1Object.FromByteArray(m_objPublicKey.EncodedParameters.RawData)),
+                m_objPublicKey.EncodedKeyValue.RawData));
         }
 
         /// <summary>

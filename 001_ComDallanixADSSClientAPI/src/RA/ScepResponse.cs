@@ -4,6 +4,9 @@ using System.Text;
 using System.Xml;
 
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Cms;
+using Org.BouncyCastle.Cms;
 
 using Com.Dallanix.ADSS.Client.API.Transporter;
 using Com.Dallanix.ADSS.Client.API.Util;
@@ -177,6 +180,54 @@ namespace Com.Dallanix.ADSS.Client.API.RA
                 // the same branch as the lowercase constant.
                 if (m_strContentType != null && m_strContentType.Equals(RES_CONTENT_TYPE_PKCSRES, StringComparison.InvariantCultureIgnoreCase))
                 {
+                    // CertRep (RFC 8894): a SignedData whose signed attributes carry the SCEP
+                    // fields; on SUCCESS its content is enveloped for the requester and holds a
+                    // certs-only SignedData with the issued certificates.
+                    CmsSignedData objSignedData = new CmsSignedData(((HTTPMessage)a_objMessage).GetBody());
+                    SignerInformation objSigner = null;
+                    foreach (SignerInformation objInfo in objSignedData.GetSignerInfos().GetSigners())
+                    {
+                        objSigner = objInfo;
+                    }
+                    System.Collections.IEnumerator objSignerCerts = objSignedData.GetCertificates("Collection").GetMatches(objSigner.SignerID).GetEnumerator();
+                    if (!objSignerCerts.MoveNext() || !objSigner.Verify((Org.BouncyCastle.X509.X509Certificate)objSignerCerts.Current))
+                    {
+                        throw new System.Security.Cryptography.CryptographicException("SCEP response signature is not valid");
+                    }
+                    AttributeTable objAttributes = objSigner.SignedAttributes;
+                    Func<String, Asn1Encodable> scepAttribute = (oid) => objAttributes[new DerObjectIdentifier("2.16.840.1.113733.1.9." + oid)] == null
+                        ? null : objAttributes[new DerObjectIdentifier("2.16.840.1.113733.1.9." + oid)].AttrValues[0];
+                    m_strTransactionID = ((IAsn1String)scepAttribute("7")).GetString();
+                    m_iMessageType = Int32.Parse(((IAsn1String)scepAttribute("2")).GetString());
+                    m_iPkiStatus = Int32.Parse(((IAsn1String)scepAttribute("3")).GetString());
+                    if (scepAttribute("4") != null)
+                    {
+                        m_iFailInfo = Int32.Parse(((IAsn1String)scepAttribute("4")).GetString());
+                    }
+                    m_byteSenderNonce = Asn1OctetString.GetInstance(scepAttribute("5")).GetOctets();
+                    m_byteRecipientNonce = Asn1OctetString.GetInstance(scepAttribute("6")).GetOctets();
+                    if (objAttributes[CmsAttributes.SigningTime] != null)
+                    {
+                        m_dtSigningTime = Time.GetInstance(objAttributes[CmsAttributes.SigningTime].AttrValues[0]).Date;
+                    }
+                    if (m_iPkiStatus == 0)
+                    {
+                        foreach (RecipientInformation objRecipient in new CmsEnvelopedData((byte[])objSignedData.SignedContent.GetContent()).GetRecipientInfos().GetRecipients())
+                        {
+                            System.Collections.ArrayList objCerts = new System.Collections.ArrayList();
+                            foreach (Org.BouncyCastle.X509.X509Certificate objCert in new CmsSignedData(objRecipient.GetContent(m_objDecryptionKey)).GetCertificates("Collection").GetMatches(null))
+                            {
+                                objCerts.Add(new X509Certificate(objCert.GetEncoded()));
+                            }
+                            m_objIssuedCerts = (X509Certificate[])objCerts.ToArray(typeof(X509Certificate));
+                        }
+                    }
+                    // pkiStatus 0 is SUCCESS, 3 PENDING and 2 FAILURE (with failInfo).
+                    m_strResponseStatus = m_iPkiStatus == 0 ? "SUCCESS" : m_iPkiStatus == 3 ? "PENDING" : "FAILED";
+                    if (m_iPkiStatus == 2)
+                    {
+                        this.SetError("SCEP request failed, failInfo : " + m_iFailInfo, null);
+                    }
                 }
                 else if (m_strContentType != null && m_strContentType.Equals(RES_CONTENT_TYPE_CACERT, StringComparison.InvariantCultureIgnoreCase))
                 {

@@ -1141,9 +1141,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 objFileSignature.SetDocumentFormat( m_strDcoumentFormat );
                 objFileSignature.SetMimeTypeAttribute( m_strMimeTypeAttribute );
 
-                // In the FILE branch the SAML assertion is encoded and passed without a null
-                // check, unlike the CADES branch below, which checks for null first.
-                objFileSignature.SetSamlAscertion( Encoding.ASCII.GetBytes( Util.Util.Encode( m_byteArrSamlAssertion ) ) );
+                if ( m_byteArrSamlAssertion != null )
+                {
+                    objFileSignature.SetSamlAscertion( Encoding.ASCII.GetBytes( Util.Util.Encode( m_byteArrSamlAssertion ) ) );
+                }
 
                 if ( m_strSignatureMode != null )
                 {

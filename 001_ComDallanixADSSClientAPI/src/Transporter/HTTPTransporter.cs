@@ -208,8 +208,8 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
                 {
                     isHttps = true;
                 }
-                // Create the web request
-                HttpWebRequest webRequest = (HttpWebRequest) WebRequest.Create(serverURL);
+                // Create the web request; a GET goes to the server URL followed by the GET URI string.
+                HttpWebRequest webRequest = (HttpWebRequest) WebRequest.Create(requestMethod == GET && m_strGetUriString != null ? serverURL + m_strGetUriString : serverURL);
 
                 // Set request method
                 webRequest.Method = requestMethod;
@@ -285,9 +285,13 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
                 // Setup content
                 /* construct the http/https request 
                  */
-                BinaryWriter objBw = new BinaryWriter(webRequest.GetRequestStream());
-                objBw.Write(webMessage.GetBody());
-                objBw.Close();
+                // A GET carries no content body.
+                if (requestMethod == POST)
+                {
+                    BinaryWriter objBw = new BinaryWriter(webRequest.GetRequestStream());
+                    objBw.Write(webMessage.GetBody());
+                    objBw.Close();
+                }
 
                 // Retrieve web response and check for success.
                 /* get the https web response from the web server

@@ -300,7 +300,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                 VerifyCertificateRequest.WriteStartElement("ns2", "IncludeVerifier", null);
                 // bool.ToString gives "True"/"False"; lowercasing produces the xs:boolean forms
                 // "true"/"false".
-                VerifyCertificateRequest.WriteString(m_bIncludeVerifier.ToString());
+                VerifyCertificateRequest.WriteString(m_bIncludeVerifier.ToString().ToLower());
                 VerifyCertificateRequest.WriteEndElement();
                 //Request to Include Certificate Info
                 VerifyCertificateRequest.WriteStartElement("ns2", "IncludeCertificateValues", null);

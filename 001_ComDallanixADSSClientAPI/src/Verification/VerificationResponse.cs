@@ -536,7 +536,14 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                         // The error code is the five characters from index 7. A message shorter
                         // than 12 characters, or non-numeric text there, leaves the code at -1
                         // while the reason text is still kept, as in HTTP mode.
-m_iErrorCode = Convert.ToInt32(m_strReason.Substring(7, 5));
+                        try
+                        {
+                            m_iErrorCode = Convert.ToInt32(m_strReason.Substring(7, 5));
+                        }
+                        catch (Exception)
+                        {
+                            m_iErrorCode = -1;
+                        }
                         break;
                 }
             }

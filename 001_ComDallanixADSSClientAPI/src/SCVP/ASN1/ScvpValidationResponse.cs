@@ -685,7 +685,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                         if(resNonceTag.TagNo == 5)
                         {
                             DerOctetString resNonce = (DerOctetString) Asn1OctetString.GetInstance(resNonceTag, false);
-                            m_byteResNonce = resNonce.GetEncoded();
+                            m_byteResNonce = resNonce.GetOctets();
                             iCount++;
                         }
                     }
