@@ -38,7 +38,8 @@ namespace AdssServer
         public AsymmetricCipherKeyPair Key;
         public X509Certificate Cert;
         public byte[] Pkcs10;
-        public bool Authorized;
+        /// <summary>An unauthorised certificate is kept but not renewed, re-keyed or handed out with its key.</summary>
+        public bool Authorized = true;
     }
 
     public class CertificationService
@@ -136,6 +137,7 @@ namespace AdssServer
             else
             {
                 if (rec == null) throw Fail("Unknown certificate: " + (alias ?? "(no alias)"), 404);
+                if (!rec.Authorized && new[] { "RENEW", "REKEY", "CHANGE_PASSWORD", "RECOVER_KEY" }.Contains(type)) throw Fail("Certificate is not authorised: " + rec.Alias, 403);
                 switch (type)
                 {
                     case "RENEW": rec.Cert = Issue(rec.Cert.SubjectDN, rec.Cert.GetPublicKey()); break;

@@ -519,6 +519,9 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
                 // give back the same characters for Base64 input. Non-ASCII characters would
                 // already have become '?' at this step.
                 bytesUpper = System.Text.Encoding.ASCII.GetBytes(reader.ReadToEnd());
+                // Closing the reply hands its connection back; without it the third CMC request to
+                // the same host waits for a free connection until it times out.
+                httpConnection.Dispose();
 
 
                 System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
