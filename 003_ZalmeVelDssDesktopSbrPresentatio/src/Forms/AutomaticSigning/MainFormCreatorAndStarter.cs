@@ -12,11 +12,18 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
             // The form is never shown: it only owns the UI thread that the steps invoke on.
             var form = new MainForm { HeadLess = true };
             mainForm = form;
-            form.FormClosed += (s, e) => Application.ExitThread();
+            var loop = new ApplicationContext();
+            // The loop ends with the form. As the loop's MainForm, the form takes the quit message to this
+            // thread (Mono posts it to another thread's window when a loop has no MainForm).
+            form.FormClosed += (s, e) =>
+            {
+                loop.MainForm = form;
+                loop.ExitThread();
+            };
             // Reading Handle creates the window, so Invoke works from here on.
             var handle = form.Handle;
             controller.StepDone();
-            Application.Run(new ApplicationContext());
+            Application.Run(loop);
         }
     }
 }
