@@ -42,7 +42,7 @@ namespace ZalmeVelAutomatic
                 File.WriteAllText(Path.Combine(service.Documents, "bijlage.txt"), "bijlage");
                 File.WriteAllText(Path.Combine(service.Documents, "info.json"),
                     "{\"Documents\":{\"KVKSBRA.XBRL\":\"jaarrekening.xbrl\",\"NBA.XBRL\":\"verklaring.xbrl\"},\"ExtraFilesToSign\":[\"bijlage.txt\"]}");
-                var certificate = TestSigner(service.Root);
+                var certificate = ZalmeVelDesktop.SigningServiceTests.TestSigner(service.Root);
                 var resolver = service.Resolver()
                     .Singleton<IMainFormCreatorAndStarter>(r => new StartBehindLicenseCheck())
                     .Singleton<ICertificateSelector>(r => new OneCertificate(certificate))
@@ -57,20 +57,11 @@ namespace ZalmeVelAutomatic
                     state => state.CurrentStep == Finished);
 
                 Assert.Equal(new[] { Initialize, DownloadDocuments, SignDocumentsQuestion, SigningDocuments, UploadDocuments, Finished, Shutdown }, steps);
-                var signature = new XmlDocument { PreserveWhitespace = true };
-                signature.Load(Path.Combine(service.Store, "34_12_signature.xml"));
-                var signedXml = new SignedXml(signature);
-                signedXml.LoadXml(signature.DocumentElement);
-                // SignedXml (as Mono runs it) opens no file references: each document it names goes in as a stream.
-                var references = signedXml.SignedInfo.References.Cast<Reference>().ToList();
-                signedXml.SignedInfo.References.Clear();
-                foreach (var r in references)
-                {
-                    signedXml.SignedInfo.AddReference(r.Uri.StartsWith("#") ? r : new Reference(new MemoryStream(File.ReadAllBytes(Path.Combine(service.Documents, Uri.UnescapeDataString(r.Uri)))))
-                        { Uri = r.Uri, DigestMethod = r.DigestMethod, DigestValue = r.DigestValue });
-                }
-                Assert.Equal(4, references.Count);
-                Assert.True(signedXml.CheckSignature(certificate, true));
+                var signatureFile = Path.Combine(service.Store, "34_12_signature.xml");
+                var signature = new XmlDocument();
+                signature.Load(signatureFile);
+                Assert.Equal(4, signature.GetElementsByTagName("Reference", SignedXml.XmlDsigNamespaceUrl).Count);
+                Assert.True(ZalmeVelDesktop.SigningServiceTests.Verifies(signatureFile, service.Documents, certificate));
             }
         }
 
@@ -125,18 +116,6 @@ namespace ZalmeVelAutomatic
         {
             try { return Application.OpenForms.OfType<T>().FirstOrDefault(); }
             catch (InvalidOperationException) { return null; }
-        }
-
-        private static X509Certificate2 TestSigner(string folder)
-        {
-            var pfx = Path.Combine(folder, "signer.pfx");
-            // Mono's makecert writes a self-signed certificate with its key.
-            using (var makecert = Process.Start(new ProcessStartInfo("makecert", $"-r -n \"CN=ZalmeVel test signer\" -p12 \"{pfx}\" test \"{pfx}.cer\"") { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                makecert.StandardOutput.ReadToEnd();
-                makecert.WaitForExit();
-            }
-            return new X509Certificate2(pfx, "test", X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
         }
 
         /// <summary>The real start, with the first step after the main form taken to DownloadDocuments.</summary>

@@ -52,17 +52,17 @@ namespace ZalmeVelDesktop
             }
             foreach (var d in new[] { model.AuditStatement, model.FinancialStatement, model.ExtraFilesToSign[0] }) d.Content.Dispose();
 
-            Assert.True(Verifies(signatureFile, model.Certificate.Certificate));
+            Assert.True(Verifies(signatureFile, folder, model.Certificate.Certificate));
             Assert.Contains(new SignaturePolicy2_1().Identifier, File.ReadAllText(signatureFile));
             File.AppendAllText(Path.Combine(folder, "jaar rekening.xbrl"), " ");
-            Assert.False(Verifies(signatureFile, model.Certificate.Certificate));
+            Assert.False(Verifies(signatureFile, folder, model.Certificate.Certificate));
         }
 
         /// <summary>
         /// SignedXml (as Mono runs it) opens no file references, so each referenced file is handed to it as a stream,
         /// in the same order; SignedXml digests the files and the signed properties and checks the signature value.
         /// </summary>
-        private static bool Verifies(string signatureFile, X509Certificate2 certificate)
+        internal static bool Verifies(string signatureFile, string documentsFolder, X509Certificate2 certificate)
         {
             var xml = new XmlDocument { PreserveWhitespace = true };
             xml.Load(signatureFile);
@@ -72,13 +72,13 @@ namespace ZalmeVelDesktop
             signedXml.SignedInfo.References.Clear();
             foreach (Reference r in references)
             {
-                signedXml.SignedInfo.AddReference(r.Uri.StartsWith("#") ? r : new Reference(new MemoryStream(File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(signatureFile), Uri.UnescapeDataString(r.Uri)))))
+                signedXml.SignedInfo.AddReference(r.Uri.StartsWith("#") ? r : new Reference(new MemoryStream(File.ReadAllBytes(Path.Combine(documentsFolder, Uri.UnescapeDataString(r.Uri)))))
                     { Uri = r.Uri, DigestMethod = r.DigestMethod, DigestValue = r.DigestValue });
             }
             return signedXml.CheckSignature(certificate, true);
         }
 
-        private static X509Certificate2 TestSigner(string folder)
+        internal static X509Certificate2 TestSigner(string folder)
         {
             var pfx = Path.Combine(folder, "signer.pfx");
             // Mono's makecert writes a self-signed certificate with its key.
@@ -87,7 +87,7 @@ namespace ZalmeVelDesktop
                 makecert.StandardOutput.ReadToEnd();
                 makecert.WaitForExit();
             }
-            return new X509Certificate2(pfx, "test", X509KeyStorageFlags.Exportable);
+            return new X509Certificate2(pfx, "test", X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
         }
     }
 }
