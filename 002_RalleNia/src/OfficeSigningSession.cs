@@ -102,7 +102,7 @@ namespace RalleNia
             string _folder = _word ? "/word/" : "/xl/";
             string _mainRels = _word ? "document.xml.rels" : "workbook.xml.rels";
             string _sigLinePart = _word ? "/word/document.xml" : "/xl/drawings/vmlDrawing";
-            string _time = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string _time = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
 
             XmlDocument _doc = new XmlDocument();
             _doc.AppendChild(_doc.CreateXmlDeclaration("1.0", "UTF-8", "yes"));

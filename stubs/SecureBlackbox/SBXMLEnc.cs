@@ -80,8 +80,6 @@ namespace SBXMLEnc
 		// symmetric key, or the RSA private key when the EncryptedData carries the key RSA-encrypted
 		public byte[] KeyData { get; set; }
 		public RSA Key { get; set; }
-		// the plain bytes of the last Decrypt
-		public byte[] DecryptedData { get; private set; }
 
 		public void Load(TElXMLDOMDocument Document) { Load(((XmlDocument)Document.Node).DocumentElement); }
 
@@ -101,6 +99,7 @@ namespace SBXMLEnc
 			data.LoadXml(element);
 			var key = KeyData;
 			var wrapped = data.KeyInfo.OfType<KeyInfoEncryptedKey>().FirstOrDefault();
+			byte[] decrypted;
 			try
 			{
 				if (key == null && wrapped != null && Key != null)
@@ -109,7 +108,7 @@ namespace SBXMLEnc
 				using (var aes = Aes.Create())
 				{
 					aes.Key = key;
-					DecryptedData = new EncryptedXml().DecryptData(data, aes);
+					decrypted = new EncryptedXml().DecryptData(data, aes);
 				}
 			}
 			catch (CryptographicException)
@@ -117,7 +116,7 @@ namespace SBXMLEnc
 				return SBXMLDecryptionResult.DecryptionFailed;
 			}
 			if ((data.Type == EncryptedXml.XmlEncElementUrl || data.Type == EncryptedXml.XmlEncElementContentUrl) && element.OwnerDocument == OwnerDocument.Node)
-				new EncryptedXml((XmlDocument)OwnerDocument.Node).ReplaceData(element, DecryptedData);
+				new EncryptedXml((XmlDocument)OwnerDocument.Node).ReplaceData(element, decrypted);
 			return SBXMLDecryptionResult.Ok;
 		}
 	}

@@ -10,7 +10,5 @@ namespace SBXMLSec
 		public string URI { get; set; }
 		// data carried inside the signature as ds:Object with id URI (enveloping)
 		public TElXMLDOMNode URINode { get; set; }
-		// SHA-256 digest, set by the signer's UpdateReferencesDigest and by the verifier's Load
-		public byte[] DigestValue { get; set; }
 	}
 }

@@ -42,8 +42,6 @@ namespace SBXMLSig
 			if (Key != null) signedXml.KeyInfo.AddClause(new RSAKeyValue(Key));
 			// computes the digests; the MAC value is replaced by GenerateSignature
 			signedXml.ComputeSignature(new HMACSHA256(new byte[32]));
-			for (var i = 0; i < References.Count; i++)
-				References[i].DigestValue = ((Reference)signedXml.SignedInfo.References[i]).DigestValue;
 			signedXml.SignedInfo.SignatureMethod = SignedXml.XmlDsigRSASHA256Url;
 		}
 
@@ -81,7 +79,7 @@ namespace SBXMLSig
 			UpdateReferencesDigest();
 			GenerateSignatureAsync();
 			Save(ref Node);
-			return new TElDCAsyncState { HashAlgorithm = "SHA256", Hash = hash, Parameters = Pars, AdditionalData = AdditionalData };
+			return new TElDCAsyncState { Hash = hash };
 		}
 
 		// Writes State.SignatureValue into the signature of Document whose SignedInfo has the state's hash.
@@ -158,7 +156,7 @@ namespace SBXMLSig
 			signedXml.LoadXml(signature);
 			References.Clear();
 			foreach (Reference r in signedXml.SignedInfo.References)
-				References.Add(new TElXMLReference { URI = r.Uri, DigestValue = r.DigestValue });
+				References.Add(new TElXMLReference { URI = r.Uri });
 		}
 
 		// the signature value and every reference
