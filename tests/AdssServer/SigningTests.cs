@@ -211,25 +211,25 @@ namespace AdssServer.Tests
         [Fact]
         public void OfficeSigningRequestSignsTheSignatureLineServerSide()
         {
-            OfficeSigningRequest req = new OfficeSigningRequest("client", OfficeTestDocs.Make(true), OfficeSigningRequest.MIME_TYPE_WORD);
+            OfficeSigningRequest req = new OfficeSigningRequest("client", OfficeTestDocs.Make(false), OfficeSigningRequest.MIME_TYPE_EXCEL);
             req.SetSetupId(OfficeTestDocs.SetupId);
             req.SetRequestMode(SigningRequest.DSS);
             OfficeSigningResponse rsp = (OfficeSigningResponse)req.Send(m_url);
             Assert.True(rsp.IsSuccessful(), rsp.GetErrorMessage());
-            Assert.Equal("SUCCESSFULL_VERIFICATION", OfficeTestDocs.Verify(rsp.GetDocument(), true, out string part));
+            Assert.Equal("SUCCESSFULL_VERIFICATION", OfficeTestDocs.Verify(rsp.GetDocument(), false, out string part));
         }
 
         [Fact]
         public void OfficeSigningRequestWithLocalHashEmbedsTheServersSignature()
         {
-            OfficeSigningRequest req = new OfficeSigningRequest("client", OfficeTestDocs.Make(false), OfficeSigningRequest.MIME_TYPE_EXCEL);
+            OfficeSigningRequest req = new OfficeSigningRequest("client", OfficeTestDocs.Make(true), OfficeSigningRequest.MIME_TYPE_WORD);
             req.SetSetupId(OfficeTestDocs.SetupId);
             req.SetLocalHash(true);
             req.SetSignatureHash(true);
             req.SetSignerCertificate(new X509Certificate2(m_fx.Server.Ca.SignerCert.GetEncoded()));
             OfficeSigningResponse rsp = (OfficeSigningResponse)req.Send(m_fx.Url("adss/signing/http"));
             Assert.True(rsp.IsSuccessful(), rsp.GetErrorMessage());
-            Assert.Equal("SUCCESSFULL_VERIFICATION", OfficeTestDocs.Verify(rsp.GetDocument(), false, out string part));
+            Assert.Equal("SUCCESSFULL_VERIFICATION", OfficeTestDocs.Verify(rsp.GetDocument(), true, out string part));
         }
 
         [Fact]
