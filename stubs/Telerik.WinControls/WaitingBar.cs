@@ -20,11 +20,11 @@ namespace Telerik.WinControls.UI
             Children.Add(ContentElement);
         }
 
-        public WaitingBarContentElement ContentElement { get; } = new WaitingBarContentElement();
+        internal WaitingBarContentElement ContentElement { get; } = new WaitingBarContentElement();
         public WaitingBarSeparatorElement SeparatorElement { get; } = new WaitingBarSeparatorElement();
-        public List<WaitingBarIndicatorElement> WaitingIndicators { get; } = new List<WaitingBarIndicatorElement>();
+        internal List<WaitingBarIndicatorElement> WaitingIndicators { get; } = new List<WaitingBarIndicatorElement>();
 
-        public WaitingBarStyles WaitingStyle
+        internal WaitingBarStyles WaitingStyle
         {
             get => ContentElement.WaitingStyle;
             set => ContentElement.WaitingStyle = value;

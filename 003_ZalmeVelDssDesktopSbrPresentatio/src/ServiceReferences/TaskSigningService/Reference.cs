@@ -70,23 +70,11 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.TaskSigningService {
         System.Threading.Tasks.Task StoreSignedByVersionAsync(int userId, string token, int externalId, string signedBy);
     }
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface ITaskSigningServiceChannel : ITaskSigningService, System.ServiceModel.IClientChannel {
-    }
-    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class TaskSigningServiceClient : System.ServiceModel.ClientBase<ITaskSigningService>, ITaskSigningService {
         
         public TaskSigningServiceClient() {
-        }
-        
-        public TaskSigningServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public TaskSigningServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(binding, remoteAddress) {
         }
         
         public int LogError(int userId, LogEntry logEntry) {
