@@ -34,7 +34,7 @@ namespace AdssServer
     /// <summary>A certificate the stand-in keeps under an alias, with its key when the server made it.</summary>
     public class KeyRecord
     {
-        public string Alias, UserId, ProfileId, Password;
+        public string Alias, UserId, Password;
         public AsymmetricCipherKeyPair Key;
         public X509Certificate Cert;
         public byte[] Pkcs10;
@@ -129,7 +129,7 @@ namespace AdssServer
             {
                 if (alias == null) throw Fail("Certificate alias is required");
                 if (Keys.ContainsKey(alias)) throw Fail("Certificate alias already exists: " + alias);
-                rec = new KeyRecord { Alias = alias, ProfileId = profile, UserId = Get(info, "USER_ID"), Password = password };
+                rec = new KeyRecord { Alias = alias, UserId = Get(info, "USER_ID"), Password = password };
                 if (type == "CREATE") Create(rec, req, info);
                 else Import(rec, info, given);
                 Keys[alias] = rec;

@@ -27,7 +27,7 @@ namespace AdssServer
 
         private class Pending
         {
-            public string Id, UserId, Alias, Profile;
+            public string Id, Alias;
             public X509Name Subject;
             public KeyRecord Record;
         }
@@ -100,7 +100,7 @@ namespace AdssServer
                         + "<UserRegistration>true</UserRegistration></ProfileInfo></ResponseData>";
                 case "CREATE":
                     if (alias == null || rec != null || m_pending.Values.Any(q => q.Alias == alias)) throw CertificationService.Fail("Certificate alias is missing or in use: " + alias);
-                    Pending pending = Queue(req, alias, userId, profile);
+                    Pending pending = Queue(req, alias, userId);
                     if (user != null && Text(req, "DeviceID") != null && !user.Devices.Contains(Text(req, "DeviceID"))) user.Devices.Add(Text(req, "DeviceID"));
                     tx = pending.Id;
                     status = "Pending";
@@ -128,10 +128,10 @@ namespace AdssServer
             }
         }
 
-        private Pending Queue(XmlElement req, string alias, string userId, string profile)
+        private Pending Queue(XmlElement req, string alias, string userId)
         {
-            Pending p = new Pending { Id = Guid.NewGuid().ToString("N"), UserId = userId, Alias = alias, Profile = profile };
-            p.Record = new KeyRecord { Alias = alias, UserId = userId, ProfileId = profile, Password = Text(req, "PKCS12Password") };
+            Pending p = new Pending { Id = Guid.NewGuid().ToString("N"), Alias = alias };
+            p.Record = new KeyRecord { Alias = alias, UserId = userId, Password = Text(req, "PKCS12Password") };
             XmlElement dn = CertificationService.All(req, "SubjectDN").FirstOrDefault();
             if (dn != null)
             {

@@ -114,7 +114,7 @@ namespace AdssServer
         /// <summary>SignResponse: Result, then one DocumentWithSignature per signed input under OptionalOutputs.</summary>
         private static void ReplySignResponse(Exchange ex, XmlElement req, bool dss, SigningOutcome o)
         {
-            string major = o.Status == "SUCCESS" ? "Success" : o.Status == "PENDING" ? "Pending" : "RequesterError";
+            string major = o.Status == "SUCCESS" ? "Success" : "RequesterError";
             StringBuilder sb = new StringBuilder();
             sb.Append("<SignResponse xmlns=\"").Append(dss ? DssNs : XmlProtocolNs).Append("\" Profile=\"").Append(Esc(req.GetAttribute("Profile")))
               .Append("\" RequestID=\"").Append(Esc(req.GetAttribute("RequestID") + req.GetAttribute("RequestId"))).Append("\"><Result><ResultMajor>urn:oasis:names:tc:dss:1.0:resultmajor:")

@@ -238,8 +238,11 @@ namespace AdssServer.Tests
         }
 
         [Fact]
-        public void XkmsValidateGivesInvalidReasonsForForeignCertificate()
+        public void XkmsValidateGivesValidOrInvalidReasons()
         {
+            ValidateResult ok = (ValidateResult)Xkms(Ca.SignerCert).Send(m_fx.Url("adss/xkms"));
+            Assert.True(ok.IsSuccessful(), ok.GetErrorMessage());
+            Assert.Equal(4, ok.GetValidReason().Count);
             ValidateResult r = (ValidateResult)Xkms(Foreign().Item2).Send(m_fx.Url("adss/xkms"));
             Assert.True(r.IsSuccessful(), r.GetErrorMessage());
             Assert.Contains("http://www.w3.org/2002/03/xkms#IssuerTrust", r.GetInvalidReason().Cast<string>());
