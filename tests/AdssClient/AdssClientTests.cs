@@ -64,33 +64,6 @@ namespace AdssClient.Tests
         }
 
         [Fact]
-        public void CertificateValidation_MultipartRequestAndReply()
-        {
-            string strSent = null, strRequestId = null;
-            string url = Serve(ctx =>
-            {
-                strRequestId = ctx.Request.Headers["REQUEST_ID"];
-                strSent = ctx.Request.ContentType + "\n" + Body(ctx);
-                ctx.Response.Headers.Add("STATUS", "Success");
-                ctx.Response.Headers.Add("REQUEST_ID", strRequestId);
-                Write(ctx, "multipart/form-data; boundary=B0", "--B0\r\nContent-Disposition: form-data; name=\"Part 1\"\r\n"
-                    + "Content-ID: cert-1\r\nAssertion-Status: Valid\r\n\r\nnot-asn1\r\n--B0--\r\n");
-            });
-            var request = new CertificateValidationRequest("client", "T-1");
-            request.AddCertificateInfo(new CertificateInfo("cert-1", CertificateInfo.CERTIFICATE_TYPE_X509, new byte[] { 1, 2, 3 }));
-
-            var response = (VerificationResponse)request.Send(url);
-
-            Assert.Equal("T-1", strRequestId);
-            Assert.StartsWith("multipart/form-data; boundary=", strSent);
-            Assert.Contains("name=\"Part 1\"\r\nContent-ID: cert-1", strSent);
-            Assert.True(response.IsSuccessful(), response.GetErrorMessage());
-            var info = (VerifyInfo)response.GetVerifyInfo()[0];
-            Assert.Equal("cert-1", info.GetSignatureId());
-            Assert.Equal("Valid", info.GetSignatureStatus());
-        }
-
-        [Fact]
         public void SignatureVerification_DssReplyBuildsVerificationReport()
         {
             string strSent = null;

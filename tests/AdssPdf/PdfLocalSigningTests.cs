@@ -86,7 +86,7 @@ namespace AdssPdf.Tests
 
             FilledSignatureFieldVO field = new PDFParser(signer.GetSignedDocument()).GetFilledSignatureFields().Single();
             Assert.True(field.IsSignatureCoversWholeDocument());
-            Assert.Equal("CN=Test Signer", field.GetSigner());
+            Assert.Equal("CN=Test Signer", field.GetSigningCertificate().SubjectDN.ToString());
             Assert.Equal(hash, SHA256.Create().ComputeHash(field.GetSignedPdfContent()));
         }
 

@@ -12,7 +12,6 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
     /// </summary>
     public class SignatureAssemblyResponse : Response
     {
-        private string m_strProfileId;
         private byte[] m_byteSignedDocument;
         private XmlDocument m_docSignatureAssemblyResponse;
 
@@ -23,10 +22,6 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         protected internal SignatureAssemblyResponse(String a_strErrorMessage, Exception ex)
             : base(a_strErrorMessage, ex)
         {
-        }
-        public string GetProfileId()
-        {
-            return m_strProfileId;
         }
         public byte[] GetDocument()
         {
@@ -58,9 +53,6 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 {
                     switch (attribute.LocalName)
                     {
-                        case "ProfileID":
-                            m_strProfileId = attribute.Value;
-                            break;
                         case "ResponseStatus":
                             m_strResponseStatus = attribute.Value;
                             break;
@@ -91,7 +83,6 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         {
             try
             {
-                m_strProfileId = a_objHttpMessage.GetHeader(HTTPMessageConstants.PROFILE_ID);
                 m_strRequestId = a_objHttpMessage.GetHeader(HTTPMessageConstants.REQUEST_ID);
                 m_strResponseStatus = a_objHttpMessage.GetHeader(HTTPMessageConstants.RESPONSE_STATUS);
                 m_strErrorMessage = a_objHttpMessage.GetHeader(HTTPMessageConstants.MESSAGE);
@@ -116,10 +107,6 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         public void PublishDocument(String a_strDestinationPath)
         {
             Util.Util.WriteToFile(m_byteSignedDocument, a_strDestinationPath);
-        }
-        public void PublishDocument(System.IO.Stream a_objOutStream)
-        {
-            Util.Util.WriteToStream(m_byteSignedDocument, a_objOutStream);
         }
     }
 }

@@ -46,22 +46,16 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.VO
         public String GetName() { return m_strName; }
 
         public void SetPageNo(int a_iPageNo) { m_iPageNo = a_iPageNo; }
-        public int GetPageNo() { return m_iPageNo; }
 
         public void SetX(Single a_fX) { m_fX = a_fX; }
-        public Single GetX() { return m_fX; }
 
         public void SetY(Single a_fY) { m_fY = a_fY; }
-        public Single GetY() { return m_fY; }
 
         public void SetWidth(Single a_fWidth) { m_fWidth = a_fWidth; }
-        public Single GetWidth() { return m_fWidth; }
 
         public void SetHeight(Single a_fHeight) { m_fHeight = a_fHeight; }
-        public Single GetHeight() { return m_fHeight; }
 
         public void SetLocked(bool a_bLocked) { m_bLocked = a_bLocked; }
-        public bool IsLocked() { return m_bLocked; }
 
         public void SetDocumentTimeStamp(bool a_bDocumentTimeStamp) { m_bDocumentTimeStamp = a_bDocumentTimeStamp; }
         public bool IsDocumentTimeStamp() { return m_bDocumentTimeStamp; }
@@ -71,13 +65,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.VO
 
         // Time up to which the long-term validation data is valid (GenTime of a document time stamp).
         public void SetLtvSignatureValidity(DateTime? a_dtValidity) { m_dtLtvSignatureValidity = a_dtValidity; }
-        public DateTime? GetLtvSignatureValidity() { return m_dtLtvSignatureValidity; }
 
         public void SetDocumentSecurityStore(DocumentSecurityStore a_objDss) { m_objDocumentSecurityStore = a_objDss; }
-        public DocumentSecurityStore GetDocumentSecurityStore() { return m_objDocumentSecurityStore; }
 
         public void SetSigner(String a_strSigner) { m_strSigner = a_strSigner; }
-        public String GetSigner() { return m_strSigner; }
 
         public void SetSigningCertificate(X509Certificate a_objCert) { m_objSigningCertificate = a_objCert; }
         public X509Certificate GetSigningCertificate() { return m_objSigningCertificate; }
@@ -86,28 +77,23 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.VO
         public X509Certificate[] GetCertificateChain() { return m_objCertificateChain; }
 
         public void SetDictionary(PdfDictionary a_objDictionary) { m_objDictionary = a_objDictionary; }
-        public PdfDictionary GetDictionary() { return m_objDictionary; }
 
         public void SetFilter(String a_strFilter) { m_strFilter = a_strFilter; }
         public String GetFilter() { return m_strFilter; }
 
         public void SetSubFilter(String a_strSubFilter) { m_strSubFilter = a_strSubFilter; }
-        public String GetSubFilter() { return m_strSubFilter; }
 
         public void SetSigningReason(String a_strReason) { m_strSigningReason = a_strReason; }
-        public String GetSigningReason() { return m_strSigningReason; }
 
         public void SetSigningLocation(String a_strLocation) { m_strSigningLocation = a_strLocation; }
         public String GetSigningLocation() { return m_strSigningLocation; }
 
         public void SetContactInfo(String a_strContactInfo) { m_strContactInfo = a_strContactInfo; }
-        public String GetContactInfo() { return m_strContactInfo; }
 
         public void SetSigningTime(DateTime? a_dtSigningTime) { m_dtSigningTime = a_dtSigningTime; }
         public DateTime? GetSigningTime() { return m_dtSigningTime; }
 
         public void SetSigningTimeAsString(String a_strSigningTime) { m_strSigningTime = a_strSigningTime; }
-        public String GetSigningTimeAsString() { return m_strSigningTime; }
 
         public void SetRevisionNo(int a_iRevisionNo) { m_iRevisionNo = a_iRevisionNo; }
         public int GetRevisionNo() { return m_iRevisionNo; }
@@ -118,20 +104,16 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.VO
 
         // Raw /Contents of the signature dictionary (PKCS#7/CMS, with its zero padding).
         public void SetSignature(byte[] a_byteArrSignature) { m_byteArrSignature = a_byteArrSignature; }
-        public byte[] GetSignature() { return m_byteArrSignature; }
         public byte[] GetEncodedPKCS7() { return m_byteArrSignature; }
 
         public void SetSignatureAlogrithm(String a_strAlgorithm) { m_strSignatureAlgorithm = a_strAlgorithm; }
-        public String GetSignatureAlogrithm() { return m_strSignatureAlgorithm; }
 
         public void SetHashAlgorithm(String a_strHashAlgorithm) { m_strHashAlgorithm = a_strHashAlgorithm; }
         public String GetHashAlgorithm() { return m_strHashAlgorithm; }
 
         public void SetSignerName(String a_strSignerName) { m_strSignerName = a_strSignerName; }
-        public String GetSignerName() { return m_strSignerName; }
 
         public void SetCertificationLevel(int a_iLevel) { m_iCertificationLevel = a_iLevel; }
-        public int GetCertificationLevel() { return m_iCertificationLevel; }
 
         /// <summary>
         /// The bytes the signature covers: the /ByteRange pieces of the signature's revision.
