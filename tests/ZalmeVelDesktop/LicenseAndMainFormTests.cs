@@ -14,6 +14,8 @@ using ZalmeVel.Dss.Desktop.Sbr.Services.Signing;
 
 namespace ZalmeVelDesktop
 {
+    // Mono's WinForms is not safe with forms made on several threads at once: one collection with the automatic flow.
+    [Collection(nameof(ZalmeVelAutomatic.TaskSigningServiceFixture))]
     public class LicenseAndMainFormTests
     {
         [Fact]

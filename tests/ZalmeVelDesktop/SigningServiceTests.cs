@@ -81,13 +81,19 @@ namespace ZalmeVelDesktop
         internal static X509Certificate2 TestSigner(string folder)
         {
             var pfx = Path.Combine(folder, "signer.pfx");
-            // Mono's makecert writes a self-signed certificate with its key.
-            using (var makecert = Process.Start(new ProcessStartInfo("makecert", $"-r -n \"CN=ZalmeVel test signer\" -p12 \"{pfx}\" test \"{pfx}.cer\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+            X509Certificate2 signer;
+            // Mono's makecert writes a self-signed certificate with its key, but about 1 in 100 of its pfx files
+            // loads without the key (so signing fails with "Signing key is not loaded"); such a one is made again.
+            do
             {
-                makecert.StandardOutput.ReadToEnd();
-                makecert.WaitForExit();
-            }
-            return new X509Certificate2(pfx, "test", X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+                using (var makecert = Process.Start(new ProcessStartInfo("makecert", $"-r -n \"CN=ZalmeVel test signer\" -p12 \"{pfx}\" test \"{pfx}.cer\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+                {
+                    makecert.StandardOutput.ReadToEnd();
+                    makecert.WaitForExit();
+                }
+                signer = new X509Certificate2(pfx, "test", X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+            } while (!signer.HasPrivateKey);
+            return signer;
         }
     }
 }
