@@ -146,6 +146,9 @@ namespace AdssServer
             AdssServer server = new AdssServer(args.Length > 0 ? args[0] : "http://localhost:8777/");
             server.Start();
             Console.WriteLine("ADSS stand-in listening on " + server.Prefix + " (test CA: " + server.Ca.CaCert.SubjectDN + ")");
+            // the signer certificate (also the recipient for decryption) for callers that need it up front
+            File.WriteAllBytes("signer.cer", server.Ca.SignerCert.GetEncoded());
+            Console.WriteLine("Signer certificate (" + server.Ca.SignerCert.SubjectDN + ") written to " + Path.GetFullPath("signer.cer"));
             Thread.Sleep(Timeout.Infinite);
         }
     }

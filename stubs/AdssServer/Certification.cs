@@ -16,6 +16,8 @@ using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.X509;
 using X509Name = Org.BouncyCastle.Asn1.X509.X509Name;
+using GeneralName = Org.BouncyCastle.Asn1.X509.GeneralName;
+using GeneralNames = Org.BouncyCastle.Asn1.X509.GeneralNames;
 
 namespace AdssServer
 {
@@ -53,11 +55,23 @@ namespace AdssServer
 
         // ---- shared by the certification, CMC, RA and SCEP paths ----
 
-        public X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey)
+        public X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, GeneralNames altNames = null)
         {
-            X509Certificate cert = Ca.Issue(subject, publicKey, false, null);
+            X509Certificate cert = Ca.Issue(subject, publicKey, false, null, altNames);
             lock (Issued) Issued[cert.SerialNumber] = cert;
             return cert;
+        }
+
+        private static readonly Dictionary<string, int> s_altNameTags = new Dictionary<string, int> { { "rfc822Name", GeneralName.Rfc822Name },
+            { "dNSName", GeneralName.DnsName }, { "iPAddress", GeneralName.IPAddress }, { "uniformResourceIdentifier", GeneralName.UniformResourceIdentifier } };
+
+        /// <summary>The request's AlternativeName elements (an otherName as a UPN), or null when it has none.</summary>
+        public static GeneralNames AltNames(XmlElement req)
+        {
+            GeneralName[] names = All(req, "AlternativeName").Select(e => e.GetAttribute("type") == "otherName"
+                ? new GeneralName(GeneralName.OtherName, new DerSequence(new DerObjectIdentifier("1.3.6.1.4.1.311.20.2.3"), new DerTaggedObject(0, new DerUtf8String(e.InnerText))))
+                : new GeneralName(s_altNameTags[e.GetAttribute("type")], e.InnerText)).ToArray();
+            return names.Length == 0 ? null : new GeneralNames(names);
         }
 
         public void Revoke(X509Certificate cert) { lock (Ca.Revoked) Ca.Revoked[cert.SerialNumber] = DateTime.UtcNow; }
@@ -183,7 +197,7 @@ namespace AdssServer
                 publicKey = rec.Key.Public;
             }
             if (subject == null) throw Fail("Subject DN is required");
-            rec.Cert = Issue(subject, publicKey);
+            rec.Cert = Issue(subject, publicKey, AltNames(req));
         }
 
         private void Rekey(KeyRecord rec, Dictionary<string, string> info)

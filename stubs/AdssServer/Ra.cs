@@ -29,6 +29,7 @@ namespace AdssServer
         {
             public string Id, Alias;
             public X509Name Subject;
+            public Org.BouncyCastle.Asn1.X509.GeneralNames AltNames;
             public KeyRecord Record;
         }
 
@@ -110,7 +111,7 @@ namespace AdssServer
                     if (tx == null || !m_pending.TryGetValue(tx, out p)) throw CertificationService.Fail("Unknown transaction: " + tx);
                     if (p.Record.Cert == null)
                     {
-                        p.Record.Cert = m_certs.Issue(p.Subject, new Pkcs10CertificationRequest(p.Record.Pkcs10).GetPublicKey());
+                        p.Record.Cert = m_certs.Issue(p.Subject, new Pkcs10CertificationRequest(p.Record.Pkcs10).GetPublicKey(), p.AltNames);
                         m_certs.Keys[p.Alias] = p.Record;
                         status = "Pending";
                         return "<ResponseData><PKCS10>" + Convert.ToBase64String(p.Record.Pkcs10) + "</PKCS10></ResponseData>";
@@ -130,7 +131,7 @@ namespace AdssServer
 
         private Pending Queue(XmlElement req, string alias, string userId)
         {
-            Pending p = new Pending { Id = Guid.NewGuid().ToString("N"), Alias = alias };
+            Pending p = new Pending { Id = Guid.NewGuid().ToString("N"), Alias = alias, AltNames = CertificationService.AltNames(req) };
             p.Record = new KeyRecord { Alias = alias, UserId = userId, Password = Text(req, "PKCS12Password") };
             XmlElement dn = CertificationService.All(req, "SubjectDN").FirstOrDefault();
             if (dn != null)

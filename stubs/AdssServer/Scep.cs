@@ -36,13 +36,7 @@ namespace AdssServer
             return true;
         }
 
-        /// <summary>A query value, with '+' kept (the client sends Base64 unescaped).</summary>
-        private static string Query(Exchange ex, string name)
-        {
-            foreach (string pair in ex.Request.Url.Query.TrimStart('?').Split('&'))
-                if (pair.StartsWith(name + "=")) return Uri.UnescapeDataString(pair.Substring(name.Length + 1));
-            return null;
-        }
+        private static string Query(Exchange ex, string name) { return ex.Request.QueryString[name]; }
 
         private byte[] CertRep(byte[] message)
         {

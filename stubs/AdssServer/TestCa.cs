@@ -43,8 +43,8 @@ namespace AdssServer
             return gen.GenerateKeyPair();
         }
 
-        /// <summary>Issues a certificate for the key under this CA (the CA's own when isCa and no CA yet).</summary>
-        public X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, bool isCa, KeyPurposeID extendedUsage)
+        /// <summary>Issues a certificate for the key under this CA (the CA's own when isCa and no CA yet), with the alternative names given.</summary>
+        public X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, bool isCa, KeyPurposeID extendedUsage, GeneralNames altNames = null)
         {
             X509V3CertificateGenerator gen = new X509V3CertificateGenerator();
             gen.SetSerialNumber(BigInteger.ValueOf(System.Threading.Interlocked.Increment(ref m_serial)));
@@ -59,6 +59,8 @@ namespace AdssServer
                 : KeyUsage.DigitalSignature | KeyUsage.NonRepudiation | KeyUsage.KeyEncipherment));
             if (extendedUsage != null)
                 gen.AddExtension(X509Extensions.ExtendedKeyUsage, true, new ExtendedKeyUsage(extendedUsage));
+            if (altNames != null)
+                gen.AddExtension(X509Extensions.SubjectAlternativeName, false, altNames);
             return gen.Generate(new Asn1SignatureFactory("SHA256WithRSA", CaKey.Private, Random));
         }
 

@@ -95,6 +95,7 @@ namespace AdssServer
                     outcomes.Add(VerifySignature(s.GetAttribute("Id"), b64.GetAttribute("Type"), Convert.FromBase64String(b64.InnerText), null,
                         hash == null ? null : Convert.FromBase64String(First(hash, "DigestValue").InnerText)));
                 }
+                if (outcomes.Count == 0) throw new FormatException("Request carries no signature to verify");
                 return outcomes;
             }
             if (sigObj != null)

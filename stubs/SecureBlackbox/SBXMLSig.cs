@@ -172,6 +172,7 @@ namespace SBXMLSig
 		{
 			var owner = (XmlDocument)Document?.Node ?? signature.OwnerDocument;
 			var doc = (XmlDocument)owner.CloneNode(true);
+			doc.PreserveWhitespace = owner.PreserveWhitespace;
 			var signatures = owner.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl).Cast<XmlNode>().ToList();
 			if (signatures.Contains(signature))
 			{

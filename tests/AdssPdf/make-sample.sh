@@ -1,17 +1,15 @@
 #!/bin/sh
 # Writes sample inputs for a manual run of the 001 console start (Signing.PDF.Test_Main) into DIR:
 # in.pdf (one page with an empty signature field "Signature1", made with the iTextSharp port),
-# sig.png (blank hand-signature image), appearance.xml and signer.cer (a throwaway self-signed
-# certificate). Usage: make-sample.sh BIN_DIR DIR, where BIN_DIR is the build output of 001; then
-#   mono BIN_DIR/ComDallanixADSSClientAPI.exe DIR/in.pdf DIR/out.pdf DIR/sig.png DIR/appearance.xml DIR/signer.cer http://localhost:8777/adss/signing/dss
+# sig.png (blank hand-signature image) and appearance.xml. Usage: make-sample.sh BIN_DIR DIR, where BIN_DIR
+# is the build output of 001; then, with the signer.cer that the ADSS stand-in writes where it runs,
+#   mono BIN_DIR/ComDallanixADSSClientAPI.exe DIR/in.pdf DIR/out.pdf DIR/sig.png DIR/appearance.xml signer.cer http://localhost:8777/adss/signing/dss
 set -e
 BIN=$(cd "$1" && pwd); mkdir -p "$2"; OUT=$(cd "$2" && pwd)
 SRC=$(mktemp -d)
 cat > "$SRC/make.cs" <<'CS'
 using System; using System.IO;
 using iTextSharp.text; using iTextSharp.text.pdf;
-using Org.BouncyCastle.Asn1.X509; using Org.BouncyCastle.Crypto; using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Operators; using Org.BouncyCastle.Math; using Org.BouncyCastle.Security; using Org.BouncyCastle.X509;
 class MakeSample {
     static void Main(string[] a) {
         MemoryStream ms = new MemoryStream();
@@ -30,18 +28,10 @@ class MakeSample {
             "<Field name=\"SIGNED_BY\" labelName=\"Signed by\" showLabel=\"true\" border=\"false\"><Position x=\"5\" y=\"5\" width=\"190\" height=\"20\"/><Font name=\"Helvetica\" size=\"10\"><Color R=\"0\" G=\"0\" B=\"0\"/></Font></Field>" +
             "<Field name=\"HAND_SIGNATURE\" labelName=\"\" showLabel=\"false\" border=\"true\"><Position x=\"5\" y=\"30\" width=\"100\" height=\"50\"/><Border><Color R=\"0\" G=\"0\" B=\"0\"/></Border></Field>" +
             "</Fields></SignatureAppearance>");
-        RsaKeyPairGenerator gen = new RsaKeyPairGenerator();
-        gen.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
-        AsymmetricCipherKeyPair kp = gen.GenerateKeyPair();
-        X509V3CertificateGenerator cg = new X509V3CertificateGenerator();
-        X509Name name = new X509Name("CN=Sample Signer");
-        cg.SetSerialNumber(BigInteger.One); cg.SetIssuerDN(name); cg.SetSubjectDN(name);
-        cg.SetNotBefore(DateTime.UtcNow.AddDays(-1)); cg.SetNotAfter(DateTime.UtcNow.AddYears(1)); cg.SetPublicKey(kp.Public);
-        File.WriteAllBytes(Path.Combine(a[0], "signer.cer"), cg.Generate(new Asn1SignatureFactory("SHA256WITHRSA", kp.Private)).GetEncoded());
     }
 }
 CS
-mcs -nologo -out:"$BIN/make-sample.exe" -r:"$BIN/iTextSharp.LGPLv2.Core.dll" -r:"$BIN/BouncyCastle.Crypto.dll" -r:System.Drawing -r:Facades/netstandard.dll "$SRC/make.cs"
+mcs -nologo -out:"$BIN/make-sample.exe" -r:"$BIN/iTextSharp.LGPLv2.Core.dll" -r:System.Drawing -r:Facades/netstandard.dll "$SRC/make.cs"
 mono "$BIN/make-sample.exe" "$OUT"
 rm -rf "$SRC" "$BIN/make-sample.exe"
 echo "sample written to $OUT"

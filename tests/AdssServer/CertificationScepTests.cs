@@ -54,6 +54,14 @@ namespace AdssServer.Tests
                 .Single(c => c.SubjectDN.ToString() == "CN=Scep Device,O=Example");
             Assert.Equal(key.Public, cert.GetPublicKey());
 
+            // the same PKCSReq by GET: its Base64 message (a few KB) holds '+', which must reach the server escaped
+            ScepRequest enrolByGet = new ScepRequest(PublicKey(key), key.Private, ca, "CN=Scep Device 2, O=Example", "tx-4", nonce);
+            enrolByGet.SetChallengePassword("secret");
+            enrolByGet.SetRequestMethod(ScepRequest.GET);
+            ScepResponse issuedByGet = (ScepResponse)enrolByGet.Send(m_fx.BaseUrl);
+            Assert.True(issuedByGet.IsSuccessful(), issuedByGet.GetErrorMessage());
+            Assert.Contains(issuedByGet.GetIssuedCerts(), c => c.Subject.Contains("Scep Device 2"));
+
             ScepRequest get = new ScepRequest(PublicKey(key), key.Private, ca, m_fx.Server.Ca.CaCert.SubjectDN.ToString(), cert.SerialNumber.ToString(), "tx-2", nonce);
             get.SetRequestMethod(ScepRequest.GET);
             ScepResponse fetched = (ScepResponse)get.Send(m_fx.BaseUrl);

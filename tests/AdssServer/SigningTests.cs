@@ -217,6 +217,13 @@ namespace AdssServer.Tests
             OfficeSigningResponse rsp = (OfficeSigningResponse)req.Send(m_url);
             Assert.True(rsp.IsSuccessful(), rsp.GetErrorMessage());
             Assert.Equal("SUCCESSFULL_VERIFICATION", OfficeTestDocs.Verify(rsp.GetDocument(), false, out string part));
+
+            OfficeSigningRequest unknownLine = new OfficeSigningRequest("client", OfficeTestDocs.Make(false), OfficeSigningRequest.MIME_TYPE_EXCEL);
+            unknownLine.SetSetupId("{00000000-0000-0000-0000-000000000000}");
+            unknownLine.SetRequestMode(SigningRequest.DSS);
+            OfficeSigningResponse refused = (OfficeSigningResponse)unknownLine.Send(m_url);
+            Assert.False(refused.IsSuccessful());
+            Assert.Contains("does not exist", refused.GetErrorMessage());
         }
 
         [Fact]

@@ -54,12 +54,12 @@ namespace AdssServer.Tests
             return Tuple.Create(key, gen.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private)));
         }
 
-        private static byte[] Cms(AsymmetricKeyParameter key, X509Certificate cert, byte[] data)
+        private static byte[] Cms(AsymmetricKeyParameter key, X509Certificate cert, byte[] data, bool encapsulate = true)
         {
             CmsSignedDataGenerator gen = new CmsSignedDataGenerator();
             gen.AddSigner(key, cert, CmsSignedGenerator.DigestSha256);
             gen.AddCertificates(X509StoreFactory.Create("Certificate/Collection", new X509CollectionStoreParameters(new[] { cert })));
-            return gen.Generate(new CmsProcessableByteArray(data), true).GetEncoded();
+            return gen.Generate(new CmsProcessableByteArray(data), encapsulate).GetEncoded();
         }
 
         private static void Flip(byte[] data, string inside)
@@ -95,6 +95,16 @@ namespace AdssServer.Tests
             VerificationResponse bad = Verify(VerificationRequest.DSS, new SignatureInfo("s1", cms, SignatureInfo.SIGNED_DOCUMENT_TYPE_PKCS7));
             Assert.Equal("NOT_TRUSTED", bad.GetOverallAssertionStatus());
             Assert.Equal("Invalid", Info(bad, 0).GetSignatureStatus());
+
+            // two detached signatures in one request, each checked against its content hash
+            byte[] first = Encoding.ASCII.GetBytes("first"), second = Encoding.ASCII.GetBytes("second");
+            SignatureInfo s1 = new SignatureInfo("s1", Cms(Ca.SignerKey.Private, Ca.SignerCert, first, false), SignatureInfo.SIGNED_DOCUMENT_TYPE_PKCS7);
+            s1.SetContentHash(DigestUtilities.CalculateDigest("SHA256", first), "http://www.w3.org/2001/04/xmlenc#sha256");
+            SignatureInfo s2 = new SignatureInfo("s2", Cms(Ca.SignerKey.Private, Ca.SignerCert, second, false), SignatureInfo.SIGNED_DOCUMENT_TYPE_PKCS7);
+            s2.SetContentHash(DigestUtilities.CalculateDigest("SHA256", first), "http://www.w3.org/2001/04/xmlenc#sha256");
+            VerificationResponse two = Verify(VerificationRequest.DSS, s1, s2);
+            Assert.True(two.IsSuccessful(), two.GetErrorMessage());
+            Assert.Equal(new[] { "Valid", "Invalid" }, two.GetVerifyInfo().Cast<VerifyInfo>().OrderBy(i => i.GetSignatureId()).Select(i => i.GetSignatureStatus()));
         }
 
         [Fact]
@@ -136,14 +146,18 @@ namespace AdssServer.Tests
             byte[] changed = (byte[])pdf.Clone();
             Flip(changed, "/Producer");
 
-            VerificationResponse r = Verify(VerificationRequest.HTTP,
-                new SignatureInfo("p1", pdf, SignatureInfo.SIGNED_DOCUMENT_TYPE_PDF), new SignatureInfo("p2", changed, SignatureInfo.SIGNED_DOCUMENT_TYPE_PDF));
-            Assert.True(r.IsSuccessful(), r.GetErrorMessage());
-            Assert.Equal("NOT_TRUSTED", r.GetOverallAssertionStatus());
-            VerifyInfo[] infos = r.GetVerifyInfo().Cast<VerifyInfo>().OrderBy(i => i.GetSignatureId()).ToArray();
-            Assert.Equal("Valid", infos[0].GetSignatureStatus());
-            Assert.Equal(Ca.SignerCert.SubjectDN.ToString(), infos[0].GetSignerDN());
-            Assert.Equal("Invalid", infos[1].GetSignatureStatus());
+            // three in a row: each reply must give its connection back
+            for (int n = 0; n < 3; n++)
+            {
+                VerificationResponse r = Verify(VerificationRequest.HTTP,
+                    new SignatureInfo("p1", pdf, SignatureInfo.SIGNED_DOCUMENT_TYPE_PDF), new SignatureInfo("p2", changed, SignatureInfo.SIGNED_DOCUMENT_TYPE_PDF));
+                Assert.True(r.IsSuccessful(), r.GetErrorMessage());
+                Assert.Equal("NOT_TRUSTED", r.GetOverallAssertionStatus());
+                VerifyInfo[] infos = r.GetVerifyInfo().Cast<VerifyInfo>().OrderBy(i => i.GetSignatureId()).ToArray();
+                Assert.Equal("Valid", infos[0].GetSignatureStatus());
+                Assert.Equal(Ca.SignerCert.SubjectDN.ToString(), infos[0].GetSignerDN());
+                Assert.Equal("Invalid", infos[1].GetSignatureStatus());
+            }
         }
 
         // ---- certificate validation ----

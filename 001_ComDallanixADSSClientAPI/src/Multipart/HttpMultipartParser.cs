@@ -29,7 +29,11 @@ namespace Com.Dallanix.ADSS.Client.API.Multipart
 			String strBoundary = strContentType.Substring(iIndex + 9).Split(';')[0].Trim().Trim('"');
 
 			MemoryStream objBody = new MemoryStream();
-			a_objConnection.GetInputStream().CopyTo(objBody);
+			// closing the reply once it is read gives its connection back for the next request
+			using (Stream objInput = a_objConnection.GetInputStream())
+			{
+				objInput.CopyTo(objBody);
+			}
 			Parse(objBody.ToArray(), Encoding.ASCII.GetBytes("--" + strBoundary));
 		}
 

@@ -701,7 +701,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
 
                             if (responseDataNodeList[i]["PKCS10"] != null)
                             {
-                                m_bytePKCS10 = Encoding.ASCII.GetBytes(
+                                m_bytePKCS10 = Convert.FromBase64String(
                                     responseDataNodeList[i]["PKCS10"].InnerText);
                             }
                         }

@@ -149,10 +149,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
                 {
                     httpRequest.SetHeader("Content-Type", ScepResponse.RES_CONTENT_TYPE_PKCSRES);
                     httpRequest.SetBody(Encoding.ASCII.GetBytes(ScepResponse.RES_CONTENT_TYPE_PKCSRES));
-                    // The encoded message is appended to the query string as it is, with no URL
-                    // escaping. Characters such as '+', '/' or '=' in the encoded form reach the
-                    // server unchanged.
-                    String strMessage = Util.Util.Encode(byteSCEP);
+                    String strMessage = Uri.EscapeDataString(Util.Util.Encode(byteSCEP));
                     String strGetUri = "adss/ra/scep?operation=PKIOperation&message=" + strMessage;
                     httpTransporter.setGetUriString(strGetUri);
                 }

@@ -362,6 +362,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 switch (xmlResult.LocalName)
                 {
                     case "ResultMajor":
+                        this.m_strResponseStatus = xmlResult.InnerText;
                         this.m_strResultMajor = xmlResult.InnerText;
                         break;
                     case "ResultMinor":

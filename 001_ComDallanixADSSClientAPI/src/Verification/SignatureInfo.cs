@@ -58,9 +58,25 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
             return m_strDocumentType;
         }
 
+        /// <summary>
+        /// The multi-signature format: "A", "B", "C" or "OTHER".
+        /// </summary>
+        public void SetSignatureFormat(String a_strSignatureFormat)
+        {
+            m_strSignatureFormat = a_strSignatureFormat;
+        }
+
         public String GetSignatureFormat()
         {
             return m_strSignatureFormat;
+        }
+
+        /// <summary>
+        /// The signer certificate as Base64 text.
+        /// </summary>
+        public void SetCertificate(String a_strCertificate)
+        {
+            m_strCertificate = a_strCertificate;
         }
 
         /// <summary>
@@ -69,6 +85,15 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
         public String GetCertificate()
         {
             return m_strCertificate;
+        }
+
+        /// <summary>
+        /// The hash of the signed content, for a detached signature, and its algorithm.
+        /// </summary>
+        public void SetContentHash(byte[] a_arrContentHash, String a_strContentHashAlgorithm)
+        {
+            m_arrContentHash = a_arrContentHash;
+            m_strContentHashAlgorithm = a_strContentHashAlgorithm;
         }
 
         public byte[] GetContentHash()

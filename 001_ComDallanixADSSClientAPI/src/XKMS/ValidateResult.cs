@@ -434,7 +434,7 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
 						break;
 					case "OpaqueClientData":
 						//Zero or more occurrence.
-						m_strOpaqueClientData = objNode.FirstChild.Value;
+						m_strOpaqueClientData = objNode.InnerText;
 						break;
 				} //... switch
 			}
