@@ -27,16 +27,14 @@ namespace AdssServer
         public bool Serve(Exchange ex)
         {
             if (!ex.Path.EndsWith("/scep", StringComparison.OrdinalIgnoreCase)) return false;
-            string op = Query(ex, "operation") ?? "PKIOperation";
+            string op = ex.Request.QueryString["operation"] ?? "PKIOperation";
             if (op == "GetCACert") ex.ReplyBytes(m_certs.Ca.CaCert.GetEncoded(), "application/x-x509-ca-cert");
             else if (op == "GetCACaps") ex.ReplyText("AES\nPOSTPKIOperation\nSHA-256\nSCEPStandard\n", "text/plain");
             else if (op == "PKIOperation")
-                ex.ReplyBytes(CertRep(ex.Request.HttpMethod == "GET" ? Convert.FromBase64String(Query(ex, "message")) : ex.Body), "application/x-pki-message");
+                ex.ReplyBytes(CertRep(ex.Request.HttpMethod == "GET" ? Convert.FromBase64String(ex.Request.QueryString["message"]) : ex.Body), "application/x-pki-message");
             else { ex.Status = 400; ex.ReplyText("Unknown SCEP operation: " + op, "text/plain"); }
             return true;
         }
-
-        private static string Query(Exchange ex, string name) { return ex.Request.QueryString[name]; }
 
         private byte[] CertRep(byte[] message)
         {
