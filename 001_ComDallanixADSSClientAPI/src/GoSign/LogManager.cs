@@ -12,7 +12,7 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign
             // to the first one. A path that cannot be opened throws here and leaves logging off.
             if (m_textWriter == null)
             {
-                m_textWriter = new StreamWriter(a_strLogFilePath, true);
+                m_textWriter = TextWriter.Synchronized(new StreamWriter(a_strLogFilePath, true));
             }
         }
         public static void LogDebug(Type a_objType, String a_strDebugMessage)
