@@ -191,6 +191,7 @@ namespace Com.Dallanix.ADSS.Client.API.OCSP
         {
             try
             {
+                m_iCertStatus = -1;
                 SingleResp objSingleResp = this.GetSingleResponse(a_objTargetCert);
 
                 if (objSingleResp != null)
