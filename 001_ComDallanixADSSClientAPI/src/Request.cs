@@ -136,9 +136,9 @@ namespace Com.Dallanix.ADSS.Client.API
 		{
 			m_strClientPfxPath = a_strPFXFilePath;
 			m_strClientPfxPassword = a_strPassword;
-			// The PFX is loaded into the machine key store as exportable and persisted; the path
+			// The PFX is loaded into the user key store, not exportable and not persisted; the path
 			// and password are kept beside the loaded certificate.
-			m_objSslKey = new X509Certificate2(a_strPFXFilePath, a_strPassword, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+			m_objSslKey = new X509Certificate2(a_strPFXFilePath, a_strPassword, X509KeyStorageFlags.UserKeySet);
 		}
 
 		/** Sets proxy parameters.
