@@ -438,7 +438,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
 						string wantBackOidF = (string)ptr.Current;
 						Asn1EncodableVector wantBackSeqVec = new Asn1EncodableVector();
 						DerObjectIdentifier wantBackOid = new DerObjectIdentifier(wantBackOidF);
-                        DerOctetString replyObjects = null;
+                        DerOctetString replyObjects = new DerOctetString(System.Text.Encoding.ASCII.GetBytes("N/A"));
 						//switch wantback	and create replyObject accordingly
 						if (wantBackOidF.Equals(Constants.id_swb_pkc_cert))
 						{
@@ -768,9 +768,10 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
 
                 // Element 0 of a certificate is the TBSCertificate. When its explicit version is
                 // present, the elements are version, serial, signature, issuer, validity, subject
-                // and subjectPublicKeyInfo, so index 6 is the key info.
+                // and subjectPublicKeyInfo, so index 6 is the key info; without it, index 5.
                 DerSequence derSeqCert = (DerSequence)asn1Cert[0];
-                DerSequence derSeqSubjectPublicKey = (DerSequence)derSeqCert[6];
+                int iKeyIndex = (derSeqCert[0] is Asn1TaggedObject) ? 6 : 5;
+                DerSequence derSeqSubjectPublicKey = (DerSequence)derSeqCert[iKeyIndex];
 
                 return derSeqSubjectPublicKey;
             }
