@@ -1495,6 +1495,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                         for (int cCS = 0; cCS < derCertChecks.Count; cCS++)
                         {
                             DerObjectIdentifier certCheckOid = (DerObjectIdentifier)derCertChecks[cCS];
+                            m_listCertChecks.Add(certCheckOid.Id);
                             // Each iteration overwrites the field, so after the loop it holds the
                             // last OID listed.
                             m_strCertCheckOID = certCheckOid.Id;
