@@ -494,7 +494,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP
                 scvpRequestContent = this.ToSCVP();
 
                 HTTPMessage reqMsg = new HTTPMessage();
-                reqMsg.SetHeader("Content-Type", "application/scvp-vp-request");
+                reqMsg.SetHeader("Content-Type", "application/scvp-cv-request");
                 // The length is taken from the final encoded bytes, after any signing, so it
                 // matches the body exactly.
                 reqMsg.SetHeader("Content-Length", Convert.ToString(scvpRequestContent.Length));
