@@ -84,8 +84,8 @@ namespace Com.Dallanix.ADSS.Client.API.SOAP
 
 			// The version is taken from whatever namespace is bound to the prefix "SOAP". If that
 			// prefix is not bound, the version stays null and Publish falls back to 1.1.
-			string strNamespace = doc.GetNamespaceOfPrefix("SOAP");
-			if(strNamespace != null) 
+			string strNamespace = doc.DocumentElement.GetNamespaceOfPrefix("SOAP");
+			if(!string.IsNullOrEmpty(strNamespace)) 
 			{
 				if(strNamespace.Contains("http://www.w3.org/2003/05/soap-envelope"))
                 {
@@ -338,7 +338,7 @@ namespace Com.Dallanix.ADSS.Client.API.SOAP
 
             // Serialize envelope to memory stream for publishing
             envelopeXmlWriter.WriteStartElement("SOAP", "Envelope",
-                                       "http://www.w3.org/2003/05/soap-envelope/");
+                                       "http://www.w3.org/2003/05/soap-envelope");
             envelopeXmlWriter.WriteStartElement("SOAP", "Header", null);
             /*
              * check header is null or not, if not null include it else not
@@ -354,7 +354,7 @@ namespace Com.Dallanix.ADSS.Client.API.SOAP
             {
                 SOAPFault fault = m_objSoapBody.GetFault();
                 envelopeXmlWriter.WriteStartElement("SOAP", "Fault",
-                                    "http://www.w3.org/2003/05/soap-envelope/");
+                                    "http://www.w3.org/2003/05/soap-envelope");
                 // Code and Reason have no namespace. The code is wrapped in Value, but the reason
                 // is written as bare text with no Text child.
                 envelopeXmlWriter.WriteStartElement("Code");
