@@ -10,6 +10,7 @@ using Org.BouncyCastle.Asn1.Ocsp;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.X509;
 using IssuerAndSerialNumber = Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber;
 
@@ -294,6 +295,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
 				SHA512 objSHA512 = new SHA512Managed();
                 return objSHA512.ComputeHash(a_byteDataToBeHashed);
 			}
+			else if (m_strDigestAlgorithm.Equals("SHA224", StringComparison.InvariantCultureIgnoreCase)) {
+
+				Sha224Digest objSHA224 = new Sha224Digest();
+				objSHA224.BlockUpdate(a_byteDataToBeHashed, 0, a_byteDataToBeHashed.Length);
+				byte[] byteSHA224Hash = new byte[objSHA224.GetDigestSize()];
+				objSHA224.DoFinal(byteSHA224Hash, 0);
+                return byteSHA224Hash;
+			}
             else{
 
                 SHA256 objSHA256 = new SHA256Managed();
@@ -316,9 +325,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
         {
             
         	DerObjectIdentifier signingTimeSignedAttributeOid = new DerObjectIdentifier("1.2.840.113549.1.9.5");			
-			// Uses the local clock. The value is fixed when GetToBeSignedData runs, not when the
+			// Uses the clock in UTC. The value is fixed when GetToBeSignedData runs, not when the
 			// signature is assembled.
-			DerSet signingTimeSignedAttributeSet = new DerSet(new DerGeneralizedTime(System.DateTime.Now));			
+			DerSet signingTimeSignedAttributeSet = new DerSet(new Org.BouncyCastle.Asn1.Cms.Time(System.DateTime.UtcNow));			
 			
 			Asn1EncodableVector signingTimeSignedAttributeVector = new Asn1EncodableVector(new Asn1Encodable[] {signingTimeSignedAttributeOid, signingTimeSignedAttributeSet});
             DerSequence objDerSigningTimeSignedAttribute = new DerSequence(signingTimeSignedAttributeVector);
@@ -798,7 +807,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
 			    return "1.2.840.113549.1.1.5";
 		    }
 		    else if (m_strDigestAlgorithm.Equals("SHA224", StringComparison.InvariantCultureIgnoreCase)) {
-			    return "2.16.840.1.101.3.4.2.4";
+			    return "1.2.840.113549.1.1.14";
 		    }
 		    else if (m_strDigestAlgorithm.Equals("SHA256", StringComparison.InvariantCultureIgnoreCase)) {
 			    return "1.2.840.113549.1.1.11";
