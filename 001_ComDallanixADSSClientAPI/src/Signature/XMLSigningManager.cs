@@ -48,10 +48,30 @@ namespace Com.Dallanix.ADSS.Client.API.Signature
             XmlNodeList signatureNodes = m_objDocument.GetElementsByTagName("Signature");
             m_objSignedXml.LoadXml((XmlElement)signatureNodes[0]);            
 
-            if (!m_objSignedXml.CheckSignature())
+            if (!CheckSignatureWithTrustedCertificate())
             {
                 throw new Exception("Signature verification failed");
             }            
+        }
+
+        private bool CheckSignatureWithTrustedCertificate()
+        {
+            foreach (KeyInfoClause objClause in m_objSignedXml.KeyInfo)
+            {
+                KeyInfoX509Data objX509Data = objClause as KeyInfoX509Data;
+                if (objX509Data == null || objX509Data.Certificates == null)
+                {
+                    continue;
+                }
+                foreach (X509Certificate objCertificate in objX509Data.Certificates)
+                {
+                    if (m_objSignedXml.CheckSignature(new X509Certificate2(objCertificate), false))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
     }
 }
