@@ -875,16 +875,22 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 				using (MemoryStream ms = new MemoryStream(doc))
 				{
 					zip = System.IO.Packaging.Package.Open(ms);
-				}
-
-				//	Loop through all package parts, checking for a digital signature part.
-				//	If such a part is found, the document is already signed.
-				foreach (System.IO.Packaging.PackagePart part in zip.GetParts())
-				{
-					if (part.ContentType.Contains("application/vnd.openxmlformats-package.digital-signature-xmlsignature+xml"))
+					try
 					{
-						bSigned = true;
-						break;
+						//	Loop through all package parts, checking for a digital signature part.
+						//	If such a part is found, the document is already signed.
+						foreach (System.IO.Packaging.PackagePart part in zip.GetParts())
+						{
+							if (part.ContentType.Contains("application/vnd.openxmlformats-package.digital-signature-xmlsignature+xml"))
+							{
+								bSigned = true;
+								break;
+							}
+						}
+					}
+					finally
+					{
+						zip.Close();
 					}
 				}
 			}
