@@ -150,9 +150,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.BO
                 MemoryStream objMemoryStream = new MemoryStream(arrImage);
                 System.Drawing.Image objImg = System.Drawing.Image.FromStream(objMemoryStream);
 
-                System.Drawing.Dimension imageSize = new System.Drawing.Dimension(objImg.Width, objImg.Height);
-                System.Drawing.Dimension calculatedSize = new System.Drawing.Dimension((int)a_sigAppearanceFieldVO.Width,(int)a_sigAppearanceFieldVO.Height);
-                System.Drawing.Dimension scaledSize = ScaleToFit(imageSize, calculatedSize);
+                System.Drawing.Size imageSize = new System.Drawing.Size(objImg.Width, objImg.Height);
+                System.Drawing.Size calculatedSize = new System.Drawing.Size((int)a_sigAppearanceFieldVO.Width,(int)a_sigAppearanceFieldVO.Height);
+                System.Drawing.Size scaledSize = ScaleToFit(imageSize, calculatedSize);
 
                 iTextSharp.text.Image objPdfImg = iTextSharp.text.Image.GetInstance(objImg, null);
                 Rectangle objPdfRectangle1 = ScreenRectToPdfRect(a_sigAppearanceFieldVO, a_pdfTemplate.BoundingBox);
@@ -187,13 +187,13 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.BO
         /// Fits the image inside the box and keeps its aspect ratio. For example, a 400x200 image
         /// in a 100x100 box gives 100x50. An image with zero height or width divides by zero.
         /// </summary>
-        private System.Drawing.Dimension ScaleToFit(System.Drawing.Dimension a_imageDimension, System.Drawing.Dimension a_calDimension)
+        private System.Drawing.Size ScaleToFit(System.Drawing.Size a_imageDimension, System.Drawing.Size a_calDimension)
         {
             if ((a_calDimension.Height * a_imageDimension.Width) > (a_calDimension.Width * a_imageDimension.Height))
             {
-                return new System.Drawing.Dimension((int)a_calDimension.Width, (int)(a_calDimension.Width * a_imageDimension.Height / a_imageDimension.Width));
+                return new System.Drawing.Size((int)a_calDimension.Width, (int)(a_calDimension.Width * a_imageDimension.Height / a_imageDimension.Width));
             }
-            return new System.Drawing.Dimension((int)(a_calDimension.Height * a_imageDimension.Width / a_imageDimension.Height), (int)a_calDimension.Height);
+            return new System.Drawing.Size((int)(a_calDimension.Height * a_imageDimension.Width / a_imageDimension.Height), (int)a_calDimension.Height);
         }
 
         /// <summary>
