@@ -109,11 +109,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     }
                     else if (objEmptySigFieldVO.GetLocation() == TOP_RIGHT)
                     {
-                        // Width and height are then set to the full page values, not 180 by 90.
-                        // For an A4 width of 595, X becomes 415 while the width stays 595.
+                        // For an A4 width of 595, X becomes 415.
                         objEmptySigFieldVO.SetX(pageSize.Width - width);
                         objEmptySigFieldVO.SetY(0);
-                        objEmptySigFieldVO.SetWidth(pageSize.Width);
+                        objEmptySigFieldVO.SetWidth(width);
                         objEmptySigFieldVO.SetHeight(height);
                     }
                     else if (objEmptySigFieldVO.GetLocation() == CENTER)
@@ -137,8 +136,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     {
                         objEmptySigFieldVO.SetX(pageSize.Width - width);
                         objEmptySigFieldVO.SetY(pageSize.Height - height);
-                        objEmptySigFieldVO.SetWidth(pageSize.Width);
-                        objEmptySigFieldVO.SetHeight(pageSize.Height);
+                        objEmptySigFieldVO.SetWidth(width);
+                        objEmptySigFieldVO.SetHeight(height);
                     }
                 }
 
