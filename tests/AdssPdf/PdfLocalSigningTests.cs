@@ -88,6 +88,7 @@ namespace AdssPdf.Tests
             Assert.True(field.IsSignatureCoversWholeDocument());
             Assert.Equal("CN=Test Signer", field.GetSigningCertificate().SubjectDN.ToString());
             Assert.Equal(hash, SHA256.Create().ComputeHash(field.GetSignedPdfContent()));
+            Assert.Single(new PDFParser(new MemoryStream(signer.GetSignedDocument())).GetFilledSignatureFields());
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
         public PDFParser(Stream a_is)
         {
             m_byteArrInputDoc = Com.Dallanix.ADSS.Client.API.Util.Util.ReadStream(a_is);
-            m_objPdfReader = new PdfReader(a_is);
+            m_objPdfReader = new PdfReader(m_byteArrInputDoc);
             m_objAcroFields = m_objPdfReader.AcroFields;
         }
         #endregion
@@ -308,10 +308,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         if (objPdfDictLock != null)
                         {
                             PdfObject type = objPdfDictLock.Get(PdfName.TYPE);
-                            // The field counts as locked only for a /SigFieldLock dictionary whose
-                            // /Action is /All. /Include and /Exclude locks leave the locked flag
-                            // false.
-                            if (type.ToString().Equals("/SigFieldLock"))
+                            // The field counts as locked only for a lock dictionary (its optional
+                            // /Type, when present, is /SigFieldLock) whose /Action is /All.
+                            // /Include and /Exclude locks leave the locked flag false.
+                            if (type == null || type.ToString().Equals("/SigFieldLock"))
                             {
                                 PdfObject action = objPdfDictLock.Get(PdfName.Action);
                                 if (action.ToString().Equals("/All"))
@@ -1359,6 +1359,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 }
                 catch (Exception e)
                 {
+                    m_listAttachments = null;
                     Console.WriteLine(e.StackTrace);
                     throw e;
                 }
