@@ -4,6 +4,7 @@ using Com.Dallanix.ADSS.Client.API.Signing.PDF.Constants;
 using Com.Dallanix.ADSS.Client.API.Signing.PDF.VO;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 
 namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 {
@@ -60,8 +61,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
                     if (m_objXmlTextReader.Name.Equals(Constants.Constants.SIGNATURE_APPERANCE))
                     {   
-                        m_objSigAppearanceSettingsVO.Height = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.HEIGHT)));
-                        m_objSigAppearanceSettingsVO.Width = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.WIDTH)));
+                        m_objSigAppearanceSettingsVO.Height = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.HEIGHT), CultureInfo.InvariantCulture));
+                        m_objSigAppearanceSettingsVO.Width = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.WIDTH), CultureInfo.InvariantCulture));
                         m_objSigAppearanceSettingsVO.Name = m_objXmlTextReader.GetAttribute(Constants.Constants.NAME);
 
                     }
@@ -99,24 +100,23 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                 objSigFieldVO.ShowLabel = Convert.ToBoolean(m_objXmlTextReader.GetAttribute(Constants.Constants.SHOW_LABEL));
 
                                 // Reads the children of one field until the next node named as a
-                                // field, which is either its own end tag or the next field's
-                                // start.
-                                while (m_objXmlTextReader.Read())
+                                // field, which is its own end tag; an empty field element has no
+                                // children and no end tag, so nothing is read for it.
+                                bool blnHasChildren = !m_objXmlTextReader.IsEmptyElement;
+                                while (blnHasChildren && m_objXmlTextReader.Read())
                                 {
 
-                                    // Both the closing tag and a following start tag match here;
-                                    // the outer loop then treats the end tag as a new field, reads
-                                    // null attributes from it and adds it under a null name.
+                                    // The field's closing tag matches here and ends its children.
                                     if (m_objXmlTextReader.Name.Equals(Constants.Constants.FIELD))
                                     {
                                         break;
                                     }
                                     else if (m_objXmlTextReader.Name.Equals(Constants.Constants.POSITION))
                                     {
-                                        objSigFieldVO.Height = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.HEIGHT)));
-                                        objSigFieldVO.Width = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.WIDTH)));
-                                        objSigFieldVO.X = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.X)));
-                                        objSigFieldVO.Y = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.Y)));
+                                        objSigFieldVO.Height = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.HEIGHT), CultureInfo.InvariantCulture));
+                                        objSigFieldVO.Width = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.WIDTH), CultureInfo.InvariantCulture));
+                                        objSigFieldVO.X = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.X), CultureInfo.InvariantCulture));
+                                        objSigFieldVO.Y = Convert.ToSingle(Convert.ToDouble(m_objXmlTextReader.GetAttribute(Constants.Constants.Y), CultureInfo.InvariantCulture));
                                     }
                                     else if (m_objXmlTextReader.Name.Equals(Constants.Constants.VALUE))
                                     {
