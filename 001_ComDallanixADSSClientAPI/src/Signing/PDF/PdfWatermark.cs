@@ -307,9 +307,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     }
 
                     WatermarkImage.SetAbsolutePosition(watermarkRect.Left, watermarkRect.Bottom);
-                    // Scales within the rectangle's right and top coordinates, which equal its
-                    // size only when the rectangle starts at the origin.
-                    WatermarkImage.ScaleToFit(watermarkRect.Right, watermarkRect.Top);
+                    // Scales within the rectangle's width and height.
+                    WatermarkImage.ScaleToFit(watermarkRect.Width, watermarkRect.Height);
                     cb.AddImage(WatermarkImage);
 
                 }
