@@ -83,10 +83,15 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                                             File.WriteAllBytes(strOutput, objPdfSigRes.GetDocument());
                                                         }
                                                     }
+                                                    else
+                                                    {
+                                                        Console.Out.WriteLine("Failed to  sign document");
+                                                        Console.Out.WriteLine("\t Error Code : " + objPdfSigRes.GetErrorCode());
+                                                        Console.Out.WriteLine("\t Error Message : " + objPdfSigRes.GetErrorMessage());
+                                                    }
 
                                                     // Waits for a key press so the console output stays
-                                                    // visible; an unsuccessful reply prints nothing
-                                                    // before this.
+                                                    // visible.
                                                     Console.Read();
                                                 }
                                                 catch (Exception ex)
