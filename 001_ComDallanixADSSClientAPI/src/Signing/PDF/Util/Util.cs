@@ -59,9 +59,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.Util
 		public static String SelectDateType(DateTime a_objDateTime, String a_strDateType)
 		{
 			String l_strTime = null;
-			// The text is always built from the local current time. Mode strings are matched
+			// The text is built from the given date and time. Mode strings are matched
 			// exactly and case-sensitively, and a null mode throws.
-			DateTime l_objDateTime = DateTime.Now;
+			DateTime l_objDateTime = a_objDateTime;
 			if (a_strDateType.Equals("SHORT"))
 			{
 				// Invariant format info keeps day and month names in English and '/' as the date
