@@ -486,11 +486,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                                         ArrayList rvalues = rItem.GetResponseItemValueAsCrlsOrOcspResponses();
                                         if (rvalues != null && rvalues.Count > 0)
                                         {
-                                            lstArrListCRL = rvalues;
-                                            // Hashtable.Add throws ArgumentException if a later
-                                            // item repeats the key, so each id is expected once
-                                            // across all VerifyInfo entries.
-                                            crlNOcspValues.Add("X509CRL", lstArrListCRL);
+                                            // Values of a repeated id across VerifyInfo entries
+                                            // are merged into one list.
+                                            if (lstArrListCRL == null)
+                                            {
+                                                lstArrListCRL = new ArrayList();
+                                                crlNOcspValues.Add("X509CRL", lstArrListCRL);
+                                            }
+                                            lstArrListCRL.AddRange(rvalues);
                                         }
                                     }
                                     if (id.Equals("OCSP", StringComparison.InvariantCultureIgnoreCase))
@@ -502,8 +505,12 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                                         ArrayList rvalues = rItem.GetResponseItemValueAsCrlsOrOcspResponses();
                                         if (rvalues != null && rvalues.Count > 0)
                                         {
-                                            lstArrListOCSP = rvalues;
-                                            crlNOcspValues.Add("OCSP", lstArrListOCSP);
+                                            if (lstArrListOCSP == null)
+                                            {
+                                                lstArrListOCSP = new ArrayList();
+                                                crlNOcspValues.Add("OCSP", lstArrListOCSP);
+                                            }
+                                            lstArrListOCSP.AddRange(rvalues);
                                         }
                                     }
                                 }
@@ -600,12 +607,17 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                             {
                                 XmlNode n1 = ooNode.ChildNodes.Item(0);
                                 XmlNode n2 = n1.ChildNodes.Item(0);
-                                // This path embeds only; XML replies get no PAdES-LTV upgrade even
-                                // when one was requested.
+                                // This path embeds and, when PAdES-LTV was requested, upgrades
+                                // each signature.
                                 if (a_listPdfSigners != null)
                                 {
                                     PDFSigner pdfSigner = (PDFSigner)a_listPdfSigners[i];
-                                    pdfSigner.EmbedSignature(System.Convert.FromBase64String(n2.InnerText));
+                                    byte[] byteArrData = System.Convert.FromBase64String(n2.InnerText);
+                                    pdfSigner.EmbedSignature(byteArrData);
+                                    if (m_strPadesSignatureType != null && m_strPadesSignatureType.Equals(PADES_LTV, StringComparison.InvariantCultureIgnoreCase))
+                                    {
+                                        this.CreatePAdESLTV(pdfSigner, byteArrData);
+                                    }
                                     m_listSignedDocument.Add(pdfSigner.GetSignedDocument());
                                 }
                                 else
