@@ -116,6 +116,19 @@ namespace AdssServer.Tests
             SigningResponse rsp = (SigningResponse)req.Send(m_url);
             Assert.True(rsp.IsSuccessful(), rsp.GetErrorMessage());
             AssertCmsOf(rsp.GetDocument(), data);
+
+            // two documents hashed locally in one request: each keeps its own signer
+            byte[] second = Encoding.UTF8.GetBytes("also hashed on the client");
+            SigningRequest two = new SigningRequest("client", data, SigningRequest.MIME_TYPE_FILE);
+            two.AddDocument(second);
+            two.SetLocalHash(true);
+            two.SetSignerCertificate(cert);
+            two.SetSignerCertificateChain(new System.Security.Cryptography.X509Certificates.X509Certificate2Collection(cert));
+            two.SetRequestMode(SigningRequest.DSS);
+            SigningResponse both = (SigningResponse)two.Send(m_url);
+            Assert.True(both.IsSuccessful(), both.GetErrorMessage());
+            AssertCmsOf((byte[])both.GetDocuments()[0], data);
+            AssertCmsOf((byte[])both.GetDocuments()[1], second);
         }
 
         [Fact]

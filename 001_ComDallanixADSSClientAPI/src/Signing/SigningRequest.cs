@@ -980,6 +980,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                         signer.WriteStartElement( "ns3", "DocumentHash", null );
                         signer.WriteStartElement("ns2", "DigestValue", null);
                         byte[] arr_doc = null;
+                        m_signersList = new ArrayList();
                         arr_doc = computeLocalHash( (byte[])m_listDocToBeSigned[0] );
                         signer.WriteString( Convert.ToBase64String( arr_doc, 0, arr_doc.Length ) );
                         signer.WriteFullEndElement();
@@ -1027,16 +1028,19 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         /// <summary>
         /// Builds a local signer for one document and returns the bytes to be signed remotely. XML
         /// and XADES documents use ASC_XmlSignature, while FILE and CADES documents use
-        /// ASC_CmsSignature. Each call replaces m_signersList with a new list holding only this
-        /// document's signer. When several documents are hashed in turn, the list therefore ends up
-        /// holding the signer of the last one. Mime types are compared case-insensitively. Any
+        /// ASC_CmsSignature. Each call appends this document's signer to m_signersList, creating
+        /// the list if needed. Callers reset the list before hashing a set of documents, so it
+        /// holds one signer per document in list order. Mime types are compared case-insensitively. Any
         /// other mime type returns null and records no signer, and the Base64 conversion in the
         /// callers then throws.
         /// </summary>
         private byte[] computeLocalHash( byte[] a_byteData )
         {
             byte[] arr_hash = null;
-            m_signersList = new ArrayList();
+            if ( m_signersList == null )
+            {
+                m_signersList = new ArrayList();
+            }
 
             if ( m_strMimeType.Equals( MIME_TYPE_XML, StringComparison.InvariantCultureIgnoreCase ) )
             {
@@ -1475,6 +1479,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 
 
             signer.WriteStartElement( "InputDocuments", null );
+            m_signersList = new ArrayList();
 
             for ( int i = 0; i < m_listDocToBeSigned.Count; i++ )
             {
@@ -1666,6 +1671,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             if ( m_bLocalHash )
             {
                 objMsg.SetHeader( HTTPMessageConstants.MIME_TYPE, MIME_TYPE_HASH );
+                m_signersList = new ArrayList();
                 objMsg.SetBody( computeLocalHash( (byte[])m_listDocToBeSigned[0] ) );
             }
             else
@@ -1873,7 +1879,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             if ( m_listDocToBeSigned != null && m_listDocToBeSigned.Count > 0 )
             {
                 // Reset before the loop so that the signer list covers only this send.
-                // computeLocalHash also replaces the list on each call.
+                // computeLocalHash appends one signer per document.
                 if ( m_bLocalHash )
                 {
                     m_signersList = new ArrayList();
