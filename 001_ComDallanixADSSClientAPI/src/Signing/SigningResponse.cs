@@ -131,7 +131,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                     this.m_strOriginatorId = (string)alValues[5];
                     this.m_strSignatureForm = (string)alValues[6];                                      
                 }
-                else
+                else if (alValues.Count >= 6)
                 {
                     this.m_strVerificationURL = (string)alValues[3];
                     this.m_strOriginatorId = (string)alValues[4];
