@@ -152,7 +152,7 @@ namespace Com.Dallanix.ADSS.Client.API.Util
             {
                 foreach (SignatureLineContent sigline in signatureLines)
                 {
-                    if (sigline.SignerEmail.Equals(a_strEmail) || sigline.SetupID.Equals(a_strEmail))
+                    if ((sigline.SignerEmail != null && sigline.SignerEmail.Equals(a_strEmail)) || sigline.SetupID.Equals(a_strEmail))
                     {
                         m_strSetupId = sigline.SetupID;
                         break;
