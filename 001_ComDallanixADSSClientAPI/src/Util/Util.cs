@@ -289,9 +289,9 @@ namespace Com.Dallanix.ADSS.Client.API.Util
                 using (XmlTextWriter tx = new XmlTextWriter(sw))
                 {
                     d.WriteTo(tx);
-                    // ASCII encoding turns every non-ASCII character into '?', so text outside
-                    // ASCII is not preserved in the result.
-                    ASCIIEncoding encoding = new ASCIIEncoding();
+                    // UTF-8 encoding keeps every character of the serialized text, including
+                    // text outside ASCII.
+                    UTF8Encoding encoding = new UTF8Encoding();
                     return encoding.GetBytes(sw.ToString());
                 }
             }
@@ -365,9 +365,9 @@ namespace Com.Dallanix.ADSS.Client.API.Util
             if (nl != null && nl.Count > 0)
             {
                 XmlElement el = (XmlElement)nl.Item(0);
-                // Takes the value of the first child only; an element with no children throws
-                // NullReferenceException, and a child element yields null.
-                textValue = el.FirstChild.Value;
+                // Takes the value of the first child only; an element with no children yields
+                // null, and a child element yields null.
+                textValue = el.FirstChild != null ? el.FirstChild.Value : null;
             }
             return textValue;
         }
@@ -602,9 +602,9 @@ namespace Com.Dallanix.ADSS.Client.API.Util
                 if (content.Contains("="))
                 {
 
-                    // Only the text between the first and second '=' is kept as the value, so
-                    // "a=b=c" stores "b"; keys and values are not trimmed.
-                    string[] keyToPair = content.Split("=".ToCharArray());
+                    // The line is split at the first '=' only, so "a=b=c" stores "b=c"; keys
+                    // and values are not trimmed.
+                    string[] keyToPair = content.Split("=".ToCharArray(), 2);
                     // Add throws ArgumentException when a key appears twice in the file.
                     htProp.Add(keyToPair[0], keyToPair[1]);
                 }
