@@ -34,9 +34,9 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
         {
             this.m_strCertificateId = a_strCertificateId;
             this.m_strCertificateType = a_strCertificateType;
-            // This constructor leaves m_listRespondWithItems null, so GetRespondWithItems returns
-            // null for instances built from a file path.
+            // This constructor reads the certificate bytes from the given file path.
             this.m_byteCertificateToValidate = Util.Util.ReadFile(a_strFilePath);
+            this.m_listRespondWithItems = new ArrayList();
             this.m_bHistoricalValidation = false;
         }
 
