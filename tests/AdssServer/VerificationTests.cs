@@ -131,6 +131,10 @@ namespace AdssServer.Tests
             Assert.Equal("Valid", Info(r, 0).GetSignatureStatus());
             Assert.Equal("Invalid", Info(r, 1).GetSignatureStatus());
             Assert.Contains("trusted CA", Info(r, 1).GetFailureReason());
+
+            // text outside ASCII reaches the server over HTTP as it was signed
+            byte[] accented = new SigningCrypto(Ca).SignXml(Encoding.UTF8.GetBytes("<order><item>Crème brûlée</item></order>"));
+            Assert.Equal("Valid", Info(Verify(VerificationRequest.HTTP, new SignatureInfo("x3", accented, SignatureInfo.SIGNED_DOCUMENT_TYPE_XML)), 0).GetSignatureStatus());
         }
 
         [Fact]

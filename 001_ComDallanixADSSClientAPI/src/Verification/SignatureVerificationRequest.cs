@@ -577,14 +577,13 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                     else if (Info.GetXmlSignature() != null)
                     {
                         // With a content hash, the XML signature text is sent as-is with no
-                        // parsing. The bytes are taken as ASCII here, while the branches below use
-                        // UTF-8.
+                        // parsing. The bytes are taken as UTF-8 here, as in the branches below.
                         if (Info.GetContentHash() != null)
                         {
                                 VerifySignatureRequest.WriteStartElement("SignatureObject");
                                 VerifySignatureRequest.WriteStartElement("Base64Signature");
                                 VerifySignatureRequest.WriteAttributeString("Type", Info.GetDocumentType());
-                                VerifySignatureRequest.WriteString(Convert.ToBase64String(Encoding.ASCII.GetBytes(Info.GetXmlSignature())));
+                                VerifySignatureRequest.WriteString(Convert.ToBase64String(Encoding.UTF8.GetBytes(Info.GetXmlSignature())));
                                 VerifySignatureRequest.WriteEndElement();
                                 VerifySignatureRequest.WriteEndElement();
                                 VerifySignatureRequest.WriteStartElement("InputDocuments");
@@ -748,7 +747,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                         VerifySignatureRequest.WriteAttributeString("Id", objSignatureInfo.GetSignatureId());
                         VerifySignatureRequest.WriteStartElement("Base64Signature");
                         VerifySignatureRequest.WriteAttributeString("Type", objSignatureInfo.GetDocumentType());
-                        VerifySignatureRequest.WriteString(Convert.ToBase64String(Encoding.ASCII.GetBytes(objSignatureInfo.GetXmlSignature())));
+                        VerifySignatureRequest.WriteString(Convert.ToBase64String(Encoding.UTF8.GetBytes(objSignatureInfo.GetXmlSignature())));
                         VerifySignatureRequest.WriteEndElement();
                         VerifySignatureRequest.WriteEndElement();
                     }
@@ -761,7 +760,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
 
         /// <summary>
         /// One ns6:Signature per extracted Office signature line, with the line's SetupID as Id and
-        /// its signature XML as ASCII bytes. All entries use the type of the enclosing document.
+        /// its signature XML as UTF-8 bytes. All entries use the type of the enclosing document.
         /// </summary>
         private void WriteSignatureObjectForOffice(XmlWriter VerifySignatureRequest, List<SignatureLineContent> a_listOfficeSigs, SignatureInfo Info)
         {
@@ -775,7 +774,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                 {
                     String setupId = _signature.SetupID;
                     String xmlsignature = _signature.SignatureXml;
-                    Byte[] _signatureBytes = System.Text.Encoding.ASCII.GetBytes(xmlsignature);
+                    Byte[] _signatureBytes = System.Text.Encoding.UTF8.GetBytes(xmlsignature);
 
                     VerifySignatureRequest.WriteStartElement("ns6", "Signature", null);
                     VerifySignatureRequest.WriteAttributeString("Id", setupId);
@@ -1239,7 +1238,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                     // it directly.
                     if (Info.GetDocumentType().Equals(SignatureInfo.SIGNED_DOCUMENT_TYPE_XML))
                     {
-                        a_objHttpMultipartComposer.SetParameter("Part " + (i+1), PartHeaders, Encoding.ASCII.GetBytes(Info.GetXmlSignature()));
+                        a_objHttpMultipartComposer.SetParameter("Part " + (i+1), PartHeaders, Encoding.UTF8.GetBytes(Info.GetXmlSignature()));
                     }
                     else if(Info.GetDocumentType().Equals(SignatureInfo.SIGNED_DOCUMENT_TYPE_XAdES))
                     {
@@ -1282,7 +1281,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                 System.Collections.Hashtable _part = new System.Collections.Hashtable();
                 _part.Add("Content-Type", "signature/" + a_objSigInfo.GetDocumentType());
                 _part.Add("Content-ID", setupId);
-                a_objHttpMultipartComposer.SetParameter("Part " + (_iPartNumber + 1), _part, System.Text.Encoding.ASCII.GetBytes(xmlsignature));
+                a_objHttpMultipartComposer.SetParameter("Part " + (_iPartNumber + 1), _part, System.Text.Encoding.UTF8.GetBytes(xmlsignature));
                 ++_iPartNumber;
             }
         }
