@@ -85,15 +85,18 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
                     // A null namespace with prefix ns3 relies on the ns3 declaration already in
                     // scope from the root element.
                     objCompoundRequest.WriteStartElement("ns3", "ValidateRequest", null);
-                    // Each inner request repeats the compound's own Id and Service, not values
-                    // from the inner request, so all items share one Id.
-                    if (m_strRequestId != null && !m_strRequestId.Equals(""))
+                    // Each inner request carries its own Id and Service, taken from the inner
+                    // request's own XML form.
+                    XmlElement xInnerRequest = objValidateRequest.ToXML().DocumentElement;
+                    string strInnerId = xInnerRequest.GetAttribute("Id");
+                    string strInnerService = xInnerRequest.GetAttribute("Service");
+                    if (strInnerId != null && !strInnerId.Equals(""))
                     {
-                        objCompoundRequest.WriteAttributeString("Id", m_strRequestId);
+                        objCompoundRequest.WriteAttributeString("Id", strInnerId);
                     }
-                    if (m_strRespondAddress != null && !m_strRespondAddress.Equals(""))
+                    if (strInnerService != null && !strInnerService.Equals(""))
                     {
-                        objCompoundRequest.WriteAttributeString("Service", m_strRespondAddress);
+                        objCompoundRequest.WriteAttributeString("Service", strInnerService);
                     }
                     objValidateRequest.GetValidateRequestType(objCompoundRequest);
 
