@@ -99,7 +99,7 @@ namespace RalleNia
                 {
                     if (_parentNode.ChildNodes[i].Name == "v:shape")
                     {
-                        if (_parentNode.ChildNodes[i].Attributes["type"].Value.Contains("_x0000_t75"))
+                        if (_parentNode.ChildNodes[i].Attributes["type"] != null && _parentNode.ChildNodes[i].Attributes["type"].Value.Contains("_x0000_t75"))
                         {
                             found = true;
                             return _parentNode.ChildNodes[i];
@@ -143,10 +143,10 @@ namespace RalleNia
                     {
                         XmlAttributeCollection _col = _found_sig_line.Attributes;
 
-                        string _alt = _col["alt"].Value;
+                        string _alt = _col["alt"] != null ? _col["alt"].Value : "";
 
                         /* Create Content object */
-                        if (_found_sig_line.HasChildNodes)
+                        if (_found_sig_line.HasChildNodes && _found_sig_line["o:signatureline"] != null && _found_sig_line["o:signatureline"].Attributes["id"] != null)
                         {
                             XmlNode _image_data = _found_sig_line["v:imagedata"];
                             XmlNode _lock = _found_sig_line["o:lock"];
@@ -175,7 +175,7 @@ namespace RalleNia
                                 _content.SignerName = "";
                             }
 
-                            _content.ProviderId = _padding.Attributes["provid"].Value;
+                            _content.ProviderId = _padding.Attributes["provid"] != null ? _padding.Attributes["provid"].Value : "";
 
 
                             if (_padding.Attributes["o:suggestedsigner2"] != null)
@@ -226,6 +226,31 @@ namespace RalleNia
             using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
             {
                 return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// Checks the signature value of a signature XML against the key in its KeyInfo
+        /// </summary>
+        /// <param name="_sigXml">Signature XML as a string</param>
+        /// <returns>true if the signature value is valid</returns>
+        private bool CheckSignatureValue(string _sigXml)
+        {
+            try
+            {
+                XmlDocument _doc = new XmlDocument();
+                _doc.XmlResolver = null;
+                _doc.PreserveWhitespace = true;
+                _doc.LoadXml(_sigXml);
+
+                SignedXml _signedXml = new SignedXml(_doc);
+                _signedXml.LoadXml(_doc.DocumentElement);
+                return _signedXml.CheckSignature();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogException(ex);
+                return false;
             }
         }
 
@@ -340,7 +365,7 @@ namespace RalleNia
                     string[] _Part_ID_Split = _part.Uri.OriginalString.Split('/');
 
                     /* Find the Signature Line node */
-                    if (!FindSignatureLine(_Part_ID_Split[_Part_ID_Split.Length - 1], _doc_1, ref _err))
+                    if (!FindSignatureLine(_Part_ID_Split[_Part_ID_Split.Length - 1], _doc_1, ref _err) && _err != AscOSDKVerifyError.SIGLINE_NOT_FOUND)
                     {
                         _logger.LogError("No SignatureLine Found");
 
@@ -393,7 +418,11 @@ namespace RalleNia
                         _details.SignatureXml = _part_info.originalXml;
 
                         /* Get ready for figuring Package Object */
-                        ParsePackageObject(_details.SignatureXml, ref _details.lstPackageObject);
+                        if (!ParsePackageObject(_details.SignatureXml, ref _details.lstPackageObject))
+                        {
+                            _logger.LogError("Package Object could not be parsed for " + _sigLine.OfficeID);
+                            continue;
+                        }
 
                         _details.SignaturLine = _sigLine;
 
@@ -477,7 +506,9 @@ namespace RalleNia
 
                                         _part_info.partStream.Position = 0;
                                         byte[] _fileByteArray = new byte[_part_info.partStream.Length];
-                                        _part_info.partStream.Read(_fileByteArray, 0, Convert.ToInt32(_part_info.partStream.Length));
+                                        int _offset = 0, _read;
+                                        while (_offset < _fileByteArray.Length && (_read = _part_info.partStream.Read(_fileByteArray, _offset, _fileByteArray.Length - _offset)) > 0)
+                                            _offset += _read;
 
                                         /* Populate data info */
                                         _details.SignaturePartHash = Convert.ToBase64String(_algo.ComputeHash(_fileByteArray));
@@ -500,7 +531,9 @@ namespace RalleNia
                                 {
                                     _part_info.partStream.Position = 0;
                                     byte[] _fileByteArray = new byte[_part_info.partStream.Length];
-                                    _part_info.partStream.Read(_fileByteArray, 0, Convert.ToInt32(_part_info.partStream.Length));
+                                    int _offset = 0, _read;
+                                    while (_offset < _fileByteArray.Length && (_read = _part_info.partStream.Read(_fileByteArray, _offset, _fileByteArray.Length - _offset)) > 0)
+                                        _offset += _read;
 
                                     /* Populate data info */
                                     _details.SignaturePartHash = Convert.ToBase64String(_algo.ComputeHash(_fileByteArray));
@@ -517,6 +550,13 @@ namespace RalleNia
                         SignatureStructure.Add(_details);
                     }
                 }
+            }
+
+            if (preferredHashAlgoObject == null)
+            {
+                _logger.LogError("No Signature Found for the SignatureLine(s)");
+                InternalError = _error = AscOSDKVerifyError.NO_SIGNATURE_FOUND;
+                return false;
             }
 
             _logger.LogMessage("Processing Document Content");
@@ -858,7 +898,9 @@ namespace RalleNia
 
                         byte[] _fileByteArray = new byte[_stream.Length];
 
-                        _stream.Read(_fileByteArray, 0, Convert.ToInt32(_stream.Length));
+                        int _offset = 0, _read;
+                        while (_offset < _fileByteArray.Length && (_read = _stream.Read(_fileByteArray, _offset, _fileByteArray.Length - _offset)) > 0)
+                            _offset += _read;
 
                         _details.PartHash = Convert.ToBase64String(preferredHashAlgoObject.ComputeHash(_fileByteArray));
 
@@ -1051,6 +1093,13 @@ namespace RalleNia
 
                     _counterSigPartlst.Clear();
                 }
+            }
+
+            if (!CheckSignatureValue(signatureObj.SignatureXml))
+            {
+                _logger.LogError("Signature value is invalid for SetupID:" + signatureObj.SetupID);
+                HashMismatchPart = signatureObj.SignatureUri.ToString();
+                return false;
             }
 
             /* Verify Main Signature */
