@@ -76,7 +76,7 @@ namespace RalleNia
                     {
                         if (_parentNode.ChildNodes[i].Name == "v:shape")
                         {
-                            if (_parentNode.ChildNodes[i].Attributes["type"].Value.Contains("_x0000_t75"))
+                            if (_parentNode.ChildNodes[i].Attributes["type"] != null && _parentNode.ChildNodes[i].Attributes["type"].Value.Contains("_x0000_t75"))
                             {
                                 found = true;
                                 return _parentNode;
@@ -188,7 +188,8 @@ namespace RalleNia
                                     }
                                     if (
                                         (_signatureAlt.Length > 0) &&
-                                        (_signaureElementNode.HasChildNodes)
+                                        (_signaureElementNode.HasChildNodes) &&
+                                        (_signaureElementNode["o:signatureline"] != null)
                                        )
                                     {
                                         XmlNode _signatureElementImageData = _signaureElementNode["v:imagedata"];
@@ -516,7 +517,9 @@ namespace RalleNia
                                         _signatureStrcut.CounterSignatures.Add(_counterSignUri);
                                         _partInfo.partStream.Position = 0;
                                         Byte[] _signatureContent = new byte[_partInfo.partStream.Length];
-                                        _partInfo.partStream.Read(_signatureContent, 0, Convert.ToInt32(_partInfo.partStream.Length));
+                                        int _offset = 0, _read;
+                                        while (_offset < _signatureContent.Length && (_read = _partInfo.partStream.Read(_signatureContent, _offset, _signatureContent.Length - _offset)) > 0)
+                                            _offset += _read;
                                         _signatureStrcut.SignaturePartHash = Convert.ToBase64String(_hashObject.ComputeHash(_signatureContent));
                                         _signatureStrcut.PreferredHashAlgo = _preferredHashAlgo;
                                     }
@@ -531,7 +534,9 @@ namespace RalleNia
                                 {
                                     _partInfo.partStream.Position = 0;
                                     Byte[] _signatureContent = new byte[_partInfo.partStream.Length];
-                                    _partInfo.partStream.Read(_signatureContent, 0, Convert.ToInt32(_partInfo.partStream.Length));
+                                    int _offset = 0, _read;
+                                    while (_offset < _signatureContent.Length && (_read = _partInfo.partStream.Read(_signatureContent, _offset, _signatureContent.Length - _offset)) > 0)
+                                        _offset += _read;
                                     _signatureStrcut.SignaturePartHash = Convert.ToBase64String(_hashObject.ComputeHash(_signatureContent));
                                     _signatureStrcut.PreferredHashAlgo = _preferredHashAlgo;
                                 }
@@ -790,7 +795,9 @@ namespace RalleNia
                         _partInfo.HashAlgo = preferredHashAlgo;
                         Stream _ws = _mainDocPackageParts.GetStream();
                         Byte[] _binData = new byte[_ws.Length];
-                        _ws.Read(_binData, 0, Convert.ToInt32(_ws.Length));
+                        int _offset = 0, _read;
+                        while (_offset < _binData.Length && (_read = _ws.Read(_binData, _offset, _binData.Length - _offset)) > 0)
+                            _offset += _read;
                         _partInfo.PartHash = Convert.ToBase64String(preferredHashAlgoObject.ComputeHash(_binData));
 
                         lstPartsHashINfo.Add(_partInfo);
