@@ -117,6 +117,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
 
             Hide();
             Controller.GoToStep(AutomaticSigningSteps.Cancelled);
+            FormClosing -= SigningFormQuestion_FormClosing;
             Close();
         }
 
@@ -128,6 +129,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
             {
                 Hide();
                 var enteredPincode = TokenInputBox.Show("Voor het ondertekenen met Dallanix moet u een pincode opgeven om uw identiteit te bewijzen", "Pincode opgeven", string.Empty, "");
+                FormClosing -= SigningFormQuestion_FormClosing;
                 Close();
 
                 // A null or empty PIN counts as a cancel, and nothing is stored in State.
