@@ -18,6 +18,11 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
         /// </summary>
         private static SplashForm splashForm;
 
+        /// <summary>
+        /// Set once the splash has been shown, so HideAsync can close it from then on.
+        /// </summary>
+        private static readonly ManualResetEventSlim splashReady = new ManualResetEventSlim(false);
+
         public SplashForm()
         {
             Width = 662;
@@ -41,6 +46,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
             var thread = new Thread(() =>
             {
                 splashForm = new SplashForm();
+                splashForm.Shown += (sender, e) => splashReady.Set();
                 Application.Run(splashForm);
             });
 
@@ -51,18 +57,19 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
 
         public void HideAsync()
         {
-            // Does nothing if the splash thread has not yet assigned the instance.
-            if (splashForm != null)
+            // Waits until the splash thread has shown the window before closing it.
+            Task.Run(() =>
             {
-                Task.Run(() =>
+                splashReady.Wait();
+                if (splashForm != null)
                 {
                     // Invoke runs Close on the splash's own thread. That ends its Application.Run
                     // loop.
                     splashForm.Invoke(new Action(splashForm.Close));
                     splashForm.Dispose();
                     splashForm = null;
-                });
-            }
+                }
+            });
         }
 
         private void InitializeComponent()
