@@ -72,6 +72,12 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
                         Hide();
                         Close();
                     }));
+            else
+            {
+                State.PropertyChanged -= HandleStateChanges;
+                Hide();
+                Close();
+            }
         }
 
 
