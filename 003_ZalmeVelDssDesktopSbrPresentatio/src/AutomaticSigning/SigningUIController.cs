@@ -28,7 +28,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning
         private readonly IEventLogger _logger;
         private readonly IApplicationSettings _settings;
         private readonly IResolver _resolver;
-        private readonly IHearthBeatTimer _timmy;
+        private readonly IHearthBeatTimer _heartbeatTimer;
         private readonly ISplashForm _splashForm;
         private readonly IZalmeVelLicenseValidator _validator;
 
@@ -45,7 +45,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning
             _logger = logger;
             _settings = settings;
             _resolver = resolver;
-            _timmy = timer;
+            _heartbeatTimer = timer;
             _splashForm = splashForm;
             _validator = validator;
             _logger.Debug("--> Application startup");
@@ -121,7 +121,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning
                     {
                         // StepDone runs inside the UI invoke, so DownloadDocuments starts on the
                         // UI thread.
-                        _timmy.StartHeartBeat();
+                        _heartbeatTimer.StartHeartBeat();
                         StepDone();
                     });
                     break;
@@ -214,7 +214,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning
                     // Destroy everything
                     _splashForm.HideAsync();
                     // Cleanup runs before the main form is closed.
-                    _timmy.StopHeartBeat();
+                    _heartbeatTimer.StopHeartBeat();
                     _settings.ClearTempDirectory();
 
                     InvokeOnUI(() => { _mainForm.Close(); });

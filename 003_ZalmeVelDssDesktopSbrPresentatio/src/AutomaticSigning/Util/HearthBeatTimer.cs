@@ -14,7 +14,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
       private readonly IAutomaticSigningState _state;
       private readonly IEventLogger _logger;
       private readonly IServiceClientFactory _clientFactory;
-      private Timer _timmy;
+      private Timer _heartbeatTimer;
 
       private YouSignSbrArguments Arguments => _state.StartupArguments;
 
@@ -28,10 +28,10 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
 
       public void StartHeartBeat()
       {
-         _timmy = new Timer();
-         _timmy.Interval = _settings.HeartbeatTimeSeconds * 1000;
-         _timmy.Elapsed += (s, e) => { UpdateHeartBeat(); };
-         _timmy.Start();
+         _heartbeatTimer = new Timer();
+         _heartbeatTimer.Interval = _settings.HeartbeatTimeSeconds * 1000;
+         _heartbeatTimer.Elapsed += (s, e) => { UpdateHeartBeat(); };
+         _heartbeatTimer.Start();
       }
 
       /// <summary>
@@ -41,16 +41,16 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
       /// </summary>
       private void UpdateHeartBeat()
       {
-         _timmy.Enabled = false;
+         _heartbeatTimer.Enabled = false;
          try
          {
             UpdateHeartBeatInternal();
-            _timmy.Enabled = true;
+            _heartbeatTimer.Enabled = true;
          }
          catch (Exception e)
          {
             _logger.Error(e);
-            _timmy.Enabled = false;
+            _heartbeatTimer.Enabled = false;
          }
       }
 
@@ -69,7 +69,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
 
       public void StopHeartBeat()
       {
-         _timmy?.Stop();
+         _heartbeatTimer?.Stop();
       }
    }
 }
