@@ -8,9 +8,9 @@ namespace RalleNia
         private string _filePath;
         public Logger()
         {
-            string ss_app_data = System.IO.Path.GetTempPath();                
-            ss_app_data += "ASCOfficeSigning\\";
-            DirectoryInfo tmp_di = Directory.CreateDirectory(ss_app_data);
+            string logFolder = System.IO.Path.GetTempPath();                
+            logFolder += "ASCOfficeSigning\\";
+            DirectoryInfo tmp_di = Directory.CreateDirectory(logFolder);
             DateTime ds_current_date = DateTime.Now;
 
             string ss_file_name = "";
@@ -20,7 +20,7 @@ namespace RalleNia
             ss_file_name += ds_current_date.Year.ToString() + ds_current_date.Month.ToString() + ds_current_date.Day.ToString() + "_";
             ss_file_name += Guid.NewGuid();
             ss_file_name += ".log";
-            _filePath = ss_app_data + ss_file_name;
+            _filePath = logFolder + ss_file_name;
 
             // Opening with append set to true means a file with the same name gets extended rather
             // than overwritten. It also creates the file if it does not exist.

@@ -83,7 +83,7 @@ namespace RalleNia
         /// <param name="_parentNode">Parent node in which to search for the wPict node</param>
         /// <param name="found">true if element found, false if not found</param>
         /// <returns>The wPict xmlNode</returns>
-        private XmlNode GetWPictElement(XmlNode _parentNode, out bool found)
+        private XmlNode GetImageShapeElement(XmlNode _parentNode, out bool found)
         {
             if (_parentNode.HasChildNodes)
             {
@@ -92,8 +92,6 @@ namespace RalleNia
                     found = true;
                     return _parentNode;
                 }
-
-                XmlNodeList nodes = _parentNode.ChildNodes;
 
                 for (int i = 0; i < _parentNode.ChildNodes.Count; i++)
                 {
@@ -137,7 +135,7 @@ namespace RalleNia
             {
                 for(int i=0; i< _root.ChildNodes.Count; i++)
                 {
-                    _found_sig_line = GetWPictElement(_root.ChildNodes[i], out _found);
+                    _found_sig_line = GetImageShapeElement(_root.ChildNodes[i], out _found);
 
                     if(_found)
                     {
@@ -149,38 +147,37 @@ namespace RalleNia
                         if (_found_sig_line.HasChildNodes && _found_sig_line["o:signatureline"] != null && _found_sig_line["o:signatureline"].Attributes["id"] != null)
                         {
                             XmlNode _image_data = _found_sig_line["v:imagedata"];
-                            XmlNode _lock = _found_sig_line["o:lock"];
 
-                            XmlNode _padding = _found_sig_line["o:signatureline"];
+                            XmlNode _sigLineElement = _found_sig_line["o:signatureline"];
 
                             SignatureLineContent _content = new SignatureLineContent();
 
-                            _content.OfficeID = _padding.Attributes["id"].Value;
+                            _content.OfficeID = _sigLineElement.Attributes["id"].Value;
 
-                            if (_padding.Attributes["o:suggestedsigneremail"] != null)
+                            if (_sigLineElement.Attributes["o:suggestedsigneremail"] != null)
                             {
-                                _content.SignerEmail = _padding.Attributes["o:suggestedsigneremail"].Value;
+                                _content.SignerEmail = _sigLineElement.Attributes["o:suggestedsigneremail"].Value;
                             }
                             else
                             {
                                 _content.SignerEmail = "";
                             }
 
-                            if (_padding.Attributes["o:suggestedsigner"] != null)
+                            if (_sigLineElement.Attributes["o:suggestedsigner"] != null)
                             {
-                                _content.SignerName = _padding.Attributes["o:suggestedsigner"].Value;
+                                _content.SignerName = _sigLineElement.Attributes["o:suggestedsigner"].Value;
                             }
                             else
                             {
                                 _content.SignerName = "";
                             }
 
-                            _content.ProviderId = _padding.Attributes["provid"] != null ? _padding.Attributes["provid"].Value : "";
+                            _content.ProviderId = _sigLineElement.Attributes["provid"] != null ? _sigLineElement.Attributes["provid"].Value : "";
 
 
-                            if (_padding.Attributes["o:suggestedsigner2"] != null)
+                            if (_sigLineElement.Attributes["o:suggestedsigner2"] != null)
                             {
-                                _content.SuggestedSignerRole = _padding.Attributes["o:suggestedsigner2"].Value;
+                                _content.SuggestedSignerRole = _sigLineElement.Attributes["o:suggestedsigner2"].Value;
                             }
                             else
                             {
@@ -352,12 +349,11 @@ namespace RalleNia
                 if (_part.Uri.OriginalString.Contains("/xl/drawings/vmlDrawing"))
                 {
                     /* Create XML doc inside */
-                    XmlDocument _doc_1 = new XmlDocument();
-                    _doc_1.XmlResolver = null;
-                    _doc_1.PreserveWhitespace = false;
+                    XmlDocument _vmlDoc = new XmlDocument();
+                    _vmlDoc.XmlResolver = null;
+                    _vmlDoc.PreserveWhitespace = false;
 
-                    Stream _stream1 = _part.GetStream();
-                    _doc_1.Load(_stream1);
+                    _vmlDoc.Load(_part.GetStream());
 
                     AscOSDKVerifyError _err = AscOSDKVerifyError.INVALID_SETUP_ID;
 
@@ -365,7 +361,7 @@ namespace RalleNia
                     string[] _Part_ID_Split = _part.Uri.OriginalString.Split('/');
 
                     /* Find the Signature Line node */
-                    if (!FindSignatureLine(_Part_ID_Split[_Part_ID_Split.Length - 1], _doc_1, ref _err) && _err != AscOSDKVerifyError.SIGLINE_NOT_FOUND)
+                    if (!FindSignatureLine(_Part_ID_Split[_Part_ID_Split.Length - 1], _vmlDoc, ref _err) && _err != AscOSDKVerifyError.SIGLINE_NOT_FOUND)
                     {
                         _logger.LogError("No SignatureLine Found");
 
@@ -684,7 +680,7 @@ namespace RalleNia
                         _details.HashAlgo = preferredHashAlgo;
 
                         /* Find in document and extract all elements */
-                        List<string> _i = new List<string>();
+                        List<string> _keptRelIds = new List<string>();
 
                         bool _is_workbookxml_rels = false;
                         bool _is_pkg_rels = false;
@@ -726,58 +722,58 @@ namespace RalleNia
                         List<SortXmlNodes> _lstSortableNodes = new List<SortXmlNodes>();
 
                         XmlElement _new_doc_elem = _doc.DocumentElement;
-                        bool _found_compliance = false;
+                        bool _isExcluded = false;
 
                         /* Sort */
                         for (int i = 0; i < _nodeCol.Count; i++)
                         {
-                            XmlNode _y_temp = _nodeCol[i];
+                            XmlNode _relNode = _nodeCol[i];
 
-                            _id = _y_temp.Attributes.GetNamedItem("Id").Value;
-                            _type = _y_temp.Attributes.GetNamedItem("Type").Value;
-                            _target = _y_temp.Attributes.GetNamedItem("Target").Value;
+                            _id = _relNode.Attributes.GetNamedItem("Id").Value;
+                            _type = _relNode.Attributes.GetNamedItem("Type").Value;
+                            _target = _relNode.Attributes.GetNamedItem("Target").Value;
 
                             /* If workbook rels doc remove the excluded relationships */
                             if (_is_workbookxml_rels)
                             {
-                                if (_y_temp.NodeType == XmlNodeType.Element)
+                                if (_relNode.NodeType == XmlNodeType.Element)
                                 {
                                     /* case-1:- Customized XML Mapping */
                                     if (_type.Contains("http://schemas.openxmlformats.org/officeDocument/2006/relationships/customXml"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
                                     else if (_type.Contains("http://schemas.openxmlformats.org/officeDocument/2006/relationships/extended-properties"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
                                     else if (_type.Contains("http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
                                     else if (_type.Contains("http://schemas.openxmlformats.org/package/2006/relationships/digital-signature/origin"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
                                     else if (_type.Contains("http://schemas.openxmlformats.org/package/2006/relationships/metadata/thumbnail"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
                                     else if (_type.Contains("http://schemas.openxmlformats.org/officeDocument/2006/relationships/presProps"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
                                     else if (_type.Contains("http://schemas.openxmlformats.org/officeDocument/2006/relationships/viewProps"))
                                     {
-                                        _found_compliance = true;
+                                        _isExcluded = true;
                                     }
 
                                     /* remove if withdrawn */
-                                    if (_found_compliance)
+                                    if (_isExcluded)
                                     {
-                                        _found_compliance = false;
+                                        _isExcluded = false;
 
-                                        _new_doc_elem.RemoveChild(_y_temp);
+                                        _new_doc_elem.RemoveChild(_relNode);
                                         i--;
                                     }
                                     else
@@ -792,16 +788,16 @@ namespace RalleNia
                                         }
 
                                         //Sortable List
-                                        SortXmlNodes _xtX = new SortXmlNodes();
-                                        _xtX._xmlNodeID = _id;
-                                        _xtX._xmlNodeTarget = _target;
-                                        _xtX._xmlNodeType = _type;
-                                        _xtX._xmlNodeStr = _y_temp.OuterXml;
+                                        SortXmlNodes _sortableRel = new SortXmlNodes();
+                                        _sortableRel._xmlNodeID = _id;
+                                        _sortableRel._xmlNodeTarget = _target;
+                                        _sortableRel._xmlNodeType = _type;
+                                        _sortableRel._xmlNodeStr = _relNode.OuterXml;
 
                                         /* Then Add to Sort List */
-                                        _lstSortableNodes.Add(_xtX);
+                                        _lstSortableNodes.Add(_sortableRel);
 
-                                        _i.Add(_id);
+                                        _keptRelIds.Add(_id);
                                     }
                                 }
                             }
@@ -813,16 +809,16 @@ namespace RalleNia
                                 if (_type.Contains("http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument"))
                                 {
                                     //Sortable List
-                                    SortXmlNodes _xtX = new SortXmlNodes();
-                                    _xtX._xmlNodeID = _id;
-                                    _xtX._xmlNodeTarget = _target;
-                                    _xtX._xmlNodeType = _type;
-                                    _xtX._xmlNodeStr = _y_temp.OuterXml;
+                                    SortXmlNodes _sortableRel = new SortXmlNodes();
+                                    _sortableRel._xmlNodeID = _id;
+                                    _sortableRel._xmlNodeTarget = _target;
+                                    _sortableRel._xmlNodeType = _type;
+                                    _sortableRel._xmlNodeStr = _relNode.OuterXml;
 
                                     /* Then Add to Sort List */
-                                    _lstSortableNodes.Add(_xtX);
+                                    _lstSortableNodes.Add(_sortableRel);
 
-                                    _i.Add(_id);
+                                    _keptRelIds.Add(_id);
                                 }
                             }
 
@@ -830,16 +826,16 @@ namespace RalleNia
                             else
                             {
                                 //Sortable List
-                                SortXmlNodes _xtX = new SortXmlNodes();
-                                _xtX._xmlNodeID = _id;
-                                _xtX._xmlNodeTarget = _target;
-                                _xtX._xmlNodeType = _type;
-                                _xtX._xmlNodeStr = _y_temp.OuterXml;
+                                SortXmlNodes _sortableRel = new SortXmlNodes();
+                                _sortableRel._xmlNodeID = _id;
+                                _sortableRel._xmlNodeTarget = _target;
+                                _sortableRel._xmlNodeType = _type;
+                                _sortableRel._xmlNodeStr = _relNode.OuterXml;
 
                                 /* Then Add to Sort List */
-                                _lstSortableNodes.Add(_xtX);
+                                _lstSortableNodes.Add(_sortableRel);
 
-                                _i.Add(_id);
+                                _keptRelIds.Add(_id);
                             }
                         }
 
@@ -876,10 +872,7 @@ namespace RalleNia
                         _t.LoadInput(_doc);
 
                         /* Digest with the preferred hash algorithm of the signature */
-                        byte[] _prefferedCorrectHash = _t.GetDigestedOutput(preferredHashAlgoObject);
-                        string spreferredCorrectHash = Convert.ToBase64String(_prefferedCorrectHash);
-
-                        _details.PartHash = spreferredCorrectHash;
+                        _details.PartHash = Convert.ToBase64String(_t.GetDigestedOutput(preferredHashAlgoObject));
                         _details.HashAlgo = preferredHashAlgo;
                         
                         lstPartsHashINfo.Add(_details);
@@ -974,9 +967,7 @@ namespace RalleNia
                 if (_signatureXml.Contains(setupID))
                 {
                     /* found */
-                    bool _verfied = VerifySignature(SignatureStructure[i], ref HashMismatchPart);
-
-                    if (_verfied)
+                    if (VerifySignature(SignatureStructure[i], ref HashMismatchPart))
                     {
                         _logger.LogMessage("Signature has been verified successfully");
 
@@ -1059,20 +1050,20 @@ namespace RalleNia
                     {
                         for (int j = 0; j < _counterSigPartlst.Count; j++)
                         {
-                            DocPartsVerificationDetails _temp = _counterSigPartlst[j];
+                            DocPartsVerificationDetails _signedPart = _counterSigPartlst[j];
 
-                            DocPartsVerificationDetails _reference = GetValidationPartRefernce(_temp.partUri);
+                            DocPartsVerificationDetails _reference = GetValidationPartRefernce(_signedPart.partUri);
 
                             if (_reference == null)
                             {
-                                HashMismatchPart = signatureObj.CounterSignatures[i] + ": " + _temp.partUri.OriginalString;
-                                _logger.LogError("unable to find following part,Document Corrupted :" + _temp.partUri.OriginalString);
+                                HashMismatchPart = signatureObj.CounterSignatures[i] + ": " + _signedPart.partUri.OriginalString;
+                                _logger.LogError("unable to find following part,Document Corrupted :" + _signedPart.partUri.OriginalString);
                                 return false;
                             }
 
                             if (!_reference.partUri.OriginalString.Contains("/_xmlsignatures/_rels/origin.sigs.rels"))
                             {
-                                if (!_reference.PartHash.Equals(_temp.PartHash))
+                                if (!_reference.PartHash.Equals(_signedPart.PartHash))
                                 {
                                     _logger.LogError("Document has been Modified,Hash Mismatch for the Part" + _reference.partUri.OriginalString);
                                     HashMismatchPart = signatureObj.CounterSignatures[i] + ": " + _reference.partUri.OriginalString;

@@ -165,7 +165,6 @@ namespace RalleNia
                                         }
                                         else if (_sigSubnode.ChildNodes[0].Name.Equals("v:shapetype"))
                                         {
-                                            XmlNode _signaureElementNode1 = _sigSubnode.ChildNodes[0];
                                             _signaureElementNode = _sigSubnode.ChildNodes[1];
                                         }
                                     }
@@ -193,7 +192,6 @@ namespace RalleNia
                                        )
                                     {
                                         XmlNode _signatureElementImageData = _signaureElementNode["v:imagedata"];
-                                        XmlNode _signatureElementLock = _signaureElementNode["o:lock"];
                                         XmlNode _signatureELementSigLine = _signaureElementNode["o:signatureline"];
                                         SignatureLineContent _signatureLine = new SignatureLineContent();
                                         _signatureLine.OfficeID = _signatureELementSigLine.Attributes["id"].Value;
@@ -256,7 +254,6 @@ namespace RalleNia
                                 }
                                 else
                                 {
-                                    XmlNode _signaureElementNode1 = _pictNode.ChildNodes[0];
                                     _signaureElementNode = _pictNode.ChildNodes[1];
                                 }
 
@@ -266,7 +263,6 @@ namespace RalleNia
                                 if (_signaureElementNode.HasChildNodes)
                                 {
                                     XmlNode _signatureElementImageData = _signaureElementNode["v:imagedata"];
-                                    XmlNode _signatureElementLock = _signaureElementNode["o:lock"];
                                     XmlNode _signatureELementSigLine = _signaureElementNode["o:signatureline"];
 
                                     SignatureLineContent _signatureLine = new SignatureLineContent();
@@ -469,7 +465,7 @@ namespace RalleNia
                                         if (_att.InnerText.Equals("idPackageObject"))
                                         {
                                             _signatureFound = true;
-                                            _signatureNode = _tagObj as XmlNode;
+                                            _signatureNode = _tagObj;
                                             break;
                                         }
                                     }
@@ -582,7 +578,7 @@ namespace RalleNia
                             if (_att.InnerText.Equals("idPackageObject"))
                             {
                                 _signatureFound = true;
-                                _signatureNode = _tagObj as XmlNode;
+                                _signatureNode = _tagObj;
                                 break;
                             }
                         }
@@ -637,16 +633,16 @@ namespace RalleNia
                         DocPartsVerificationDetails _partInfo = new DocPartsVerificationDetails();
                         _partInfo.partUri = _mainDocPackageParts.Uri;
                         _partInfo.HashAlgo = preferredHashAlgo;
-                        List<string> packageIdcouter = new List<string>();
+                        List<string> keptRelIds = new List<string>();
                         bool isDocumentRels = false;
-                        bool isMainRels = false;
+                        bool isPackageRels = false;
                         if (_mainDocPackageParts.Uri.OriginalString.Contains("document.xml.rels"))
                         {
                             isDocumentRels = true;
                         }
                         else if (_mainDocPackageParts.Uri.OriginalString.Contains("_rels/.rels"))
                         {
-                            isMainRels = true;
+                            isPackageRels = true;
                         }
                         XmlDocument relsXmlDoc = new XmlDocument();
                         relsXmlDoc.XmlResolver = null;
@@ -733,11 +729,11 @@ namespace RalleNia
                                         _reltation._xmlNodeType = _relationType;
                                         _reltation._xmlNodeStr = relationProps.OuterXml;
                                         _lstReltatoinsSorted.Add(_reltation);
-                                        packageIdcouter.Add(_relationID);
+                                        keptRelIds.Add(_relationID);
                                     }
                                 }
                             }
-                            else if (isMainRels)
+                            else if (isPackageRels)
                             {
                                 if (_relationType.Contains("http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument"))
                                 {
@@ -747,7 +743,7 @@ namespace RalleNia
                                     _reltation._xmlNodeType = _relationType;
                                     _reltation._xmlNodeStr = relationProps.OuterXml;
                                     _lstReltatoinsSorted.Add(_reltation);
-                                    packageIdcouter.Add(_relationID);
+                                    keptRelIds.Add(_relationID);
                                 }
                             }
                             else
@@ -758,7 +754,7 @@ namespace RalleNia
                                 _reltation._xmlNodeType = _relationType;
                                 _reltation._xmlNodeStr = relationProps.OuterXml;
                                 _lstReltatoinsSorted.Add(_reltation);
-                                packageIdcouter.Add(_relationID);
+                                keptRelIds.Add(_relationID);
                             }
                         }
                         relsXmlDoc.DocumentElement.RemoveAll();
@@ -782,9 +778,7 @@ namespace RalleNia
 
                         XmlDsigC14NTransform _canonicalTransform = new XmlDsigC14NTransform(false);
                         _canonicalTransform.LoadInput(relsXmlDoc);
-                        Byte[] signatureContent = _canonicalTransform.GetDigestedOutput(preferredHashAlgoObject);
-                        string _relPartHash = System.Convert.ToBase64String(signatureContent);
-                        _partInfo.PartHash = _relPartHash;
+                        _partInfo.PartHash = Convert.ToBase64String(_canonicalTransform.GetDigestedOutput(preferredHashAlgoObject));
                         _partInfo.HashAlgo = preferredHashAlgo;
                         lstPartsHashINfo.Add(_partInfo);
                     }
@@ -846,8 +840,7 @@ namespace RalleNia
                 string _xml = this.SignatureStructure[i].SignatureXml;
                 if (_xml.Contains(setupID))
                 {
-                    bool isSigned = VerifySignature(SignatureStructure[i], ref hashMisMatchPart);
-                    if (isSigned)
+                    if (VerifySignature(SignatureStructure[i], ref hashMisMatchPart))
                     {
                         _logger.LogMessage("..... Signature has been verified successfully");
                         SignatureXml = _xml;
