@@ -445,7 +445,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
 
             // Both documents are taken from the open dialogs' last chosen file names, not from
             // what is shown in the tabs.
-            var signatureData = new SignatureData
+            return new SignatureData
             {
                 AuditStatementDocument = new StatementDocument
                 {
@@ -459,8 +459,6 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
                 },
                 SigningCertificateThumbprint = thumbprint
             };
-
-            return signatureData;
         }
 
         /// <summary>
@@ -527,18 +525,17 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
                         // Version compares its parts as numbers, so "1.10.0" is newer than
                         // "1.9.0". Text that is not a version throws. Invoke rethrows it here, and
                         // the empty catch swallows it.
-                        var v1 = new Version(version);
-                        var v2 = new Version(ProductVersion);
+                        var availableVersion = new Version(version);
+                        var installedVersion = new Version(ProductVersion);
                         // Equal or older remote versions show nothing.
-                        if (v1 <= v2)
+                        if (availableVersion <= installedVersion)
                         {
                             return;
                         }
                         // The setup link is always built from Constants.BaseUrl, even when
                         // UpdateUrl is set, with the version in the path, for example
                         // "Download/1.2.3/Setup.exe".
-                        var downloadUrl = Constants.BaseUrl + "Download/" + v1 + "/Setup.exe";
-                        _updateForm.DownloadUrl = downloadUrl;
+                        _updateForm.DownloadUrl = Constants.BaseUrl + "Download/" + availableVersion + "/Setup.exe";
                         _updateForm.Version = version;
                         _updateForm.ShowDialog();
                     }));

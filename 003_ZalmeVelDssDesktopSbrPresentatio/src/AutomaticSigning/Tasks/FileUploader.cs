@@ -23,9 +23,9 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Tasks
             // the step still succeeds.
             try
             {
-                var version = System.Reflection.Assembly.GetExecutingAssembly().GetName();
+                var assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName();
 
-                fileStorer.StoreSignedByVersion(Arguments.UserId, Arguments.UserToken, Arguments.ExternalId, $"{Constants.ProductDisplayname} {version.Version.ToString()}");
+                fileStorer.StoreSignedByVersion(Arguments.UserId, Arguments.UserToken, Arguments.ExternalId, $"{Constants.ProductDisplayname} {assemblyName.Version.ToString()}");
             }
             catch { ; }
         }

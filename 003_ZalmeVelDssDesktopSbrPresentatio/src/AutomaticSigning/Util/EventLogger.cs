@@ -66,8 +66,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.AutomaticSigning.Util
                 result = errorLogger.LogError(_state.StartupArguments.UserId, logEntry);
                 waiter.Set();
             });
-            var time = 1500;
-            if (waiter.WaitOne(millisecondsTimeout: time))
+            if (waiter.WaitOne(millisecondsTimeout: 1500))
             {
                 return result;
             }

@@ -15,7 +15,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
         {
             InitializeComponent();
 
-            Shown += this.RadInputBox_Shown;
+            Shown += this.TokenInputBox_Shown;
             ButtonCancel.Click += ButtonCancel_Click;
             ButtonOk.Click += ButtonOk_Click;
 
@@ -28,7 +28,7 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
 
         private string ValidationRegex { get; set; }
 
-        private void RadInputBox_Shown(object sender, EventArgs e)
+        private void TokenInputBox_Shown(object sender, EventArgs e)
         {
             // TextBoxInput has TabStop off, so it is focused here explicitly and typing goes
             // straight into it.
@@ -66,12 +66,10 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
             frmInputBox.LabelQuestion.Text = Prompt;
             frmInputBox.Text = Title;
             frmInputBox.ValidationRegex = validationRegex;
-            TokenInputBox frmInputBoxRef = frmInputBox;
-            DialogResult r = frmInputBoxRef.ShowDialog();
+            DialogResult r = frmInputBox.ShowDialog();
             if (r == DialogResult.OK)
             {
-                var result = frmInputBoxRef.TextBoxInput.Text;
-                return result;
+                return frmInputBox.TextBoxInput.Text;
             }
 
             return DefaultResponse;
