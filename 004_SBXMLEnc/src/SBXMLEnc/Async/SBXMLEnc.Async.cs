@@ -18,29 +18,17 @@ namespace SBXMLEnc.Async
 		/// </summary>
 		public static Task<int> DecryptAsync(this SBXMLEnc.TElXMLDecryptor obj, SBXMLCore.TElXMLDOMDocument OwnerDocument)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.Decrypt(OwnerDocument); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Decrypt(OwnerDocument));
 		}
 		
 		public static Task LoadAsync(this SBXMLEnc.TElXMLDecryptor obj, SBXMLCore.TElXMLDOMDocument Document)
 		{
-			var task = Task.Run(() => { 
-				obj.Load(Document); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Load(Document));
 		}
 		
 		public static Task LoadAsync(this SBXMLEnc.TElXMLDecryptor obj, SBXMLCore.TElXMLDOMElement Element)
 		{
-			var task = Task.Run(() => { 
-				obj.Load(Element); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Load(Element));
 		}
 		
 	}
@@ -49,29 +37,17 @@ namespace SBXMLEnc.Async
 	{
 		public static Task EncryptAsync(this SBXMLEnc.TElXMLEncryptor obj, byte[] Data)
 		{
-			var task = Task.Run(() => { 
-				obj.Encrypt(Data); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Encrypt(Data));
 		}
 		
 		public static Task EncryptAsync(this SBXMLEnc.TElXMLEncryptor obj, SBXMLCore.TElXMLDOMNode Data)
 		{
-			var task = Task.Run(() => { 
-				obj.Encrypt(Data); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Encrypt(Data));
 		}
 		
 		public static Task EncryptAsync(this SBXMLEnc.TElXMLEncryptor obj, SBXMLCore.TElXMLDOMNodeList Data)
 		{
-			var task = Task.Run(() => { 
-				obj.Encrypt(Data); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Encrypt(Data));
 		}
 		
 		/// <summary>
@@ -79,20 +55,12 @@ namespace SBXMLEnc.Async
 		/// </summary>
 		public static Task<SBXMLCore.TElXMLDOMElement> SaveAsync(this SBXMLEnc.TElXMLEncryptor obj, SBXMLCore.TElXMLDOMDocument Document)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.Save(Document); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Save(Document));
 		}
 		
 		public static Task<SBXMLCore.TElXMLDOMDocument> SaveToDocumentAsync(this SBXMLEnc.TElXMLEncryptor obj)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.SaveToDocument(); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.SaveToDocument());
 		}
 		
 	}

@@ -13,20 +13,12 @@ namespace SBXMLSig.Async
 	{
 		public static Task CompleteAsyncSignAsync(this SBXMLSig.TElXMLSigner obj, SBXMLCore.TElXMLDOMDocument Document, SBDC.TElDCAsyncState State)
 		{
-			var task = Task.Run(() => { 
-				obj.CompleteAsyncSign(Document, State); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.CompleteAsyncSign(Document, State));
 		}
 		
 		public static Task GenerateSignatureAsync(this SBXMLSig.TElXMLSigner obj)
 		{
-			var task = Task.Run(() => { 
-				obj.GenerateSignature(); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.GenerateSignature());
 		}
 		
 		/// <summary>
@@ -35,11 +27,7 @@ namespace SBXMLSig.Async
 		/// </summary>
 		public static Task GenerateSignatureAsyncAsync(this SBXMLSig.TElXMLSigner obj)
 		{
-			var task = Task.Run(() => { 
-				obj.GenerateSignatureAsync(); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.GenerateSignatureAsync());
 		}
 		
 		/// <summary>
@@ -49,11 +37,7 @@ namespace SBXMLSig.Async
 		/// </summary>
 		public static Task<SBDC.TElDCAsyncState> InitiateAsyncSignAsync(this SBXMLSig.TElXMLSigner obj, ByRefParam<SBXMLCore.TElXMLDOMNode> Node)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.InitiateAsyncSign(ref Node.m_Value); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.InitiateAsyncSign(ref Node.m_Value));
 		}
 		
 		/// <summary>
@@ -65,12 +49,7 @@ namespace SBXMLSig.Async
 			SBDCSec.TElDCParameters Pars, 
 			ByRefParam<SBXMLCore.TElXMLDOMNode> Node)
 		{
-			var task = Task.Run(() => {
-				var result = obj.InitiateAsyncSign(Pars, ref Node.m_Value);
-				return result;
-			});
-
-			return task;
+			return Task.Run(() => obj.InitiateAsyncSign(Pars, ref Node.m_Value));
 		}
 		
 		/// <summary>
@@ -82,12 +61,7 @@ namespace SBXMLSig.Async
 			ByRefParam<SBXMLCore.TElXMLDOMNode> Node, 
 			byte[] AdditionalData)
 		{
-			var task = Task.Run(() => {
-				var result = obj.InitiateAsyncSign(ref Node.m_Value, AdditionalData);
-				return result;
-			});
-
-			return task;
+			return Task.Run(() => obj.InitiateAsyncSign(ref Node.m_Value, AdditionalData));
 		}
 		
 		public static Task<SBDC.TElDCAsyncState> InitiateAsyncSignAsync(
@@ -96,12 +70,7 @@ namespace SBXMLSig.Async
 			ByRefParam<SBXMLCore.TElXMLDOMNode> Node, 
 			byte[] AdditionalData)
 		{
-			var task = Task.Run(() => {
-				var result = obj.InitiateAsyncSign(Pars, ref Node.m_Value, AdditionalData);
-				return result;
-			});
-
-			return task;
+			return Task.Run(() => obj.InitiateAsyncSign(Pars, ref Node.m_Value, AdditionalData));
 		}
 		
 		/// <summary>
@@ -110,56 +79,32 @@ namespace SBXMLSig.Async
 		/// </summary>
 		public static Task SaveAsync(this SBXMLSig.TElXMLSigner obj, ByRefParam<SBXMLCore.TElXMLDOMNode> Node)
 		{
-			var task = Task.Run(() => { 
-				obj.Save(ref Node.m_Value); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Save(ref Node.m_Value));
 		}
 		
 		public static Task<SBXMLCore.TElXMLDOMDocument> SaveDetachedAsync(this SBXMLSig.TElXMLSigner obj)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.SaveDetached(); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.SaveDetached());
 		}
 		
 		public static Task<SBXMLCore.TElXMLDOMElement> SaveEnvelopedAsync(this SBXMLSig.TElXMLSigner obj, SBXMLCore.TElXMLDOMElement ParentElement)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.SaveEnveloped(ParentElement); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.SaveEnveloped(ParentElement));
 		}
 		
 		public static Task<SBXMLCore.TElXMLDOMElement> SaveEnvelopingAsync(this SBXMLSig.TElXMLSigner obj, SBXMLCore.TElXMLDOMNode EnvelopingNode)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.SaveEnveloping(EnvelopingNode); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.SaveEnveloping(EnvelopingNode));
 		}
 		
 		public static Task SignAsync(this SBXMLSig.TElXMLSigner obj)
 		{
-			var task = Task.Run(() => { 
-				obj.Sign(); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Sign());
 		}
 		
 		public static Task UpdateReferencesDigestAsync(this SBXMLSig.TElXMLSigner obj)
 		{
-			var task = Task.Run(() => { 
-				obj.UpdateReferencesDigest(); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.UpdateReferencesDigest());
 		}
 		
 	}
@@ -172,47 +117,27 @@ namespace SBXMLSig.Async
 	{
 		public static Task LoadAsync(this SBXMLSig.TElXMLVerifier obj, SBXMLCore.TElXMLDOMElement Element)
 		{
-			var task = Task.Run(() => { 
-				obj.Load(Element); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.Load(Element));
 		}
 		
 		public static Task RemoveSignatureAsync(this SBXMLSig.TElXMLVerifier obj)
 		{
-			var task = Task.Run(() => { 
-				obj.RemoveSignature(); 
-				return; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.RemoveSignature());
 		}
 		
 		public static Task<bool> ValidateReferenceAsync(this SBXMLSig.TElXMLVerifier obj, SBXMLSec.TElXMLReference Reference)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.ValidateReference(Reference); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.ValidateReference(Reference));
 		}
 		
 		public static Task<bool> ValidateReferencesAsync(this SBXMLSig.TElXMLVerifier obj)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.ValidateReferences(); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.ValidateReferences());
 		}
 		
 		public static Task<bool> ValidateSignatureAsync(this SBXMLSig.TElXMLVerifier obj)
 		{
-			var task = Task.Run(() => { 
-				var result = obj.ValidateSignature(); 
-				return result; 
-			} ); 
-			return task; 
+			return Task.Run(() => obj.ValidateSignature());
 		}
 		
 	}
