@@ -524,11 +524,11 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP
                     throw new Exception("SCVP request failed, error code: " + iReturnCode);
                 }
             }
-            catch (Exception sex)
+            catch (Exception ex)
             {
                 // Every failure in sending or parsing ends here, so Send returns a ScvpResponse
                 // carrying the message and exception instead of throwing.
-                return this.ParseResponse("SCVP request sending failed", sex);
+                return this.ParseResponse("SCVP request sending failed", ex);
             }
         }
 

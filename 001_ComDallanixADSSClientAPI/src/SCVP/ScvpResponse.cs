@@ -585,7 +585,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP
                     this.m_lstReplyObjects = new List<CertReply>();
                     while (iter.MoveNext())
                     {
-                        ASN1.CertReply replyDecoder = (ASN1.CertReply)iter.Current;
+                        ASN1.CertReply replyDecoder = iter.Current;
                         CertReply certReply = new CertReply(replyDecoder);
                         this.m_lstReplyObjects.Add(certReply);
                     }

@@ -1011,9 +1011,9 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
         /// <returns></returns>
         private Asn1Sequence cert(System.Security.Cryptography.X509Certificates.X509Certificate a_x509Cert)
         {
-            Asn1InputStream cert = new Asn1InputStream(new MemoryStream(a_x509Cert.GetRawCertData()));
-            Asn1Sequence certSeq = (Asn1Sequence)cert.ReadObject();
-            cert.Close();
+            Asn1InputStream certInput = new Asn1InputStream(new MemoryStream(a_x509Cert.GetRawCertData()));
+            Asn1Sequence certSeq = (Asn1Sequence)certInput.ReadObject();
+            certInput.Close();
             return certSeq;
         }
 
@@ -1643,7 +1643,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
 
                 DerSequence validationPolRef = (DerSequence)a_validationPolicySequence.GetObjectAt(seqIndex);
                 DerObjectIdentifier validationPolRefOid = (DerObjectIdentifier)validationPolRef.GetObjectAt(seqIndex);
-                m_strValidationPolicyRef = validationPolRefOid.Id.ToString();
+                m_strValidationPolicyRef = validationPolRefOid.Id;
                 seqIndex++;
 
                 String val = null;
@@ -1656,7 +1656,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                     {
                         DerSequence vAlgSeq = (DerSequence)Asn1Sequence.GetInstance(validationAlg, false);
                         DerObjectIdentifier valAlgIdentifier = (DerObjectIdentifier)vAlgSeq.GetObjectAt(0);
-                        val = valAlgIdentifier.Id.ToString();
+                        val = valAlgIdentifier.Id;
                         if (val != null && Constants.id_svp_nameValAlg.Equals(val))
                         {
                             m_strNameValidationAlgorithmOid = val;
@@ -1674,9 +1674,9 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                                     // The directory name's SEQUENCE is pulled out and rebuilt into
                                     // an X509Name, so that GetPrintableName can list its
                                     // attributes as "CN=...,O=...".
-                                    DerSequence tempNoNameNoStr = new DerSequence(generalName.Name.ToAsn1Object());
-                                    DerSequence finalDSeqOID = (DerSequence)tempNoNameNoStr.GetObjectAt(0);
-                                    X509Name tempName = X509Name.GetInstance(Asn1Sequence.GetInstance(finalDSeqOID));
+                                    DerSequence nameWrapper = new DerSequence(generalName.Name.ToAsn1Object());
+                                    DerSequence directoryNameSeq = (DerSequence)nameWrapper.GetObjectAt(0);
+                                    X509Name tempName = X509Name.GetInstance(Asn1Sequence.GetInstance(directoryNameSeq));
                                     m_listGeneralNames.Add(GetPrintableName(tempName));
                                 }
                             }
@@ -1833,47 +1833,47 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
             // (DigitalSignature | KeyEncipherment) gives "10100000" and "0,2". A value of 0 pads
             // to "00000000" and yields an empty string.
             string kuOIDs = "";
-            int lenGth = a_strKuBinay.Length;
+            int bitCount = a_strKuBinay.Length;
             if (a_strKuBinay.Length < 8)
             {
-                System.Text.StringBuilder howEver = new System.Text.StringBuilder(a_strKuBinay);
-                if (howEver.Length == 7)
+                System.Text.StringBuilder paddedBits = new System.Text.StringBuilder(a_strKuBinay);
+                if (paddedBits.Length == 7)
                 {
-                    howEver.Insert(0, "0");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "0");
+                    bitCount = 8;
                 }
-                else if (howEver.Length == 6)
+                else if (paddedBits.Length == 6)
                 {
-                    howEver.Insert(0, "00");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "00");
+                    bitCount = 8;
                 }
-                else if (howEver.Length == 5)
+                else if (paddedBits.Length == 5)
                 {
-                    howEver.Insert(0, "000");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "000");
+                    bitCount = 8;
                 }
-                else if (howEver.Length == 4)
+                else if (paddedBits.Length == 4)
                 {
-                    howEver.Insert(0, "0000");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "0000");
+                    bitCount = 8;
                 }
-                else if (howEver.Length == 3)
+                else if (paddedBits.Length == 3)
                 {
-                    howEver.Insert(0, "00000");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "00000");
+                    bitCount = 8;
                 }
-                else if (howEver.Length == 2)
+                else if (paddedBits.Length == 2)
                 {
-                    howEver.Insert(0, "000000");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "000000");
+                    bitCount = 8;
                 }
-                else if (howEver.Length == 1)
+                else if (paddedBits.Length == 1)
                 {
-                    howEver.Insert(0, "0000000");
-                    lenGth = 8;
+                    paddedBits.Insert(0, "0000000");
+                    bitCount = 8;
                 }
 
-                a_strKuBinay = howEver.ToString();
+                a_strKuBinay = paddedBits.ToString();
             }
 
             // Sixteen digits arise when DecipherOnly (32768) is set. Index 8 is emitted first and
@@ -1881,12 +1881,12 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
             // gives "8,0", with 8 ahead of 0.
             if (a_strKuBinay.Length == 16)
             {
-                lenGth = a_strKuBinay.Length / 2;
+                bitCount = a_strKuBinay.Length / 2;
                 kuOIDs = kuOIDs + "8,";
                 a_strKuBinay = a_strKuBinay.Substring(8);
             }
 
-            for (int count = 0; count < lenGth; count++)
+            for (int count = 0; count < bitCount; count++)
             {
                 char currentBinaryChar = a_strKuBinay.ToCharArray()[count];
 

@@ -480,7 +480,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                     IEnumerator<CertReply> objects = m_listReplyObjects.GetEnumerator();
                     while (objects.MoveNext())
                     {
-                        CertReply vResult = (CertReply) objects.Current;
+                        CertReply vResult = objects.Current;
                         replyOjectsVector.Add(vResult.ToAsn1Object());
                     }
                     replyObjectsSequence = new DerSequence(replyOjectsVector);
@@ -975,7 +975,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
             IEnumerator<string> enuGeneralNames = m_listGeneralNames.GetEnumerator();
             while (enuGeneralNames.MoveNext())
             {
-                string name = (string) enuGeneralNames.Current;
+                string name = enuGeneralNames.Current;
                 generalNamesVector.Add(new GeneralName(GeneralName.DirectoryName, name));
             }
             DerSequence generalNames = new DerSequence(generalNamesVector);
@@ -1158,7 +1158,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
                 // ValidationPolRef ::= OBJECT IDENTIFIER
                 DerSequence valPol = (DerSequence) a_validationPolicySequence[iCount];
                 DerObjectIdentifier id = (DerObjectIdentifier) ((Asn1Sequence) valPol)[iCount];
-                m_strResponseValidationPolicy = id.Id.ToString();
+                m_strResponseValidationPolicy = id.Id;
                 iCount++;
 
                 //	validationAlg [0] ValidationAlg
@@ -1176,7 +1176,7 @@ namespace Com.Dallanix.ADSS.Client.API.SCVP.ASN1
 
                                 DerObjectIdentifier algoId = (DerObjectIdentifier) ((Asn1Sequence) algParams1)[0];
 								
-                                listvalidationAlg = algoId.Id.ToString();
+                                listvalidationAlg = algoId.Id;
                                 if(listvalidationAlg != null && Constants.id_svp_nameValAlg.Equals(listvalidationAlg))
                                 {
                                     m_strNameValidationAlgorithmOid = listvalidationAlg;
