@@ -2152,9 +2152,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 			if ( m_listDocToBeSigned != null && m_listDocToBeSigned.Count > 0 )
 			{
 				byte[] data = (byte[]) m_listDocToBeSigned[0];
-				PDFParser isdp = new PDFParser( data );
+				PDFParser pdfParser = new PDFParser( data );
 
-				FilledSignatureFieldVO[] allFilledSigFields = isdp.GetFilledSignatureFields();
+				FilledSignatureFieldVO[] allFilledSigFields = pdfParser.GetFilledSignatureFields();
 
 				if ( allFilledSigFields != null && allFilledSigFields.Length > 0)
 				{
@@ -2169,7 +2169,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 		/// </returns>
 		public int GetCertifyPermission()
 		{
-			int iPermission = 0;
+			int iPermission = NO_RESTRICTIONS;
 			if ( m_listDocToBeSigned != null && m_listDocToBeSigned.Count > 0 )
 			{
 				byte[] data = (byte[]) m_listDocToBeSigned[0];

@@ -335,12 +335,12 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 
                 }
             }
-            catch (System.Exception sossoREx)
+            catch (System.Exception ex)
             {
-                System.Console.Write(sossoREx);
-                System.Console.WriteLine(sossoREx.Source);
-                System.Console.WriteLine(sossoREx.StackTrace);
-                this.SetError(sossoREx.Message, sossoREx);
+                System.Console.Write(ex);
+                System.Console.WriteLine(ex.Source);
+                System.Console.WriteLine(ex.StackTrace);
+                this.SetError(ex.Message, ex);
             }
 
         }
@@ -523,19 +523,19 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                     crlNOcspValues = new Hashtable();
 
                     // In case of Verification service error
-                    string[] errorMessage = { "] " };
+                    string[] separator = { "] " };
                     // The error text is split on "] " and the second piece kept, e.g. "[E] No
                     // data" gives "No data". A message without "] " leaves one piece, and the
                     // index below throws.
-                    string[] errorDes = certValResp.GetErrorMessage().Split(errorMessage, StringSplitOptions.RemoveEmptyEntries);
+                    string[] errorParts = certValResp.GetErrorMessage().Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
-                    crlNOcspValues.Add("ERROR", errorDes[1]);
+                    crlNOcspValues.Add("ERROR", errorParts[1]);
                 }
 
             }
-            catch (System.Exception sossoRemoteEx)
+            catch (System.Exception ex)
             {
-                throw sossoRemoteEx;
+                throw ex;
             }
             return crlNOcspValues;
         }
@@ -633,9 +633,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 
                 }
             }
-            catch (System.Exception sossoREx)
+            catch (System.Exception ex)
             {
-                this.SetError(sossoREx.Message, sossoREx);
+                this.SetError(ex.Message, ex);
             }
 
         }

@@ -64,17 +64,17 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 PdfFormField signature = PdfFormField.CreateSignature(stamper.Writer);
 
                 // Gets Page Dimentions
-                iTextSharp.text.Rectangle pageSize = m_objPdfReader.GetBoxSize((int)objEmptySigFieldVO.GetPageNo(), "crop");
+                iTextSharp.text.Rectangle pageSize = m_objPdfReader.GetBoxSize(objEmptySigFieldVO.GetPageNo(), "crop");
 
                 // Falls back to the page size when the page has no crop box.
                 if (pageSize == null)
                 {
-                    pageSize = m_objPdfReader.GetPageSize((int)objEmptySigFieldVO.GetPageNo());
+                    pageSize = m_objPdfReader.GetPageSize(objEmptySigFieldVO.GetPageNo());
                 }
 
                 // Swaps width and height once per 90 degrees of page rotation, so that 90 or 270
                 // gives a landscape box for a portrait page.
-                for (int rotation = m_objPdfReader.GetPageRotation((int)objEmptySigFieldVO.GetPageNo()); rotation > 0; rotation -= 90)
+                for (int rotation = m_objPdfReader.GetPageRotation(objEmptySigFieldVO.GetPageNo()); rotation > 0; rotation -= 90)
                 {
                     pageSize = pageSize.Rotate();
                 }
@@ -167,8 +167,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 // auto-fit.
                 signature.Put(PdfName.Da, new PdfString("/Helv 0 Tf 0 g"));
                 signature.FieldName = objEmptySigFieldVO.GetName();
-                signature.Page = (int)objEmptySigFieldVO.GetPageNo();
-                stamper.AddAnnotation(signature, (int)objEmptySigFieldVO.GetPageNo());
+                signature.Page = objEmptySigFieldVO.GetPageNo();
+                stamper.AddAnnotation(signature, objEmptySigFieldVO.GetPageNo());
 
                 stamper.Close();
                 m_byteArrOutput = os.ToArray();

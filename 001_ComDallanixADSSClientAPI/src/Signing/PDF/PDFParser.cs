@@ -192,11 +192,11 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     // Store the signature's name in the output file.
                     m_objEmptySignatureFields[i] = new EmptySignatureFieldVO();
                     // Each VO keeps the field name so the caller can sign into that field later.
-                    m_objEmptySignatureFields[i].SetName(arrayEmptySignatureFieldsNames[i].ToString());
+                    m_objEmptySignatureFields[i].SetName(arrayEmptySignatureFieldsNames[i]);
 
-                    //5.3.1  The signature's position in the sepcified page number.
+                    //The signature's position in the sepcified page number.
                     // Get the signature field position in points calculated from the bottom left side of the document.
-                    float[] arrayPdfFieldPositioninPoints = objAcroFields.GetFieldPositions((string)arrayEmptySignatureFieldsNames[i].ToString());
+                    float[] arrayPdfFieldPositioninPoints = objAcroFields.GetFieldPositions(arrayEmptySignatureFieldsNames[i]);
                     // and convert it to be calculated from the top left side of the document.
                     Rectangle pdfRectFieldPostion = new Rectangle(arrayPdfFieldPositioninPoints[1],
                                                                   arrayPdfFieldPositioninPoints[2],
@@ -266,7 +266,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 // Loop on the signature filed names;
                 for (int i = 0; i < arrayFilledSignatureFieldsNames.Count; i++)
                 {
-                    String strCurentSignatureName = (String)arrayFilledSignatureFieldsNames[i];
+                    String strCurentSignatureName = arrayFilledSignatureFieldsNames[i];
 
                     // Get the current signature field's postion in points calculated from the bottom left side of the page.
                     float[] arrPDFFieldPositioninPoints = objAcroFields.GetFieldPositions(strCurentSignatureName);
@@ -341,7 +341,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     // Store the current filled signature field name.
                     m_objFilledSignatureFields[i].SetName(strCurentSignatureName);
 
-                    //5.3.1 Set the signature Position Propeties
+                    //Set the signature Position Propeties
                     if (arrPDFFieldPositioninPoints != null && arrPDFFieldPositioninPoints.Length > 0)
                     {
                         m_objFilledSignatureFields[i].SetPageNo((int)arrPDFFieldPositioninPoints[0]);
@@ -394,7 +394,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     m_objFilledSignatureFields[i].SetFilter(objPdfDictionary.Get(PdfName.Filter).ToString());
                     // The SubFilter comes back as a PDF name, for example "/adbe.pkcs7.detached".
                     String strSubFilter = objPdfDictionary.Get(PdfName.Subfilter).ToString();
-                    //5.3.1 Remove the / from the subfilter
+                    //Remove the / from the subfilter
                     m_objFilledSignatureFields[i].SetSubFilter(strSubFilter.Substring(1, strSubFilter.Length - 1));
                     m_objFilledSignatureFields[i].SetSigningReason(objPdfPKCS7.Reason);
                     m_objFilledSignatureFields[i].SetSigningLocation(objPdfPKCS7.Location);
@@ -481,9 +481,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 return "";
             }
             // ToString on a PdfString gives its text without the PDF string delimiters.
-            String strContactInfo = objPdfObject.ToString();
-
-            return strContactInfo;
+            return objPdfObject.ToString();
         }
 
         //For checking if an PDF contain text that is not supported by ascii character encoding
@@ -565,7 +563,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                         // stream holding one DER certificate. The raw decoded bytes are kept.
                         for (int i = 0; i < CertsArr.Size; i++)
                         {
-                            PdfIndirectReference certObjRef = (PdfIndirectReference)CertsArr.GetAsIndirectObject(i);
+                            PdfIndirectReference certObjRef = CertsArr.GetAsIndirectObject(i);
                             PrStream certStream = (PrStream)m_objPdfReader.GetPdfObject(certObjRef.Number);
                             certificates.Add(PdfReader.GetStreamBytes(certStream));
                         }
@@ -700,11 +698,11 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                         sigValInfo.SetCrlsRefs(refs);
                                     }
 
-                                    PdfIndirectReference ociscpObjRef = vriObjDict.GetAsIndirectObject(new
+                                    PdfIndirectReference ocspObjRef = vriObjDict.GetAsIndirectObject(new
                                                                             PdfName("OCSP"));
-                                    if (ociscpObjRef != null)
+                                    if (ocspObjRef != null)
                                     {
-                                        PdfArray ocspArr = (PdfArray)m_objPdfReader.GetPdfObject(ociscpObjRef.Number);
+                                        PdfArray ocspArr = (PdfArray)m_objPdfReader.GetPdfObject(ocspObjRef.Number);
                                         if (ocspArr != null)
                                         {
                                             List<byte[]> ocspResponses = new List<byte[]>();
@@ -791,11 +789,11 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                             sigValInfo.SetCrlsRefs(refs);
                                         }
 
-                                        PdfObject ociscpObjRef = vriObjDict.GetDirectObject(new
+                                        PdfObject ocspObjRef = vriObjDict.GetDirectObject(new
                                                                                 PdfName("OCSP"));
-                                        if (ociscpObjRef != null)
+                                        if (ocspObjRef != null)
                                         {
-                                            PdfArray ocspArr = (PdfArray)(ociscpObjRef);
+                                            PdfArray ocspArr = (PdfArray)(ocspObjRef);
                                             if (ocspArr != null)
                                             {
                                                 List<byte[]> ocspResponses = new List<byte[]>();
@@ -851,7 +849,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 {
                     sigInfo = new SignatureInfo();
 
-                    String strCurentSignatureName = (String)arrayFilledSignatureFieldsNames[i];
+                    String strCurentSignatureName = arrayFilledSignatureFieldsNames[i];
 
                     // Get the current filld signature dictionary and set the signature properties in the filled signature filed VO from it.
                     PdfDictionary objPdfDictionary = objAcroFields.GetSignatureDictionary(strCurentSignatureName);
@@ -938,7 +936,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             {
                 try
                 {
-                    AcroFields.Item field = (AcroFields.Item)entry.Value;
+                    AcroFields.Item field = entry.Value;
                     if (field == null)
                     {
                         continue;
@@ -1318,14 +1316,14 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                     if (stream != null)
                                     {
                                         Byte[] data = PdfReader.GetStreamBytes(stream);
-                                        PdfReader xmlReader = null;
+                                        PdfReader attachmentReader = null;
                                         try
                                         {
                                             // The attachment is added only if its bytes open as a
                                             // PDF. Any other file type makes PdfReader throw an
                                             // IOException, which ends the whole method with that
                                             // exception.
-                                            xmlReader = new PdfReader(data);
+                                            attachmentReader = new PdfReader(data);
                                             attachment.SetData(data);
                                             this.m_listAttachments.Add(attachment);
                                             //marks files as embedded
@@ -1337,9 +1335,9 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                                         }
                                         finally
                                         {
-                                            if (xmlReader != null)
+                                            if (attachmentReader != null)
                                             {
-                                                xmlReader.Close();
+                                                attachmentReader.Close();
                                             }
                                         }
                                     }

@@ -246,13 +246,13 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 // Explicit tag 0 holds the CRL sequence and tag 1 holds the OCSP sequence. A kind
                 // with no entries is left out, not encoded as an empty sequence.
                 v.Add(
-                    new DerTaggedObject(true, (int)0, derObjectCrl)
+                    new DerTaggedObject(true, 0, derObjectCrl)
                 );
             }
             if (derObjectOcsp != null)
             {
                 v.Add(
-                    new DerTaggedObject(true, (int)1, derObjectOcsp)
+                    new DerTaggedObject(true, 1, derObjectOcsp)
                 );
             }
 

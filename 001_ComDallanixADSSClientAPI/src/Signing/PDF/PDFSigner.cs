@@ -164,7 +164,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
         {
             AcroFields objAcroFields;
             String strXConformance;
-            byte[] uenPwd;
+            byte[] ownerPasswordBytes;
             byte[] byteArrHashGenerated;
             try
             {
@@ -274,8 +274,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                 {
                     // ASCII encoding turns any non-ASCII character in the owner password into '?'.
                     // A null password makes GetBytes throw.
-                    uenPwd = Encoding.ASCII.GetBytes(m_strOnwerPasswordForDLP);
-                    m_objStamper.SetEncryption(null, uenPwd, m_iDocumentLevelPermission, PdfWriter.ENCRYPTION_AES_128);
+                    ownerPasswordBytes = Encoding.ASCII.GetBytes(m_strOnwerPasswordForDLP);
+                    m_objStamper.SetEncryption(null, ownerPasswordBytes, m_iDocumentLevelPermission, PdfWriter.ENCRYPTION_AES_128);
                 }
                 m_objSigApp = m_objStamper.SignatureAppearance;
                 // A lock dictionary is attached when specific fields are listed or when the
@@ -653,7 +653,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     throw new Exception("PDF Document is already certified");
                 }
 
-                if (iCertified == 1)
+                if (iCertified == Constants.Constants.CERTIFIED_NO_CHANGES_ALLOWED)
                 {
                     throw new Exception("Certified PDF document with 'no changes permissions' can not be used for signing");
                 }
@@ -1048,8 +1048,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
             exc.Add(PdfName.Contents, contentEstimated * 2 + 2);
             m_objSigApp.PreClose(exc);
             Stream s = m_objSigApp.RangeStream;
-            byte[] data = Util.Util.ReadStreamBytes(s);
-            return data;
+            return Util.Util.ReadStreamBytes(s);
         }
 
         /// <summary>

@@ -159,7 +159,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
                     {
                         if (m_iOverOrUnderContent == OVER)
                         {
-                            cb = stamper.GetOverContent((int)m_iPageNumbers[PageNo - 1]);
+                            cb = stamper.GetOverContent(m_iPageNumbers[PageNo - 1]);
                         }
                         else if (m_iOverOrUnderContent == UNDER)
                         {

@@ -161,10 +161,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.Util
 			int l_iWidth = (int)rect.Width;
 			int l_iHeight = (int)rect.Height;
 
-			System.Drawing.Rectangle screenRect = new System.Drawing.Rectangle((int)l_iX,
-				(int)l_iY, (int)l_iWidth, (int)l_iHeight);
-
-			return screenRect;
+			return new System.Drawing.Rectangle(l_iX, l_iY, l_iWidth, l_iHeight);
 		}
 
 		public static iTextSharp.text.Rectangle ScreenRectToPDFRect(System.Drawing.Rectangle rect, iTextSharp.text.Rectangle pageSize)

@@ -217,15 +217,15 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.VO
          * Gets all atributes of signature field in an array
          */
         public Single[] GetPosition() {
-            Single[] byteVO = new Single[5];
+            Single[] position = new Single[5];
             // The page number becomes a float. It is exact for any realistic page count.
-            byteVO[0] = m_iPageNo;
-            byteVO[1] = m_fX;
-            byteVO[2] = m_fY;
-            byteVO[3] = m_fWidth;
-            byteVO[4] = m_fHeight;
+            position[0] = m_iPageNo;
+            position[1] = m_fX;
+            position[2] = m_fY;
+            position[3] = m_fWidth;
+            position[4] = m_fHeight;
 
-            return byteVO;
+            return position;
         }
     }
 }
