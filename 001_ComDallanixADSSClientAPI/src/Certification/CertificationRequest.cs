@@ -585,7 +585,7 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
             m_objRequestDoc = new XmlDocument();
             // A failure in Generate surfaces as a wrapped System.Exception, not as an
             // XmlException.
-            string certificationString = Generate().ToString();
+            string certificationString = Generate();
             m_objRequestDoc.LoadXml(certificationString);
             return m_objRequestDoc;
         }
@@ -773,15 +773,15 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
 
                 for (int j = 0; j < tokens.Length; j++)
                 {
-                    string values_J = tokens[j];
+                    string token = tokens[j];
                     // A part that contains '=' always starts a new RDN, so a value holding both a
                     // comma and '=' is split into extra RDNs.
-                    if (values_J.IndexOf("=") != -1)
+                    if (token.IndexOf("=") != -1)
                     {
                         // The split happens at the first '=', so later '=' characters stay in the
                         // value. For example "CN=a=b" gives CN -> "a=b".
-                        strRDN = values_J.Substring(0, values_J.IndexOf('='));
-                        strRDNValue = values_J.Substring(values_J.IndexOf('=') + 1, values_J.Length - (values_J.IndexOf('=') + 1)); ;
+                        strRDN = token.Substring(0, token.IndexOf('='));
+                        strRDNValue = token.Substring(token.IndexOf('=') + 1, token.Length - (token.IndexOf('=') + 1)); ;
                         // "!!" joins the name and value until output. A value containing "!!" is
                         // cut at that point when the entry is split again.
                         values.Add(strRDN + "!!" + strRDNValue);
@@ -792,7 +792,7 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
                         // throws ArgumentOutOfRangeException. Generate wraps that exception.
                         string strLastItem = values[values.Count - 1];
                         string strprevValue = strLastItem.Split(new string[] { "!!" }, StringSplitOptions.None)[0];
-                        string strPrevRDNValue = strLastItem.Split(new string[] { "!!" }, StringSplitOptions.None)[1] + "," + values_J;
+                        string strPrevRDNValue = strLastItem.Split(new string[] { "!!" }, StringSplitOptions.None)[1] + "," + token;
                         values.RemoveAt(values.Count - 1);
                         values.Add(strprevValue + "!!" + strPrevRDNValue);
                     }
@@ -1148,13 +1148,13 @@ namespace Com.Dallanix.ADSS.Client.API.Certification
         {
             if (m_listRespondWithItems != null && m_listRespondWithItems.Count > 0)
             {
-                System.Collections.IEnumerator strRespondWithItems = m_listRespondWithItems.GetEnumerator();
+                System.Collections.IEnumerator respondWithEnum = m_listRespondWithItems.GetEnumerator();
                 certificationRequest.WriteStartElement("RespondWith", null);
-                while (strRespondWithItems.MoveNext())
+                while (respondWithEnum.MoveNext())
                 {
                     // Each item is cast to string, so a non-string item throws
                     // InvalidCastException during Generate.
-                    string strRespondWithId = (string)strRespondWithItems.Current;
+                    string strRespondWithId = (string)respondWithEnum.Current;
                     certificationRequest.WriteStartElement("ResponseItemID", null);
                     certificationRequest.WriteString(strRespondWithId);
                     certificationRequest.WriteEndElement();

@@ -299,9 +299,9 @@ namespace Com.Dallanix.ADSS.Client.API.RA
                     // issued-certificate1.cer for two certificates, and FileMode.Create overwrites
                     // any existing file of the same name.
                     String l_strCertFile = a_strDirectoryPath + "/" + "issued-certificate" + i + ".cer";
-                    FileStream l_strCert = new FileStream(l_strCertFile, FileMode.Create);
-                    l_strCert.Write(m_objIssuedCerts[i].GetRawCertData(), 0, m_objIssuedCerts[i].GetRawCertData().Length);
-                    l_strCert.Close();
+                    FileStream l_certFileStream = new FileStream(l_strCertFile, FileMode.Create);
+                    l_certFileStream.Write(m_objIssuedCerts[i].GetRawCertData(), 0, m_objIssuedCerts[i].GetRawCertData().Length);
+                    l_certFileStream.Close();
                 }
             }
         }

@@ -146,13 +146,13 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
             controlVals.Add(issuerDN);
 
             //set InitiCertificateSerial Number
-            DerInteger decreSerial = new DerInteger(this.m_biCertificateSerialNumber);
-            controlVals.Add(decreSerial);
+            DerInteger certSerial = new DerInteger(this.m_biCertificateSerialNumber);
+            controlVals.Add(certSerial);
 
             //set reason 
             int crlReason = CmcUtil.GetCrlReasonCode(m_strRevocationReason);
-            DerEnumerated enumCRLRea = new DerEnumerated(crlReason);
-            controlVals.Add(enumCRLRea);
+            DerEnumerated crlReasonEnum = new DerEnumerated(crlReason);
+            controlVals.Add(crlReasonEnum);
 
             //set Control value 
             DerSequence objValuesSeq = new DerSequence(controlVals);

@@ -78,8 +78,7 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
 			MemoryStream out_Renamed = new MemoryStream();
 			DerOutputStream os = new DerOutputStream(out_Renamed);
 			os.WriteObject(cmc);
-			byte[] byteCmcRequestStructure = out_Renamed.ToArray();
-			return byteCmcRequestStructure;
+			return out_Renamed.ToArray();
 		}
 		/// <summary>
 		/// Reverses AddPkiDataInCmc. It returns null when the encapsulated content has no [0]
@@ -116,13 +115,13 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
 		public static string GetRequestType(byte[] a_objByteArrCMCRequest)
 		{
 			Asn1InputStream asn1In = new Asn1InputStream(a_objByteArrCMCRequest);
-			DerSequence issr = (DerSequence)asn1In.ReadObject();
+			DerSequence contentInfoSeq = (DerSequence)asn1In.ReadObject();
 			// The cast to DerObjectIdentifier throws for any non-OID first element, so the else
 			// branch is reached only when the runtime type of that OID is not an instance of the
 			// type of a freshly built identifier.
-			if (((DerObjectIdentifier)issr.GetObjectAt(0)).GetType().IsInstanceOfType(new DerObjectIdentifier(CmcUtil.SIGNED_DATA_OID)))
+			if (((DerObjectIdentifier)contentInfoSeq.GetObjectAt(0)).GetType().IsInstanceOfType(new DerObjectIdentifier(CmcUtil.SIGNED_DATA_OID)))
 			{
-				DerObjectIdentifier doi = (DerObjectIdentifier)issr.GetObjectAt(0);
+				DerObjectIdentifier doi = (DerObjectIdentifier)contentInfoSeq.GetObjectAt(0);
 				if (doi.Id.Equals(CmcUtil.SIGNED_DATA_OID))
 				{
 					DerSequence encSeq = CmcUtil.GetEncapsulatedContentFromCms(a_objByteArrCMCRequest);
