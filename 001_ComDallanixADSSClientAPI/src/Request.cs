@@ -312,8 +312,7 @@ namespace Com.Dallanix.ADSS.Client.API
 				}
 				XmlElement soapPayLoad = responseObject.GetBody().GetBodyElement();
 				// The body's payload element is copied into its own document for ParseResponse.
-				XmlDocument doc = Util.Util.CreateDocument(soapPayLoad);
-				return doc;
+				return Util.Util.CreateDocument(soapPayLoad);
 			}
 			catch (System.Exception ex)
 			{

@@ -153,7 +153,7 @@ namespace Com.Dallanix.ADSS.Client.API.LTAN
 			String str_DataElementProp;
 			foreach (string str in ht_formData.Keys)
 			{
-				str_dataElementName = (String)str;
+				str_dataElementName = str;
 				dataElementData = (FormData)ht_formData[(Object)str_dataElementName];
 				// Type names are compared case-insensitively, so
 				// "LTANS/verificationResponseNotarySignature" matches the same part as a
@@ -782,7 +782,7 @@ namespace Com.Dallanix.ADSS.Client.API.LTAN
 				{
 					XmlNode objNode = childElementList.Item(iIndex);
 					XmlElement element = (XmlElement)objNode;
-					String TSTtokenbase64 = (String)element.InnerText;
+					String TSTtokenbase64 = element.InnerText;
 					buff = Util.Util.Decode(TSTtokenbase64);
 					Asn1InputStream asn1InputStream = new Asn1InputStream(buff);
 					// Reads the token once as an ASN.1 sequence, so non-DER input fails with a

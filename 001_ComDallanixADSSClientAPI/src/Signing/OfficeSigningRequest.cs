@@ -779,7 +779,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
 							HTTPMessage response = null;
 							try
 							{
-								response = HttpSend((HTTPMessage)request, a_strURL);
+								response = HttpSend(request, a_strURL);
 							}
 							catch (Exception ex)
 							{

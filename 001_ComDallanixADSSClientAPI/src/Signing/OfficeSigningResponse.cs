@@ -202,7 +202,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         {
             try
             {
-                HttpMultipartParser multipartResponse = (HttpMultipartParser)a_objHttpResponse;
+                HttpMultipartParser multipartResponse = a_objHttpResponse;
                 this.m_strProfileId = multipartResponse.GetHeader(HTTPMessageConstants.PROFILE_ID);
                 this.m_strRequestId = multipartResponse.GetHeader(HTTPMessageConstants.REQUEST_ID);
                 this.m_strTransactionID = multipartResponse.GetHeader(HTTPMessageConstants.TRANSACTION_ID);

@@ -2215,8 +2215,8 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
             }
             if ( a_strStateOrProvince != null )
             {
-                DerPrintableString locality = new DerPrintableString(a_strStateOrProvince);
-                signedProperty.Add( new Asn1Encodable[] { new DerTaggedObject( true, 1, locality ) } );
+                DerPrintableString stateOrProvince = new DerPrintableString(a_strStateOrProvince);
+                signedProperty.Add( new Asn1Encodable[] { new DerTaggedObject( true, 1, stateOrProvince ) } );
             }
 
             if ( a_strPostalCode != null )

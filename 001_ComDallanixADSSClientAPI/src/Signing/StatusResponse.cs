@@ -108,7 +108,7 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                 // Each form-data part becomes one document, in the order the parser lists them.
                 foreach (var item in  listFormData)
 		        {
-		            oFd = (Com.Dallanix.ADSS.Client.API.Multipart.FormData) item;
+		            oFd = item;
                     m_listSignedDocument.Add(oFd.GetData());
 		        }
             }

@@ -159,7 +159,7 @@ namespace Com.Dallanix.ADSS.Client.API.TSP
                         Org.BouncyCastle.Tsp.TimeStampResponse tspResponse = new Org.BouncyCastle.Tsp.TimeStampResponse(httpTransporter.GetResponse().GetBody());
                         tspResponse.Validate(request);
     
-                        Org.BouncyCastle.X509.Store.IX509Store certificates = (Org.BouncyCastle.X509.Store.IX509Store) tspResponse.TimeStampToken.GetCertificates("Collection");
+                        Org.BouncyCastle.X509.Store.IX509Store certificates = tspResponse.TimeStampToken.GetCertificates("Collection");
                         System.Collections.ICollection matches = certificates.GetMatches(tspResponse.TimeStampToken.SignerID);
                         if (matches != null && matches.Count > 0)
                         {

@@ -158,7 +158,7 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
         public int Send(HTTPMessage webMessage)
         {
             bool isHttps = false;
-            int responseCode = 500;
+            int responseCode = INTERNAL_SERVER_ERROR;
 
             HttpWebResponse objectWebResponse = null;
 

@@ -302,9 +302,7 @@ namespace Com.Dallanix.ADSS.Client.API.Util
 
             try
             {
-                XmlDocument xmlDOMDoc = new XmlDocument();
-
-                return xmlDOMDoc;
+                return new XmlDocument();
             }
             catch (System.Exception e)
             {
@@ -478,9 +476,7 @@ namespace Com.Dallanix.ADSS.Client.API.Util
 
         public static System.Xml.XmlDocument CreateXmlDocument()
         {
-            XmlDocument xmlDOMDoc = new XmlDocument();
-
-            return xmlDOMDoc;
+            return new XmlDocument();
         }
 
         public static X509Certificate[] GetSignerCertChain(byte[] a_byteSignature)

@@ -105,7 +105,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
             {
                 //For XML Request Type
                 m_objRequestDoc = new XmlDocument();
-                String strRequest = Generate().ToString();
+                String strRequest = Generate();
 				m_objRequestDoc.LoadXml(strRequest);
                 return m_objRequestDoc;
             }

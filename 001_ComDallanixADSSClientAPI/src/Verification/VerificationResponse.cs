@@ -261,7 +261,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
             VerificationResponse objVerificationResponse = new VerificationResponse((X509Certificate[])null);
             ArrayList lstParams = new ArrayList();
             lstParams.Add(docVerificationResponse);
-            lstParams.Add((Int32)a_iRequestMode);
+            lstParams.Add(a_iRequestMode);
             // Parse traps its own parsing exceptions through SetError, so the returned object may
             // be an error response rather than a thrown exception.
             objVerificationResponse.Parse(lstParams);
@@ -283,7 +283,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
             VerificationResponse objVerificationResponse = new VerificationResponse((X509Certificate[])null);
             ArrayList lstParams = new ArrayList();
             lstParams.Add(docVerificationResponse);
-            lstParams.Add((Int32)a_iRequestMode);
+            lstParams.Add(a_iRequestMode);
             objVerificationResponse.Parse(lstParams);
             return objVerificationResponse;
         }
@@ -303,7 +303,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
             VerificationResponse objVerificationResponse = new VerificationResponse((X509Certificate[])null);
             ArrayList lstParams = new ArrayList();
             lstParams.Add(docVerificationResponse);
-            lstParams.Add((Int32)a_iRequestMode);
+            lstParams.Add(a_iRequestMode);
             objVerificationResponse.Parse(lstParams);
             return objVerificationResponse;
         }
@@ -409,15 +409,15 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                         Hashtable hshProperties = objFData.GetProperties();
                         try
                         {
-                            using (var sda = new Asn1InputStream(objFData.GetData()))
+                            using (var asn1Input = new Asn1InputStream(objFData.GetData()))
                             {
                                 // The casts throw if the data is not a DER sequence starting with
                                 // an object identifier. They also throw if ReadObject returns null
                                 // for empty data. The catch below treats every such part as
                                 // signature data.
-                                var isd = (DerSequence)sda.ReadObject();
-                                var as1 = (DerObjectIdentifier)((Asn1Sequence)isd).GetObjectAt(0);
-                                string strTypeOid = as1.Id;
+                                var partSequence = (DerSequence)asn1Input.ReadObject();
+                                var contentTypeOid = (DerObjectIdentifier)((Asn1Sequence)partSequence).GetObjectAt(0);
+                                string strTypeOid = contentTypeOid.Id;
                                 // The part is treated as an updated signature only when its first
                                 // sequence element is this identifier. Throwing here sends control
                                 // to the catch below, which stores the bytes.
@@ -1258,13 +1258,13 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                                             {
                                                 for (int subNodeCount = 0; subNodeCount < subList.Count; subNodeCount++)
                                                 {
-                                                    XmlNode subNode = (XmlNode)subList[subNodeCount];
+                                                    XmlNode subNode = subList[subNodeCount];
                                                     certificateValues.Add(Convert.FromBase64String(subNode.InnerText));
                                                 }
                                                 // The assertion type is the raw text of the first
                                                 // child of such a list. If several lists appear, the
                                                 // last one wins.
-                                                strAssertionType = ((XmlNode)subList[0]).InnerText;
+                                                strAssertionType = subList[0].InnerText;
                                             }
                                         }
                                         break;

@@ -40,7 +40,7 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
         {
             XmlDocument xDoc = new XmlDocument();
 
-            string strCompoundRequest = Generate().ToString();
+            string strCompoundRequest = Generate();
 
             xDoc.LoadXml(strCompoundRequest);
 

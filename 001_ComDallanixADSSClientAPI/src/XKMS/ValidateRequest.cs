@@ -134,7 +134,7 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
         {
             XmlDocument xDoc = new XmlDocument();
 
-            string strValidateRequest = Generate().ToString();
+            string strValidateRequest = Generate();
 
             xDoc.LoadXml(strValidateRequest);
 
@@ -261,7 +261,7 @@ namespace Com.Dallanix.ADSS.Client.API.XKMS
                     foreach (string strKey in keyColl)
                     {
                         a_objValidateRequest.WriteStartElement("ns3", "UseKeyWith", null);
-                        string strApplication = (string)strKey;
+                        string strApplication = strKey;
                         string strKeyValue = m_htUseKeyWith[strKey].ToString();
                         a_objValidateRequest.WriteAttributeString("Application", strApplication);
                         a_objValidateRequest.WriteAttributeString("Identifier", strKeyValue);

@@ -348,7 +348,7 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                         else if (d_respItem.GetId().Equals(ResponseItem.HASH))
                         {
                             /* Create Hash value text*/
-                            XmlText d_textHash = (XmlText)d_docXMLResponse.CreateTextNode(Util.Util.Encode(d_respItem.GetHash()));
+                            XmlText d_textHash = d_docXMLResponse.CreateTextNode(Util.Util.Encode(d_respItem.GetHash()));
                             /* Add hash value */
                             d_elmntResponseItem.AppendChild(d_textHash);
                         }
@@ -359,70 +359,70 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                             {
                                 for (int i = 0; i < d_respItem.GetSignatureVerifyInfos().Length; i++)
                                 {
-                                    SignatureVerifyInfo d_senSignatureVerifyInfo = 
+                                    SignatureVerifyInfo d_sigVerifyInfo = 
                                         d_respItem.GetSignatureVerifyInfos()[i];
                                     
                                     /* Create signature verify info element */
                                     XmlElement d_elmntSignatureVerifyInfo =
                                         Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.SIGNATURE_VERIFY_INFO, Constants.Constants.ID,
-                                            d_senSignatureVerifyInfo.GetId(), null);
+                                            d_sigVerifyInfo.GetId(), null);
 
                                     // Every field below is left out when it is null or empty.
                                     // Parse also skips empty values, so on a round trip an empty
                                     // string comes back as null.
-                                    if (d_senSignatureVerifyInfo.GetAssertionStatus() != null &&
-                                        !d_senSignatureVerifyInfo.GetAssertionStatus().Equals(""))
+                                    if (d_sigVerifyInfo.GetAssertionStatus() != null &&
+                                        !d_sigVerifyInfo.GetAssertionStatus().Equals(""))
                                     {
                                         /* Add signature verify info assertion status value */
                                         d_elmntSignatureVerifyInfo.AppendChild(Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.SIGNATURE_ASSERTION_STATUS, null, null, 
-                                            d_senSignatureVerifyInfo.GetAssertionStatus()));
+                                            d_sigVerifyInfo.GetAssertionStatus()));
                                     }
 
-                                    if (d_senSignatureVerifyInfo.GetKeyUsages() != null &&
-                                        !d_senSignatureVerifyInfo.GetKeyUsages().Equals(""))
+                                    if (d_sigVerifyInfo.GetKeyUsages() != null &&
+                                        !d_sigVerifyInfo.GetKeyUsages().Equals(""))
                                     {
                                         /* Add signature verify info key usage value */
                                         d_elmntSignatureVerifyInfo.AppendChild(Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.CERTIFICATE_KEY_USAGE, null, null,
-                                            d_senSignatureVerifyInfo.GetKeyUsages()));
+                                            d_sigVerifyInfo.GetKeyUsages()));
                                     }
 
-                                    if (d_senSignatureVerifyInfo.GetValidFrom() != null &&
-                                        !d_senSignatureVerifyInfo.GetValidFrom().Equals(""))
+                                    if (d_sigVerifyInfo.GetValidFrom() != null &&
+                                        !d_sigVerifyInfo.GetValidFrom().Equals(""))
                                     {
                                         /* Add signature verify info cert valid from value */
                                         d_elmntSignatureVerifyInfo.AppendChild(Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.CERTIFICATE_VALID_FROM, null, null,
-                                            d_senSignatureVerifyInfo.GetValidFrom()));
+                                            d_sigVerifyInfo.GetValidFrom()));
                                     }
 
-                                    if (d_senSignatureVerifyInfo.GetValidTo() != null &&
-                                        !d_senSignatureVerifyInfo.GetValidTo().Equals(""))
+                                    if (d_sigVerifyInfo.GetValidTo() != null &&
+                                        !d_sigVerifyInfo.GetValidTo().Equals(""))
                                     {
                                         /* Add signature verify info cert valid to value */
                                         d_elmntSignatureVerifyInfo.AppendChild(Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.CERTIFICATE_VALID_TO, null, null,
-                                            d_senSignatureVerifyInfo.GetValidTo()));
+                                            d_sigVerifyInfo.GetValidTo()));
                                     }
 
-                                    if (d_senSignatureVerifyInfo.GetIssuerName() != null &&
-                                        !d_senSignatureVerifyInfo.GetIssuerName().Equals(""))
+                                    if (d_sigVerifyInfo.GetIssuerName() != null &&
+                                        !d_sigVerifyInfo.GetIssuerName().Equals(""))
                                     {
                                         /* Add signature verify info issuer name value */
                                         d_elmntSignatureVerifyInfo.AppendChild(Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.CERTIFICATE_ISSUER_NAME, null, null,
-                                            d_senSignatureVerifyInfo.GetIssuerName()));
+                                            d_sigVerifyInfo.GetIssuerName()));
                                     }
 
-                                    if (d_senSignatureVerifyInfo.GetFailureReason() != null &&
-                                        !d_senSignatureVerifyInfo.GetFailureReason().Equals(""))
+                                    if (d_sigVerifyInfo.GetFailureReason() != null &&
+                                        !d_sigVerifyInfo.GetFailureReason().Equals(""))
                                     {
                                         /* Add signature verify info failure reason value */
                                         d_elmntSignatureVerifyInfo.AppendChild(Util.Util.CreateElement(d_docXMLResponse,
                                             Constants.Constants.FAILURE_REASON, null, null,
-                                            d_senSignatureVerifyInfo.GetFailureReason()));
+                                            d_sigVerifyInfo.GetFailureReason()));
                                     }
 
                                     d_elmntResponseItem.AppendChild(d_elmntSignatureVerifyInfo);
@@ -436,7 +436,7 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                             {
                                 /* Create signature appearance text*/
                                 XmlText d_textSignatureAppearance =
-                                    (XmlText)d_docXMLResponse.CreateTextNode(
+                                    d_docXMLResponse.CreateTextNode(
                                         Util.Util.Encode(d_respItem.GetSignatureAppearance()));
                                 /* Add signature appearance */
                                 d_elmntResponseItem.AppendChild(d_textSignatureAppearance);
@@ -449,7 +449,7 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                             {
                                 /* Create contact text*/
                                 XmlText d_textContacts =
-                                    (XmlText)d_docXMLResponse.CreateTextNode(
+                                    d_docXMLResponse.CreateTextNode(
                                         Util.Util.Encode(d_respItem.GetContactsXML()));
                                 /* Add Contacts */
                                 d_elmntResponseItem.AppendChild(d_textContacts);
@@ -462,7 +462,7 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                             {
                                 /* Create Key Bag text*/
                                 XmlText d_textKeyBag =
-                                    (XmlText)d_docXMLResponse.CreateTextNode(
+                                    d_docXMLResponse.CreateTextNode(
                                         Util.Util.Encode(d_respItem.GetKeyBag()));
                                 /* Add Key Bag */
                                 d_elmntResponseItem.AppendChild(d_textKeyBag);
@@ -475,7 +475,7 @@ namespace Com.Dallanix.ADSS.Client.API.GoSign.Protocol
                             {
                                 /* Create Wrapping XML text*/
                                 XmlText d_textWXML =
-                                    (XmlText)d_docXMLResponse.CreateTextNode(
+                                    d_docXMLResponse.CreateTextNode(
                                         Util.Util.Encode(d_respItem.GetWrappingXML()));
                                 /* Add Wrapping XML*/
                                 d_elmntResponseItem.AppendChild(d_textWXML);
