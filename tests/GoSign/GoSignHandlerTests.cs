@@ -14,7 +14,7 @@ using Xunit;
 namespace GoSignTests
 {
     /// <summary>
-    /// The example web folder 001_ComDallanixADSSClientAPI/gosign-example (built into its bin/ by
+    /// The example web folder Com.Dallanix.ADSS.Client.API/gosign-example (built into its bin/ by
     /// GoSignExample.csproj) served by its host on a free loopback port, one per test class.
     /// </summary>
     public sealed class GoSignHostFixture : IDisposable
@@ -26,7 +26,7 @@ namespace GoSignTests
 
         public GoSignHostFixture()
         {
-            Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "../../001_ComDallanixADSSClientAPI/gosign-example"));
+            Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "../../Com.Dallanix.ADSS.Client.API/gosign-example"));
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
