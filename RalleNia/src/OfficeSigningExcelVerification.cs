@@ -227,31 +227,6 @@ namespace RalleNia
         }
 
         /// <summary>
-        /// Checks the signature value of a signature XML against the key in its KeyInfo
-        /// </summary>
-        /// <param name="_sigXml">Signature XML as a string</param>
-        /// <returns>true if the signature value is valid</returns>
-        private bool CheckSignatureValue(string _sigXml)
-        {
-            try
-            {
-                XmlDocument _doc = new XmlDocument();
-                _doc.XmlResolver = null;
-                _doc.PreserveWhitespace = true;
-                _doc.LoadXml(_sigXml);
-
-                SignedXml _signedXml = new SignedXml(_doc);
-                _signedXml.LoadXml(_doc.DocumentElement);
-                return _signedXml.CheckSignature();
-            }
-            catch (Exception ex)
-            {
-                _logger.LogException(ex);
-                return false;
-            }
-        }
-
-        /// <summary>
         /// Returns the HashALgorithm object according to Signature XML string
         /// </summary>
         /// <param name="algoStr">Digest method URI</param>
@@ -501,10 +476,7 @@ namespace RalleNia
                                         _details.CounterSignatures.Add(_p_uri);
 
                                         _part_info.partStream.Position = 0;
-                                        byte[] _fileByteArray = new byte[_part_info.partStream.Length];
-                                        int _offset = 0, _read;
-                                        while (_offset < _fileByteArray.Length && (_read = _part_info.partStream.Read(_fileByteArray, _offset, _fileByteArray.Length - _offset)) > 0)
-                                            _offset += _read;
+                                        byte[] _fileByteArray = OfficeSigningSession.ReadStream(_part_info.partStream);
 
                                         /* Populate data info */
                                         _details.SignaturePartHash = Convert.ToBase64String(_algo.ComputeHash(_fileByteArray));
@@ -526,10 +498,7 @@ namespace RalleNia
                                 if (_details.CounterSignatures.Count == 0)
                                 {
                                     _part_info.partStream.Position = 0;
-                                    byte[] _fileByteArray = new byte[_part_info.partStream.Length];
-                                    int _offset = 0, _read;
-                                    while (_offset < _fileByteArray.Length && (_read = _part_info.partStream.Read(_fileByteArray, _offset, _fileByteArray.Length - _offset)) > 0)
-                                        _offset += _read;
+                                    byte[] _fileByteArray = OfficeSigningSession.ReadStream(_part_info.partStream);
 
                                     /* Populate data info */
                                     _details.SignaturePartHash = Convert.ToBase64String(_algo.ComputeHash(_fileByteArray));
@@ -889,11 +858,7 @@ namespace RalleNia
 
                         Stream _stream = _part.GetStream();
 
-                        byte[] _fileByteArray = new byte[_stream.Length];
-
-                        int _offset = 0, _read;
-                        while (_offset < _fileByteArray.Length && (_read = _stream.Read(_fileByteArray, _offset, _fileByteArray.Length - _offset)) > 0)
-                            _offset += _read;
+                        byte[] _fileByteArray = OfficeSigningSession.ReadStream(_stream);
 
                         _details.PartHash = Convert.ToBase64String(preferredHashAlgoObject.ComputeHash(_fileByteArray));
 
@@ -1086,7 +1051,7 @@ namespace RalleNia
                 }
             }
 
-            if (!CheckSignatureValue(signatureObj.SignatureXml))
+            if (!OfficeSigningWORDVerification.CheckXmlSignature(signatureObj.SignatureXml, _logger))
             {
                 _logger.LogError("Signature value is invalid for SetupID:" + signatureObj.SetupID);
                 HashMismatchPart = signatureObj.SignatureUri.ToString();

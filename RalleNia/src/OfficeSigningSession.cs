@@ -346,10 +346,19 @@ namespace RalleNia
         {
             using (Stream _s = part.GetStream(FileMode.Open, FileAccess.Read))
             {
-                MemoryStream _ms = new MemoryStream();
-                _s.CopyTo(_ms);
-                return _ms.ToArray();
+                return ReadStream(_s);
             }
+        }
+
+        /// <summary>
+        /// Reads the stream from its position to the end; a single Read may return fewer bytes,
+        /// as deflated package parts do.
+        /// </summary>
+        internal static byte[] ReadStream(Stream stream)
+        {
+            MemoryStream _ms = new MemoryStream();
+            stream.CopyTo(_ms);
+            return _ms.ToArray();
         }
 
         private static XmlElement Add(XmlNode parent, string name, string text = null, string ns = SignedXml.XmlDsigNamespaceUrl)

@@ -512,10 +512,7 @@ namespace RalleNia
                                         "?ContentType=application/vnd.openxmlformats-package.digital-signature-xmlsignature+xml", "");
                                         _signatureStrcut.CounterSignatures.Add(_counterSignUri);
                                         _partInfo.partStream.Position = 0;
-                                        Byte[] _signatureContent = new byte[_partInfo.partStream.Length];
-                                        int _offset = 0, _read;
-                                        while (_offset < _signatureContent.Length && (_read = _partInfo.partStream.Read(_signatureContent, _offset, _signatureContent.Length - _offset)) > 0)
-                                            _offset += _read;
+                                        Byte[] _signatureContent = OfficeSigningSession.ReadStream(_partInfo.partStream);
                                         _signatureStrcut.SignaturePartHash = Convert.ToBase64String(_hashObject.ComputeHash(_signatureContent));
                                         _signatureStrcut.PreferredHashAlgo = _preferredHashAlgo;
                                     }
@@ -529,10 +526,7 @@ namespace RalleNia
                                 if (_signatureStrcut.CounterSignatures.Count == 0)
                                 {
                                     _partInfo.partStream.Position = 0;
-                                    Byte[] _signatureContent = new byte[_partInfo.partStream.Length];
-                                    int _offset = 0, _read;
-                                    while (_offset < _signatureContent.Length && (_read = _partInfo.partStream.Read(_signatureContent, _offset, _signatureContent.Length - _offset)) > 0)
-                                        _offset += _read;
+                                    Byte[] _signatureContent = OfficeSigningSession.ReadStream(_partInfo.partStream);
                                     _signatureStrcut.SignaturePartHash = Convert.ToBase64String(_hashObject.ComputeHash(_signatureContent));
                                     _signatureStrcut.PreferredHashAlgo = _preferredHashAlgo;
                                 }
@@ -788,10 +782,7 @@ namespace RalleNia
                         _partInfo.partUri = _mainDocPackageParts.Uri;
                         _partInfo.HashAlgo = preferredHashAlgo;
                         Stream _ws = _mainDocPackageParts.GetStream();
-                        Byte[] _binData = new byte[_ws.Length];
-                        int _offset = 0, _read;
-                        while (_offset < _binData.Length && (_read = _ws.Read(_binData, _offset, _binData.Length - _offset)) > 0)
-                            _offset += _read;
+                        Byte[] _binData = OfficeSigningSession.ReadStream(_ws);
                         _partInfo.PartHash = Convert.ToBase64String(preferredHashAlgoObject.ComputeHash(_binData));
 
                         lstPartsHashINfo.Add(_partInfo);
@@ -897,7 +888,7 @@ namespace RalleNia
                                 break;
                             }
                         }
-                        if (!CheckXmlSignature(_rawCounterXml))
+                        if (!CheckXmlSignature(_rawCounterXml, _logger))
                         {
                             hashMissMatchPart = signatureObj.CounterSignatures[i];
                             _logger.LogError("...... XML Signature value of " + signatureObj.CounterSignatures[i] + " is invalid");
@@ -938,7 +929,7 @@ namespace RalleNia
                 }
             }
             _logger.LogMessage("...... Verifyig Main Signature with SetupID:" + signatureObj.SetupID);
-            if (!CheckXmlSignature(signatureObj.SignatureXml))
+            if (!CheckXmlSignature(signatureObj.SignatureXml, _logger))
             {
                 hashMissMatchPart = signatureObj.SignatureUri.OriginalString;
                 _logger.LogError("...... XML Signature value is invalid for SetupID:" + signatureObj.SetupID);
@@ -971,7 +962,7 @@ namespace RalleNia
             return true;
         }
 
-        private bool CheckXmlSignature(string signatureXml)
+        internal static bool CheckXmlSignature(string signatureXml, Logger logger)
         {
             if (string.IsNullOrEmpty(signatureXml))
             {
@@ -994,7 +985,7 @@ namespace RalleNia
             }
             catch (Exception ex)
             {
-                _logger.LogException(ex);
+                logger.LogException(ex);
                 return false;
             }
         }
