@@ -1028,19 +1028,15 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
         /// <summary>
         /// Builds a local signer for one document and returns the bytes to be signed remotely. XML
         /// and XADES documents use ASC_XmlSignature, while FILE and CADES documents use
-        /// ASC_CmsSignature. Each call appends this document's signer to m_signersList, creating
-        /// the list if needed. Callers reset the list before hashing a set of documents, so it
-        /// holds one signer per document in list order. Mime types are compared case-insensitively. Any
+        /// ASC_CmsSignature. Each call appends this document's signer to m_signersList; every
+        /// caller starts a new list before hashing its documents, so it holds one signer per
+        /// document in list order. Mime types are compared case-insensitively. Any
         /// other mime type returns null and records no signer, and the Base64 conversion in the
         /// callers then throws.
         /// </summary>
         private byte[] computeLocalHash( byte[] a_byteData )
         {
             byte[] arr_hash = null;
-            if ( m_signersList == null )
-            {
-                m_signersList = new ArrayList();
-            }
 
             if ( m_strMimeType.Equals( MIME_TYPE_XML, StringComparison.InvariantCultureIgnoreCase ) )
             {
