@@ -62,22 +62,17 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms.AutomaticSigning
         {
             // A change of CurrentStep means the step this window waits on has ended.
             if (e.PropertyName != "CurrentStep") return;
-            if (InvokeRequired)
-                Invoke(
-                    (Action)(() =>
-                    {
-                        // Unsubscribe before closing so the state stops calling into a closed
-                        // form.
-                        State.PropertyChanged -= HandleStateChanges;
-                        Hide();
-                        Close();
-                    }));
-            else
+            Action close = () =>
             {
+                // Unsubscribe before closing so the state stops calling into a closed form.
                 State.PropertyChanged -= HandleStateChanges;
                 Hide();
                 Close();
-            }
+            };
+            if (InvokeRequired)
+                Invoke(close);
+            else
+                close();
         }
 
 
