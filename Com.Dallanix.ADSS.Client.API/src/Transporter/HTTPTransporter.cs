@@ -146,7 +146,8 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
 		/// <returns>HTTP response code</returns>
 		public int Send(byte[] a_byteArrRequest)
 		{
-            // A message built this way has null headers, so the header copy in Send is skipped.
+            // A message built this way has null headers, so only headers set through
+            // setRequestHeader or setRequestHeaders are sent.
             return Send(new HTTPMessage(null, a_byteArrRequest));
 		}
 
@@ -164,12 +165,21 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
 
             try
             {
-                // The message's header dictionary replaces any headers set earlier through
-                // setRequestHeader or setRequestHeaders, even when it is null.
                 m_objHttpRequestMessage = webMessage;
-                /* get the HTTP request headers
+                /* get the HTTP request headers: those set through setRequestHeader or
+                 * setRequestHeaders, and the message's own, which win for the same name
                  */
-                m_objRequestHeaders = webMessage.GetHeaders();
+                Dictionary<String, String> objRequestHeaders = new Dictionary<String, String>();
+                foreach (Dictionary<String, String> headers in new Dictionary<String, String>[] { m_objRequestHeaders, webMessage.GetHeaders() })
+                {
+                    if (headers != null)
+                    {
+                        foreach (KeyValuePair<string, string> entry in headers)
+                        {
+                            objRequestHeaders[entry.Key] = entry.Value;
+                        }
+                    }
+                }
                 /* get the HTTP request body
                  */
                 requestBody = webMessage.GetBody();
@@ -219,36 +229,33 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
                 // send.
                 webRequest.ServicePoint.Expect100Continue = false;
 
-                /* get the HTTP request headers
+                /* set the HTTP request headers
                  */
-                if (webMessage.GetHeaders() != null)
-                {
-                    foreach (KeyValuePair<string, string> entry in webMessage.GetHeaders())
-                    {                     
-                        // These headers must be set through their properties, because
-                        // HttpWebRequest.Headers.Add throws for restricted headers. A Content-Type
-                        // header here overrides the one set with SetContentType.
-                        if (entry.Key.Equals("Content-Type"))
-                        {
-                            webRequest.ContentType = entry.Value;
-                        }
-                        else if (entry.Key.Equals("Content-Length"))
-                        {
-                            // long.Parse throws on a value that is not a number. A Content-Length
-                            // that does not match the body makes the write fail.
-                            webRequest.ContentLength = long.Parse(entry.Value);
-                        }
-                        else if (entry.Key.Equals("User-Agent"))
-                        {
-                            webRequest.UserAgent = entry.Value;
-                        }                       
-                        else
-                        {
-                            /*if there is any other header add it to the request, we need one in 
-                             * httpsoapv1.2 which is SOAPAction 
-                             */
-                            webRequest.Headers.Add(entry.Key, entry.Value);
-                        }
+                foreach (KeyValuePair<string, string> entry in objRequestHeaders)
+                {                     
+                    // These headers must be set through their properties, because
+                    // HttpWebRequest.Headers.Add throws for restricted headers. A Content-Type
+                    // header here overrides the one set with SetContentType.
+                    if (entry.Key.Equals("Content-Type"))
+                    {
+                        webRequest.ContentType = entry.Value;
+                    }
+                    else if (entry.Key.Equals("Content-Length"))
+                    {
+                        // long.Parse throws on a value that is not a number. A Content-Length
+                        // that does not match the body makes the write fail.
+                        webRequest.ContentLength = long.Parse(entry.Value);
+                    }
+                    else if (entry.Key.Equals("User-Agent"))
+                    {
+                        webRequest.UserAgent = entry.Value;
+                    }                       
+                    else
+                    {
+                        /*if there is any other header add it to the request, we need one in 
+                         * httpsoapv1.2 which is SOAPAction 
+                         */
+                        webRequest.Headers.Add(entry.Key, entry.Value);
                     }
                 }
 
@@ -303,17 +310,16 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
                 responseCode = objectWebResponse.StatusCode.GetHashCode();
                 if (responseCode == OK)
                 {
-                    /* get the response headers from the http/https response sent by the server
+                    /* get the response headers from the http/https response sent by the server;
+                     * each response gets its own dictionary, so the same transporter can send again
                      */
+                    m_objResponseHeaders = new Dictionary<String, String>();
                     if (objectWebResponse.Headers != null)
                     {
                         ICollection headers = objectWebResponse.Headers.Keys;
                         foreach (String strKey in headers)
                         {
                             String strValue = objectWebResponse.Headers.Get(strKey);
-                            // Add throws if the same transporter sends a second time, because the
-                            // response header dictionary is never cleared and the keys already
-                            // exist.
                             m_objResponseHeaders.Add(strKey, strValue);
                         }
                     }
@@ -328,10 +334,9 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
                     }
                     else
                     {
-                        // With no Content-Length, for example a chunked response, at most 2 MiB (2
-                        // * 1024 * 1024 = 2097152 bytes) is read. A longer body is cut off
-                        // silently.
-                        responseBody = objBinaryReader.ReadBytes(2 * 1024 * 1024);
+                        // With no Content-Length, for example a chunked response, the body is read
+                        // to its end.
+                        responseBody = Util.Util.ReadStreamBytes(objBinaryReader.BaseStream);
                     }
                     objBinaryReader.Close();
                     m_objHttpResponseMessage = new HTTPMessage(m_objResponseHeaders, responseBody);
@@ -345,6 +350,15 @@ namespace Com.Dallanix.ADSS.Client.API.Transporter
                 
                 // Rethrow the exception
                 throw e;
+            }
+            finally
+            {
+                // Closing the response releases its connection, whatever its status and whether
+                // or not its body was read.
+                if (objectWebResponse != null)
+                {
+                    objectWebResponse.Close();
+                }
             }
             /* return the http/https response code which can be 200 or 400 or 500 etc
              */
