@@ -272,9 +272,13 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF.Util
 			}
 			else
 			{
-				// Any value not matched above falls back to MD5, including spellings such as
-				// "SHA-256".
-				l_objHashAlg = new MD5CryptoServiceProvider();
+				// Any other name, such as "SHA-256" or "MD5", is looked up by the framework; a name
+				// it does not know throws instead of hashing with another algorithm.
+				l_objHashAlg = HashAlgorithm.Create(a_strDigestAlgorithm);
+				if (l_objHashAlg == null)
+				{
+					throw new CryptographicException("Unsupported digest algorithm: " + a_strDigestAlgorithm);
+				}
 			}
 
 			return l_objHashAlg;
