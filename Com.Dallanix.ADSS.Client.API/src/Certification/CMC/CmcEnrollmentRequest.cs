@@ -37,7 +37,15 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
             // Accepts either a full CMC structure or a bare PKCS#10; when no encapsulated PKI data
             // is found, the input is kept as the PKCS#10. No request mode is set on this path, so
             // GetEncoded returns the stored structure unchanged.
-            DerSequence seqPkiData = CmcUtil.GetEncapsulatedContentFromCms(m_byteCmcRequestStructure);
+            DerSequence seqPkiData = null;
+            try
+            {
+                seqPkiData = CmcUtil.GetEncapsulatedContentFromCms(m_byteCmcRequestStructure);
+            }
+            catch (InvalidCastException)
+            {
+                // A bare PKCS#10 is no CMS container, so it has no encapsulated PKI data.
+            }
 
             if (seqPkiData != null)
             {
@@ -55,9 +63,10 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
         /// <returns>The CMC enrollment request as bytes</returns>
         public byte[] GetEncoded()
         {
-            // If m_strRequestMode is null, ToUpper throws. A mode that is neither full nor simple
-            // leaves any earlier structure, or null, as the result.
-            if (m_bytePkcs10 != null)
+            // Without a mode (the parsing constructor), the stored structure is returned unchanged.
+            // A mode that is neither full nor simple leaves any earlier structure, or null, as the
+            // result.
+            if (m_bytePkcs10 != null && m_strRequestMode != null)
             {
                 if (m_strRequestMode.ToUpper().Equals(Constant.FULL_MODE))
                 {

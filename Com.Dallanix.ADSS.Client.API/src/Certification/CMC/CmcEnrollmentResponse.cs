@@ -81,10 +81,10 @@ namespace Com.Dallanix.ADSS.Client.API.Certification.CMC
         /// </summary>
         public byte[] GetEncoded()
         {
-            if (this.m_objP7b != null)
+            if (this.m_objP7b != null && this.m_strRequestMode != null)
             {
-                // Mode match ignores case, and a null mode throws here; any other mode leaves the
-                // stored bytes unchanged.
+                // Mode match ignores case; no mode (a parsed response) or any other mode leaves
+                // the stored bytes unchanged.
                 if (this.m_strRequestMode.ToUpper().Equals(Constant.FULL_MODE))
                 {
                     this.m_byteCmcResponseStructure = CreateFullEnrollmentCmcResponse();
