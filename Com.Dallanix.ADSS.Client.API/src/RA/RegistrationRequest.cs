@@ -794,6 +794,7 @@ namespace Com.Dallanix.ADSS.Client.API.RA
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                throw;
             }
             return m_objRequestDoc;
         }
