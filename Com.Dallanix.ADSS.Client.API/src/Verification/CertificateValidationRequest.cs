@@ -224,7 +224,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                 VerifyCertificateRequest.WriteAttributeString("xsi", "type", null, "UseVerificationTimeType");
                 VerifyCertificateRequest.WriteStartElement("CurrentTime");
                 VerifyCertificateRequest.WriteAttributeString("xmlns", "xs", null, "http://www.w3.org/2001/XMLSchema");
-                VerifyCertificateRequest.WriteAttributeString("xsi", "type", null, "string");
+                VerifyCertificateRequest.WriteAttributeString("xsi", "type", null, "xs:string");
                 VerifyCertificateRequest.WriteString("currentTime");
                 VerifyCertificateRequest.WriteEndElement();
                 VerifyCertificateRequest.WriteEndElement();

@@ -260,7 +260,7 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                 VerifySignatureRequest.WriteAttributeString("xsi", "type", null, "UseVerificationTimeType");
                 VerifySignatureRequest.WriteStartElement("CurrentTime");
                 VerifySignatureRequest.WriteAttributeString("xmlns", "xs", null, "http://www.w3.org/2001/XMLSchema");
-                VerifySignatureRequest.WriteAttributeString("xsi", "type", null, "string");
+                VerifySignatureRequest.WriteAttributeString("xsi", "type", null, "xs:string");
                 VerifySignatureRequest.WriteString("currentTime");
                 VerifySignatureRequest.WriteEndElement();
                 VerifySignatureRequest.WriteEndElement();
