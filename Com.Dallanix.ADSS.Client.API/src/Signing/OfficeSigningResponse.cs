@@ -372,11 +372,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                         this.m_strErrorMessage = xmlResult.InnerText;
                         try
                         {
-                            // Reads the 12 characters starting at index 7, so the message must be
-                            // at least 19 characters long. For example, a 19-character message
-                            // gives characters 7 to 18. A shorter or non-numeric message makes the
-                            // code -1.
-                            this.m_iErrorCode = Convert.ToInt32((this.m_strErrorMessage).Substring(7, 12));
+                            // Reads the five characters starting at index 7, so the message must
+                            // be at least 12 characters long. A shorter or non-numeric message
+                            // makes the code -1.
+                            this.m_iErrorCode = Convert.ToInt32((this.m_strErrorMessage).Substring(7, 5));
                         }
                         catch (Exception)
                         {

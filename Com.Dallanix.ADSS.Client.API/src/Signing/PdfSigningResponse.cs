@@ -664,10 +664,10 @@ namespace Com.Dallanix.ADSS.Client.API.Signing
                         m_strErrorMessage = node.InnerText;
                         try
                         {
-                            // Takes the 12 characters starting at index 7 as the code, so the
-                            // message needs at least 19 characters. A short message, non-digit
-                            // text or a value outside Int32 all give -1.
-                            m_iErrorCode = System.Convert.ToInt32(m_strErrorMessage.Substring(7, 12));
+                            // Takes the five characters starting at index 7 as the code, so the
+                            // message needs at least 12 characters. A short message or non-digit
+                            // text gives -1.
+                            m_iErrorCode = System.Convert.ToInt32(m_strErrorMessage.Substring(7, 5));
                         }
                         catch (System.Exception)
                         {

@@ -378,10 +378,10 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                     m_strErrorMessage = m_strReason;
                     try
                     {
-                        // The error code is read from characters 7 to 18 of the failure reason. A
-                        // reason shorter than 19 characters, or one with non-digits in that range,
+                        // The error code is the five characters from index 7, as in DSS mode. A
+                        // reason shorter than 12 characters, or one with non-digits in that range,
                         // throws; the code then becomes -1 while the reason text is still kept.
-                        m_iErrorCode = Convert.ToInt32(m_strErrorMessage.Substring(7, 12));
+                        m_iErrorCode = Convert.ToInt32(m_strErrorMessage.Substring(7, 5));
                     }
                     catch (Exception ex)
                     {
@@ -429,9 +429,9 @@ namespace Com.Dallanix.ADSS.Client.API.Verification
                             // This line runs only when the part is valid ASN.1 whose first element
                             // is an object identifier other than the one tested above. The part's
                             // bytes are then recorded under "Signer-Certificate" in its property
-                            // table, using the array's ToString text, and the part goes into the
-                            // VerifyInfo list like any other.
-                            hshProperties.Add("Signer-Certificate", objFData.GetData().ToString());
+                            // table as Base64 text, as DSS mode keeps a certificate, and the part
+                            // goes into the VerifyInfo list like any other.
+                            hshProperties.Add("Signer-Certificate", Convert.ToBase64String(objFData.GetData()));
                         }
                         catch (Exception ex)
                         {
