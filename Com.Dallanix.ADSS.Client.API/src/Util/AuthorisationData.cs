@@ -226,6 +226,11 @@ namespace Com.Dallanix.ADSS.Client.API.Util
                 SHA1 objMessageDigest = System.Security.Cryptography.SHA1.Create();
                 arrDigest = objMessageDigest.ComputeHash(a_objStream);
             }
+            else if (a_strHashAlgo.ToUpper().Equals(HASH_ALGO_SHA224.ToUpper()))
+            {
+                // The framework has no SHA-224, so BouncyCastle computes it.
+                arrDigest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SHA-224", Com.Dallanix.ADSS.Client.API.Util.Util.ReadStreamBytes(a_objStream));
+            }
             else if (a_strHashAlgo.ToUpper().Equals(HASH_ALGO_SHA256.ToUpper()))
             {
                 SHA256 objMessageDigest = System.Security.Cryptography.SHA256.Create();
