@@ -275,9 +275,8 @@ namespace Com.Dallanix.ADSS.Client.API.SOAP
             // Serialize envelope to memory stream for publishing
             envelopeXmlWriter.WriteStartElement("SOAP", "Envelope", 
                                        "http://schemas.xmlsoap.org/soap/envelope/");
-            // The Header element is always emitted, empty when no header is set. Only the header's
-            // text content is copied, into a child named "Header"; its child elements and
-            // attributes are not written.
+            // The Header element is always emitted, empty when no header is set. The header's
+            // attributes and child nodes, such as security headers, are copied into it whole.
             envelopeXmlWriter.WriteStartElement("SOAP", "Header", null);
             /*
              * check header is null or not, if not null include it else not
@@ -285,7 +284,14 @@ namespace Com.Dallanix.ADSS.Client.API.SOAP
             if (m_objSoapHeader != null)
             {
                 XmlElement headerElement = m_objSoapHeader.GetHeaderElement();
-                envelopeXmlWriter.WriteElementString("Header", headerElement.InnerText);
+                foreach (XmlAttribute headerAttribute in headerElement.Attributes)
+                {
+                    envelopeXmlWriter.WriteAttributeString(headerAttribute.Prefix, headerAttribute.LocalName, headerAttribute.NamespaceURI, headerAttribute.Value);
+                }
+                foreach (XmlNode headerChild in headerElement.ChildNodes)
+                {
+                    envelopeXmlWriter.WriteNode(headerChild.CreateNavigator(), false);
+                }
             }
             envelopeXmlWriter.WriteEndElement();
             envelopeXmlWriter.WriteStartElement("SOAP", "Body", null);
@@ -346,7 +352,14 @@ namespace Com.Dallanix.ADSS.Client.API.SOAP
             if (m_objSoapHeader != null)
             {
                 XmlElement headerElement = m_objSoapHeader.GetHeaderElement();
-                envelopeXmlWriter.WriteElementString("Header", headerElement.InnerText);
+                foreach (XmlAttribute headerAttribute in headerElement.Attributes)
+                {
+                    envelopeXmlWriter.WriteAttributeString(headerAttribute.Prefix, headerAttribute.LocalName, headerAttribute.NamespaceURI, headerAttribute.Value);
+                }
+                foreach (XmlNode headerChild in headerElement.ChildNodes)
+                {
+                    envelopeXmlWriter.WriteNode(headerChild.CreateNavigator(), false);
+                }
             }
             envelopeXmlWriter.WriteEndElement();
             envelopeXmlWriter.WriteStartElement("SOAP", "Body", null);
