@@ -143,11 +143,13 @@ namespace Com.Dallanix.ADSS.Client.API.Signing.PDF
 
                 iTextSharp.text.Rectangle resultedRect = null;
 
-                if (m_bUsePdfCoordinates == true)
+                // A preset location is a screen rectangle with a size, so it is converted below
+                // even when PDF coordinates are used.
+                if (m_bUsePdfCoordinates == true && objEmptySigFieldVO.GetLocation() == 0)
                 {
                     // Passed as the Rectangle's four coordinates, so GetWidth and GetHeight act as
-                    // the upper-right x and y here, not as a size. Casting to int truncates
-                    // fractions, so 207.5 becomes 207.
+                    // the upper-right x and y (the VO's X2 and Y2) here, not as a size. Casting to
+                    // int truncates fractions, so 207.5 becomes 207.
                     resultedRect = new iTextSharp.text.Rectangle((int)objEmptySigFieldVO.GetX(), (int)objEmptySigFieldVO.GetY(),
                         (int)objEmptySigFieldVO.GetWidth(),
                         (int)objEmptySigFieldVO.GetHeight());
