@@ -515,13 +515,13 @@ namespace ZalmeVel.Dss.Desktop.Sbr.Presentation.Forms
                     // Plain concatenation, so the base must end in "/". For example, "base/" gives
                     // "base/Download/Version.txt".
                     var retriever = client.GetStringAsync(url + "Download/Version.txt");
-                    // The download started above is awaited on the UI thread inside Invoke. The
-                    // UpdateForm dialog is then owned by the UI thread.
+                    // The download is awaited on this checking thread, so a slow or unreachable
+                    // server does not block the UI. The UpdateForm dialog is then owned by the UI
+                    // thread.
+                    retriever.Wait();
+                    string version = retriever.Result;
                     Invoke(new Action(() =>
                     {
-                        retriever.Wait();
-                        string version = retriever.Result;
-
                         // Version compares its parts as numbers, so "1.10.0" is newer than
                         // "1.9.0". Text that is not a version throws. Invoke rethrows it here, and
                         // the empty catch swallows it.
