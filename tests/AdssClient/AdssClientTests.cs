@@ -12,6 +12,9 @@ using Com.Dallanix.ADSS.Client.API.Certification.CMC;
 using Com.Dallanix.ADSS.Client.API.GoSign.Protocol;
 using Com.Dallanix.ADSS.Client.API.Signature;
 using Com.Dallanix.ADSS.Client.API.Signing;
+using Com.Dallanix.ADSS.Client.API.SOAP;
+using Com.Dallanix.ADSS.Client.API.Transporter;
+using Com.Dallanix.ADSS.Client.API.Util;
 using Com.Dallanix.ADSS.Client.API.Verification;
 using Com.Dallanix.ADSS.Client.API.XKMS;
 using Org.BouncyCastle.Cms;
@@ -24,8 +27,9 @@ namespace AdssClient.Tests
 {
     public class AdssClientTests
     {
-        // Answers one request on 127.0.0.1 with the given handler; returns the URL.
-        static string Serve(Action<HttpListenerContext> a_reply)
+        // Answers a_iRequests requests on 127.0.0.1 with the given handler; returns the URL. The
+        // listener stays open: stopping it right after the last reply cuts off a chunked body on Mono.
+        static string Serve(Action<HttpListenerContext> a_reply, int a_iRequests = 1)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -36,10 +40,12 @@ namespace AdssClient.Tests
             listener.Start();
             Task.Run(() =>
             {
-                var ctx = listener.GetContext();
-                a_reply(ctx);
-                ctx.Response.Close();
-                listener.Stop();
+                for (int i = 0; i < a_iRequests; i++)
+                {
+                    var ctx = listener.GetContext();
+                    a_reply(ctx);
+                    ctx.Response.Close();
+                }
             });
             return "http://127.0.0.1:" + port + "/";
         }
@@ -85,6 +91,122 @@ namespace AdssClient.Tests
             var path = (Com.Dallanix.ADSS.Client.API.Verification.Report.CertificatePathValidity)
                 response.GetVerificationReport().GetCertificatePathValidity()[0];
             Assert.Equal("urn:valid", path.GetPathValiditySummary().GetResultMajor());
+        }
+
+        [Fact]
+        public void SignatureVerification_HttpFailureReasonGivesItsErrorCode()
+        {
+            string url = Serve(ctx =>
+            {
+                Body(ctx);
+                ctx.Response.Headers.Add("STATUS", "FAILED");
+                ctx.Response.Headers.Add("FAILURE_REASON", "Error: 10052 Unknown verification profile");
+                Write(ctx, "multipart/form-data; boundary=b1", "--b1--\r\n");
+            });
+            var request = new SignatureVerificationRequest("client", "T-3");
+            request.AddSignatureInfo(new SignatureInfo("sig-1", new byte[] { 9, 8, 7 }, SignatureInfo.SIGNED_DOCUMENT_TYPE_PKCS7));
+
+            var response = (VerificationResponse)request.Send(url);
+
+            Assert.False(response.IsSuccessful());
+            Assert.Equal(10052, response.GetErrorCode());
+        }
+
+        [Fact]
+        public void PdfAndOfficeSigning_DssFailureMessageGivesItsErrorCode()
+        {
+            string url = Serve(ctx =>
+            {
+                Body(ctx);
+                Write(ctx, "text/xml", Soap("<SignResponse Profile=\"p\" RequestID=\"r\"><Result><ResultMajor>urn:oasis:names:tc:dss:1.0:resultmajor:RequesterError</ResultMajor>"
+                    + "<ResultMessage>Error: 10052 Unknown signing profile</ResultMessage></Result></SignResponse>"));
+            }, 2);
+            var pdf = new PdfSigningRequest("client", AdssPdf.Tests.PdfLocalSigningTests.MakePdf());
+            pdf.SetRequestMode(SigningRequest.DSS);
+            var office = new OfficeSigningRequest("client", Security.Tests.RalleNia.OfficeTestDocs.Make(true), OfficeSigningRequest.MIME_TYPE_WORD);
+            office.SetSetupId(Security.Tests.RalleNia.OfficeTestDocs.SetupId);
+            office.SetRequestMode(SigningRequest.DSS);
+
+            foreach (SigningRequest request in new SigningRequest[] { pdf, office })
+            {
+                Assert.Equal(10052, request.Send(url).GetErrorCode());
+            }
+        }
+
+        [Fact]
+        public void HttpTransporter_SendsSetHeadersAndWholeChunkedBodiesAgainAndAgain()
+        {
+            var clients = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            byte[] arrBody = new byte[3 * 1024 * 1024];
+            new Random(7).NextBytes(arrBody);
+            string url = Serve(ctx =>
+            {
+                Body(ctx);
+                clients.Enqueue(ctx.Request.Headers["X-Client"]);
+                ctx.Response.SendChunked = true;
+                ctx.Response.OutputStream.Write(arrBody, 0, arrBody.Length);
+            }, 2);
+            var transporter = new HTTPTransporter(url);
+            transporter.setRequestHeader("X-Client", "c1");
+
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(HTTPTransporter.OK, transporter.Send(Encoding.ASCII.GetBytes("ping")));
+                Assert.Equal(arrBody, transporter.GetResponseBody());
+            }
+            Assert.Equal(new[] { "c1", "c1" }, clients);
+        }
+
+        [Fact]
+        public void HttpTransporter_NonOkRepliesReleaseTheirConnection()
+        {
+            string url = Serve(ctx =>
+            {
+                Body(ctx);
+                ctx.Response.StatusCode = 202;
+                Write(ctx, "text/plain", "queued");
+            }, 4);
+            for (int i = 0; i < 4; i++)
+            {
+                var transporter = new HTTPTransporter(url);
+                transporter.SetTimeout(10);
+                Assert.Equal(202, transporter.Send(Encoding.ASCII.GetBytes("ping")));
+            }
+        }
+
+        [Fact]
+        public void SoapEnvelope_PublishKeepsHeaderElementsAndAttributes()
+        {
+            foreach (string strVersion in new[] { SOAPEnvelope.SOAP_VERSION_1_1, SOAPEnvelope.SOAP_VERSION_1_2 })
+            {
+                var parts = new XmlDocument();
+                parts.LoadXml("<parts><Header Id=\"h1\"><wsse:Security xmlns:wsse=\"urn:wsse\"><wsse:Token>t1</wsse:Token></wsse:Security></Header><Ping/></parts>");
+                var envelope = new SOAPEnvelope();
+                envelope.SetSoapVersion(strVersion);
+                envelope.SetHeader(new SOAPHeader((XmlElement)parts.DocumentElement.FirstChild));
+                envelope.SetBody(new SOAPBody((XmlElement)parts.DocumentElement.LastChild));
+                var ms = new MemoryStream();
+                envelope.Publish(ms);
+                ms.Position = 0;
+
+                XmlElement header = new SOAPEnvelope(ms).GetHeader().GetHeaderElement();
+                Assert.Equal("h1", header.GetAttribute("Id"));
+                Assert.Equal("urn:wsse", header.FirstChild.NamespaceURI);
+                Assert.Equal("t1", header.FirstChild.InnerText);
+            }
+        }
+
+        [Fact]
+        public void AuthorisationData_Sha224DigestIsTheDeclaredOne()
+        {
+            var data = new AuthorisationData("client", Encoding.ASCII.GetBytes("abc"), AuthorisationData.CONTENT_TYPE_DOCUMENT);
+            data.SetHashAlgorithm(AuthorisationData.HASH_ALGO_SHA224);
+            var xml = new XmlDocument();
+            xml.Load(new MemoryStream(data.GetAuthorisationData()));
+
+            Assert.Equal("SHA224", xml.SelectSingleNode("//DigestMethod").InnerText);
+            Assert.Equal("23097D223405D8228642A477BDA255B32AADBCE4BDA0B3F7E36C9DA7",
+                BitConverter.ToString(Convert.FromBase64String(xml.SelectSingleNode("//DigestValue").InnerText)).Replace("-", ""));
         }
 
         [Fact]

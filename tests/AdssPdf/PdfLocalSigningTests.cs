@@ -88,7 +88,25 @@ namespace AdssPdf.Tests
             Assert.True(field.IsSignatureCoversWholeDocument());
             Assert.Equal("CN=Test Signer", field.GetSigningCertificate().SubjectDN.ToString());
             Assert.Equal(hash, SHA256.Create().ComputeHash(field.GetSignedPdfContent()));
+            // a digest name spelled with a hyphen is the same algorithm; an unknown one is refused
+            Assert.Equal(hash, Com.Dallanix.ADSS.Client.API.Signing.PDF.Util.Util.GetHashAlgorithm("SHA-256").ComputeHash(field.GetSignedPdfContent()));
+            Assert.Throws<CryptographicException>(() => Com.Dallanix.ADSS.Client.API.Signing.PDF.Util.Util.GetHashAlgorithm("SHA224"));
             Assert.Single(new PDFParser(new MemoryStream(signer.GetSignedDocument())).GetFilledSignatureFields());
+        }
+
+        [Fact]
+        public void EmptyField_AtPresetLocationInPdfCoordinatesIsReadBackThere()
+        {
+            PDFEmptySignature empty = new PDFEmptySignature(MakePdf());
+            empty.SetUsePdfCoordinates(true);
+            EmptySignatureFieldVO vo = new EmptySignatureFieldVO();
+            vo.SetName("Preset");
+            vo.SetPageNo(1);
+            vo.SetLocation(PDFEmptySignature.TOP_RIGHT);
+            empty.createEmptyFields(new[] { vo });
+
+            EmptySignatureFieldVO field = new PDFParser(empty.GetOutput()).GetEmptySignatureFields().Single();
+            Assert.Equal(new float[] { 1, 595 - 180, 0, 180, 90 }, field.GetPosition());
         }
 
         [Fact]

@@ -62,6 +62,12 @@ namespace AdssServer.Tests
             Pkcs12Store p12 = new Pkcs12StoreBuilder().Build();
             p12.Load(new MemoryStream(done.GetPKCS12()), "pw".ToCharArray());
             Assert.Equal(cert, p12.GetCertificate(p12.Aliases.Cast<string>().First(p12.IsKeyEntry)).Certificate);
+
+            // a subject DN attribute without an element name is reported, not sent as no request
+            RegistrationRequest unmapped = new RegistrationRequest("tester", RegistrationRequest.REQUEST_TYPE_CREATE_CERTIFICATE, "ra-key-2");
+            unmapped.SetProfileId("ra-profile");
+            unmapped.SetSubjectDN("CN=Ra User, XYZ=Example");
+            Assert.Throws<System.ArgumentException>(() => unmapped.Send(m_fx.Url("adss/ra")));
         }
     }
 }

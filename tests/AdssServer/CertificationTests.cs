@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Com.Dallanix.ADSS.Client.API;
 using Com.Dallanix.ADSS.Client.API.Certification;
+using Com.Dallanix.ADSS.Client.API.Certification.CMC;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Pkcs;
@@ -143,10 +144,17 @@ namespace AdssServer.Tests
             CertificationRequest create = new CertificationRequest("tester", CertificationRequest.REQUEST_TYPE_CREATE_CERTIFICATE, "cmc-" + mode);
             create.SetRequestMode(CertificationRequest.CMC);
             create.SetCmcRequestMode(mode);
-            create.SetPKCS10(Csr("CN=Cmc " + mode, out key));
+            byte[] pkcs10 = Csr("CN=Cmc " + mode, out key);
+            create.SetPKCS10(pkcs10);
             CertificationResponse r = (CertificationResponse)create.Send(m_fx.Url("adss/certification/cmc"));
             Assert.True(r.IsSuccessful(), r.GetErrorMessage());
             Assert.Equal(key.Public, FromPkcs7(r.GetPKCS7(), "CN=Cmc " + mode).GetPublicKey());
+
+            // a parsed request or response encodes as the bytes it was read from
+            byte[] request = new CmcEnrollmentRequest(pkcs10, mode).GetEncoded();
+            Assert.Equal(request, new CmcEnrollmentRequest(request).GetEncoded());
+            byte[] response = new CmcEnrollmentResponse(r.GetPKCS7(), mode).GetEncoded();
+            Assert.Equal(response, new CmcEnrollmentResponse(response).GetEncoded());
         }
 
         [Fact]

@@ -118,6 +118,19 @@ namespace AdssServer.Tests
         }
 
         [Fact]
+        public void DssCurrentTimeValidationIsTypedAsSchemaString()
+        {
+            foreach (VerificationRequest r in new VerificationRequest[] { new CertificateValidationRequest("tester", "cv-now"), new SignatureVerificationRequest("tester", "sv-now") })
+            {
+                r.SetRequestMode(VerificationRequest.DSS);
+                r.SetValidationAtCurrentTime(true);
+                XmlElement current = (XmlElement)r.ToXML().GetElementsByTagName("CurrentTime")[0];
+                string type = current.GetAttribute("type", "http://www.w3.org/2001/XMLSchema-instance");
+                Assert.Equal("http://www.w3.org/2001/XMLSchema", current.GetNamespaceOfPrefix(type.Split(':')[0]));
+            }
+        }
+
+        [Fact]
         public void XmlModeVerifiesXmlSignatureAndRejectsForeignSigner()
         {
             byte[] signedXml = new SigningCrypto(Ca).SignXml(Encoding.UTF8.GetBytes("<order><item>1</item></order>"));

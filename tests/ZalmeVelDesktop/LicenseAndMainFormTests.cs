@@ -1,8 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using NetLicense.Logic.Classes;
@@ -62,6 +68,48 @@ namespace ZalmeVelDesktop
                 Assert.Equal("verklaring.xbrl", data.AuditStatementDocument.Name);
                 Assert.Equal("jaarrekening.xbrl", data.FinancialStatementDocument.Name);
             }
+        }
+
+        [Fact]
+        public void UpdateCheckDoesNotHoldTheUiWhileTheServerIsSlow()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Task.Run(() =>
+            {
+                var ctx = listener.GetContext();
+                Thread.Sleep(3000);
+                byte[] version = Encoding.ASCII.GetBytes("0.0");   // not newer, so no dialog
+                ctx.Response.OutputStream.Write(version, 0, version.Length);
+                ctx.Response.Close();
+                listener.Stop();
+            });
+            using (var form = new MainForm())
+            {
+                form.GetType().GetField("_settingsReader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, new UpdateUrlSetting(url));
+                Assert.NotEqual(IntPtr.Zero, form.Handle);
+                var check = Task.Run(() => form.CheckForUpdates());
+                var longest = TimeSpan.Zero;
+                while (!check.Wait(20))
+                {
+                    var watch = Stopwatch.StartNew();
+                    Application.DoEvents();
+                    if (watch.Elapsed > longest) longest = watch.Elapsed;
+                }
+                Assert.True(longest < TimeSpan.FromSeconds(1), "the UI thread was held for " + longest);
+            }
+        }
+
+        private class UpdateUrlSetting : ISettingsReader
+        {
+            private readonly string _url;
+            public UpdateUrlSetting(string url) { _url = url; }
+            public string GetSetting(string key) => key == "UpdateUrl" ? _url : null;
         }
 
         private static string LicenseFile(Action<XmlDocument> sign)
