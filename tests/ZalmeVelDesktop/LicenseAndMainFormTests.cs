@@ -95,11 +95,12 @@ namespace ZalmeVelDesktop
                 Assert.NotEqual(IntPtr.Zero, form.Handle);
                 var check = Task.Run(() => form.CheckForUpdates());
                 var longest = TimeSpan.Zero;
-                while (!check.Wait(20))
+                while (!check.IsCompleted)
                 {
                     var watch = Stopwatch.StartNew();
                     Application.DoEvents();
                     if (watch.Elapsed > longest) longest = watch.Elapsed;
+                    Thread.Sleep(20);
                 }
                 Assert.True(longest < TimeSpan.FromSeconds(1), "the UI thread was held for " + longest);
             }
