@@ -29,7 +29,7 @@ namespace AdssClient.Tests
     {
         // Answers a_iRequests requests on 127.0.0.1 with the given handler; returns the URL. The
         // listener stays open: stopping it right after the last reply cuts off a chunked body on Mono.
-        static string Serve(Action<HttpListenerContext> a_reply, int a_iRequests = 1)
+        internal static string Serve(Action<HttpListenerContext> a_reply, int a_iRequests = 1)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -55,7 +55,7 @@ namespace AdssClient.Tests
             return new StreamReader(a_ctx.Request.InputStream, Encoding.ASCII).ReadToEnd();
         }
 
-        static void Write(HttpListenerContext a_ctx, string a_strContentType, string a_strBody)
+        internal static void Write(HttpListenerContext a_ctx, string a_strContentType, string a_strBody)
         {
             byte[] arrBody = Encoding.ASCII.GetBytes(a_strBody);
             a_ctx.Response.ContentType = a_strContentType;

@@ -1,12 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -73,21 +70,10 @@ namespace ZalmeVelDesktop
         [Fact]
         public void UpdateCheckDoesNotHoldTheUiWhileTheServerIsSlow()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(() =>
+            string url = AdssClient.Tests.AdssClientTests.Serve(ctx =>
             {
-                var ctx = listener.GetContext();
                 Thread.Sleep(3000);
-                byte[] version = Encoding.ASCII.GetBytes("0.0");   // not newer, so no dialog
-                ctx.Response.OutputStream.Write(version, 0, version.Length);
-                ctx.Response.Close();
-                listener.Stop();
+                AdssClient.Tests.AdssClientTests.Write(ctx, "text/plain", "0.0");   // not newer, so no dialog
             });
             using (var form = new MainForm())
             {
